@@ -1,0 +1,37 @@
+using UnityEngine;
+using GameCore;
+
+public class EuphorySound : MonoBehaviour {
+
+    [HideInInspector]
+	public AudioSource[] Sounds = new AudioSource[3];
+	
+	void OnDestroy()
+	{
+        EuphoriaTracker.m_ChangeEuphoryEvent -= OnEuphoryChange;
+	}
+
+	// Use this for initialization
+	void Start () {
+		EuphoriaTracker.m_ChangeEuphoryEvent += OnEuphoryChange;
+	}
+	
+	// Update is called once per frame
+	void Update () {
+	
+	}
+
+	void OnEuphoryChange(Outcome e, bool up)
+	{
+        if(up)
+		{
+			try{
+				if(Sounds[(int)e-1])
+				{
+					AudioUtility.setSourceAudioSettings(Sounds[(int)e-1], ChoiceKind.MUSIC);
+					Sounds[(int)e-1].Play();
+				}
+			}catch(UnassignedReferenceException){}
+		}
+	}
+}

@@ -1,0 +1,44 @@
+using UnityEngine;
+using GameCore;
+
+public class Firework : MonoBehaviour 
+{
+	ParticleSystem m_Smoke;
+	AudioSource m_Sound;
+
+	void OnDestroy()
+	{
+		EuphoriaTracker.m_ChangeEuphoryEvent -= OnEuphoryChange;
+	}
+
+	// Use this for initialization
+	void Start () 
+	{
+		m_Smoke = GetComponent<ParticleSystem>();
+		m_Sound = GetComponent<AudioSource>();
+		EuphoriaTracker.m_ChangeEuphoryEvent += OnEuphoryChange;
+	}
+
+	void HandleTrackActionOnActionScore(Source _Score)
+	{
+
+	}
+
+	void OnEuphoryChange(Outcome e, bool up)
+	{
+        if(up)
+		{
+        	if(m_Smoke!=null)
+        	    m_Smoke.Play();
+
+        	if(m_Sound!=null)
+            {
+			    if(m_Sound.clip != null)
+			    {
+					AudioUtility.setSourceAudioSettings(m_Sound, ChoiceKind.MUSIC);
+				    m_Sound.Play();
+			    }
+		    }
+        }
+	}
+}

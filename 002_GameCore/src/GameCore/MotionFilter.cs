@@ -1,0 +1,7 @@
+namespace GameCore
+{
+	public sealed class MotionFilter
+	{
+		private float _smoothedValue;
+	}
+}

@@ -1,0 +1,51 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace GameCore
+{
+    internal sealed class SessionData : IMotionListener
+    {
+        #region -----✄Constructeur✄-----
+        internal SessionData ()
+        {
+            records = new List<SessionRecord>();
+            completedIds = new List<int>();
+            deviceId = SystemInfo.deviceUniqueIdentifier;
+        }
+        #endregion -----✄Constructeur✄-----
+
+        #region -----✄Propriétés✄-----
+        internal List<int> CompletedIds {
+            get {
+                return completedIds;
+            }
+            
+            set {
+                completedIds = value;
+            }
+        }
+        
+        internal List<SessionRecord> Records {
+            get {
+                return records;
+            }
+            
+            set {
+                records = value;
+            }
+        }
+
+        internal string DeviceId {
+            get {
+                return deviceId;
+            }
+        }
+        #endregion -----✄Propriétés✄-----
+
+        #region -----✄Donnée privées✄-----
+        private List<SessionRecord> records;
+        private string deviceId;
+        private List<int> completedIds;
+        #endregion -----✄Donnée privées✄-----
+    }
+}

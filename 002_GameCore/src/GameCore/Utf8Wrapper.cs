@@ -1,0 +1,13 @@
+using System.Text;
+namespace GameCore
+{
+	sealed class Utf8Wrapper: Singleton<Utf8Wrapper>
+	{
+		private UTF8Encoding encoding;
+		
+		internal Utf8Wrapper()
+		{
+			this.encoding = new UTF8Encoding();
+		}
+	}
+}

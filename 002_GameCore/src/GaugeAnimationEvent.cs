@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class GaugeAnimationEvent : MonoBehaviour
+{
+    private void AnimationFinished()
+	{
+		SendMessageUpwards("GaugeAnimationFinished", SendMessageOptions.DontRequireReceiver);
+	}
+}

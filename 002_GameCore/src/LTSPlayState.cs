@@ -1,0 +1,232 @@
+using System;
+using GameCore;
+using UnityEngine;
+
+public class LTSPlayState : AGameState
+{
+
+    public override Phase state
+    {
+        get { return Phase.Score; }
+    }
+
+	private Steps _actualStep;
+	private Speed _actualSpeed = Speed.Slow;
+	private int _nbSteps = Enum.GetValues(typeof (Steps)).Length;
+
+	private bool _needToChangeMode;
+
+	private float _pressChangeLength = 1f;
+	private float _stepPress;
+	private float _speedPress;
+	
+	private AudioClip[] _trackList = new AudioClip[ 4 ];
+	private TextAsset[] _slowFileList = new TextAsset[ 16 ];
+	private TextAsset[] _fastFileList = new TextAsset[ 16 ];
+	
+	public void OnLoad()
+	{
+		_trackList[0] = (AudioClip)Resources.Load("Tutorial_Salsa");
+		_trackList[1] = (AudioClip)Resources.Load("Tutorial_Merengue");
+		_trackList[2] = (AudioClip)Resources.Load("Tutorial_Cumbia");
+		_trackList[3] = (AudioClip)Resources.Load("Tutorial_Reggaeton");
+		
+		for(int i = 0; i < 16 ; ++i)
+		{
+			_slowFileList[i] = (TextAsset)Resources.Load("Tutorial_"+((Steps)i).ToString()+"_Fast");
+			_fastFileList[i] = (TextAsset)Resources.Load("Tutorial_"+((Steps)i).ToString()+"_Slow");
+		}
+	}
+	
+    public override void Enter()
+    {
+
+        Singleton<CameraDirector>.instance.PlayCamera("Main Camera");
+        Track.OnTrackEnd += OnTrackEnd;
+        Track.OnBeat += OnBeat;
+
+        if (_actualStep != display.SelectedStep)
+        {
+            _actualSpeed = Speed.Slow;
+        }
+        _actualStep = display.SelectedStep;
+
+		var clip = (AudioClip)Resources.Load ("Tutorial_"+GetDanceType(_actualStep));
+		
+		if(Singleton<GameController>.instance.GetTrack())
+		{
+			if(Singleton<GameController>.instance.GetTrack().GetComponent<AudioSource>())
+			{
+				Singleton<GameController>.instance.GetTrack().GetComponent<AudioSource>().clip = clip;
+			}
+		}
+		
+		TextAsset annotationFile = (TextAsset)Resources.Load ("Tutorial_"+_actualStep.ToString()+"_"+_actualSpeed.ToString());
+		Singleton<GameController>.instance.GetTrack().TrackFile=annotationFile;
+		
+		if(Singleton<GameController>.instance.GetTrack() != null)
+		{
+			AudioClip stepClip = _trackList[(int)_actualStep/4];
+			Singleton<GameController>.instance.GetTrack().StopTrack();
+			Singleton<GameController>.instance.GetTrack().GetComponent<AudioSource>().clip = stepClip;
+			Singleton<GameController>.instance.GetTrack().ReadTrackFileDynamic();
+			Singleton<GameController>.instance.GetTrack().PlayTrack();
+		}
+	
+		PlayAnim(_actualStep, _actualSpeed);
+
+        if (display)
+        {
+            display.DisplayHUD();
+            display.UpdateLTSHUD(_actualStep, _actualSpeed);
+        }
+        
+        if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.ShowScore();
+	}
+	
+	public override Phase Manage()
+	{
+		if(display)
+		{
+			if (display.SelectedStep != _actualStep)
+			{
+				OnRequestStepChange(display.SelectedStep);
+			}
+			
+			if(display.NeedToggleSpeed)
+			{
+				_speedPress = _pressChangeLength*2;
+			}
+			
+			if(_speedPress<0)
+				_speedPress = 0;
+			
+            var speedRatio = _speedPress / _pressChangeLength;
+
+			if (speedRatio >= 1)
+            {
+				OnRequestSpeedChange((Speed)(1 - (int)_actualSpeed));
+                _speedPress = 0;
+            }
+				
+			if(_stepPress < 0)
+				_stepPress = 0;
+			
+            var stepRatio = _stepPress / _pressChangeLength;
+
+			if (stepRatio >= 1)
+            {
+                display.CycleSteps();
+                _stepPress = 0;
+            }
+			display.SetStepAndSpeedFilling(stepRatio > 0.99f ? stepRatio : 0, speedRatio > 0.99f ? speedRatio : 0);
+			
+		}   
+		
+		if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.DisplayScore(false);
+		return base.Manage();
+	}
+	
+	public override void Exit()
+	{
+        Singleton<GameController>.instance.GetTrack().PauseTrack();
+        Singleton<GameController>.instance.GetCurrentVenue().PauseAnim();
+
+        Track.OnTrackEnd -= OnTrackEnd;
+        Track.OnBeat -= OnBeat;
+        if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.ResetSkeletonScore();
+	}
+	
+	public void OnRequestStepChange(Steps step)
+	{
+		OnRequestStepChange(step, Speed.Slow);
+	}
+
+	public void OnRequestSpeedChange(Speed speed)
+	{
+		OnRequestStepChange(_actualStep, speed);
+	}
+
+    protected void OnRequestStepChange(Steps step, Speed speed)
+    {
+        if (Singleton<GameController>.instance.GetCurrentVenue() != null)
+        {
+            Singleton<GameController>.instance.GetCurrentVenue().PlayAnim("Idles", WrapMode.Loop);
+        }
+		Singleton<GameController>.instance.GetTrack().AnnotPlayer.ClearAllEvents();
+		
+		var clip = _trackList[(int)step/4];
+		
+		Singleton<GameController>.instance.GetTrack().StopTrack();
+		Singleton<GameController>.instance.GetTrack().GetComponent<AudioSource>().clip = clip;
+		Singleton<GameController>.instance.GetTrack().ReadTrackFileDynamic();
+		Singleton<GameController>.instance.GetTrack().PlayTrack();
+		
+		_actualStep = step;
+		_actualSpeed = speed;
+		_needToChangeMode = true;
+
+        if (_needToChangeMode)
+        {
+            PlayAnim(_actualStep, _actualSpeed);
+
+            TextAsset annotationFile = null;
+            if ((int)_actualSpeed == 0)
+            {
+                annotationFile = _slowFileList[(int)_actualStep];
+            }
+            else
+            {
+                annotationFile = _fastFileList[(int)_actualStep];
+            }
+			
+			if(annotationFile != null)
+			{
+				Singleton<GameController>.instance.GetTrack().AnnotPlayer.ClearAllEvents();
+                Singleton<GameController>.instance.GetTrack().TrackFile=annotationFile;
+                
+                Singleton<GameController>.instance.GetTrack().ReadTrackFileDynamic();
+			}
+			
+            _needToChangeMode = false;
+
+            AsyncOperation async = Resources.UnloadUnusedAssets();
+        }
+
+        if (display)
+        {
+            display.UpdateLTSHUD(_actualStep, _actualSpeed);
+        }
+    }
+
+    private static string GetDanceType(Steps step)
+    {
+        return step.ToString().Split( new Char [] {'_'} )[0];
+    }
+
+    public void OnBeat(int beat)
+    {
+        if (Singleton<GameController>.instance.GetCurrentVenue() != null)
+        {
+            var pos = (Singleton<GameController>.instance.GetTrack().GetComponent<AudioSource>().time);
+            Singleton<GameController>.instance.GetCurrentVenue().SeekAnim(pos % Singleton<GameController>.instance.GetCurrentVenue().GetAnimLength());
+        }
+    }
+
+    private void PlayAnim(Steps step, Speed speed)
+    {
+        string anim = step.ToString() + "_" + speed.ToString();
+
+        if (Singleton<GameController>.instance.GetCurrentVenue() != null)
+        {
+            Singleton<GameController>.instance.GetCurrentVenue().PlayAnim(anim, WrapMode.Loop);
+        }
+    }
+
+    private void OnTrackEnd()
+    {
+        Singleton<GameController>.instance.GetTrack().StopTrack();
+        Singleton<GameController>.instance.GetTrack().PlayTrack();
+        Singleton<GameController>.instance.GetTrack().AnnotPlayer.ReStart();
+    }
+}

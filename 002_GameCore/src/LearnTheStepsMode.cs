@@ -1,0 +1,47 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using GameCore;
+using System;
+
+public class LearnTheStepsMode : GameMode
+{
+    public override Tier gameMode
+    {
+        get
+        {
+            return Tier.LEARNTHESTEPS;
+        }
+    }
+
+    protected override void PreLoadStart()
+    {
+        base.PreLoadStart();
+    }
+
+    protected override void PostLoadStart()
+    {
+        base.PostLoadStart();
+
+        Singleton<CameraDirector>.Instance.ResetVpInitialized();
+
+        bool result = Singleton<CameraDirector>.Instance.SetMicVoicePortOnGameMode("Main Camera", false);
+    }
+
+    protected override IEnumerator Load()
+    {
+        Singleton<GameController>.Instance.VenueSelected = EVenue.NYN;
+        string venue = "Venue_" + Singleton<GameController>.Instance.VenueSelected;
+        yield return Application.LoadLevelAdditiveAsync(venue);
+
+        UnityEngine.Object.Instantiate(Resources.Load("Track"));
+
+        // Dancer
+        Singleton<GameController>.Instance.DancerSelected = EDancer.BetoC3;
+        string dancer = "Dancer_" + Singleton<GameController>.Instance.DancerSelected;
+        yield return Application.LoadLevelAdditiveAsync(dancer);
+
+        LTSPlayState pState = (LTSPlayState)States[(int)Phase.PLAY];
+        pState.OnLoad();
+    }
+}

@@ -1,0 +1,38 @@
+using GameCore;
+using UnityEngine;
+
+public class LoadingState : AGameState
+{
+    public Phase OutState;
+    
+    public override Phase state
+    {
+        get { return Phase.Loading;}
+    }
+    
+    public override void Enter()
+    {
+    }
+    
+    public override Phase Manage()
+    {
+        if (!LoadingMgr.IsLoadingInProgress)
+        {
+            if (Singleton<GameController>.instance.applicationInitialized)
+            {
+                if(Singleton<PlaylistProvider>.instance.GetProfile().isRegistered)
+                {
+                    OutState = Phase.Disclaimer;
+                }
+            }
+            Singleton<GameController>.instance.applicationInitialized = false;
+            return OutState;
+        }
+        return base.Manage();
+    }
+    
+    public override void Exit()
+    {
+        
+    }
+}

@@ -1,0 +1,86 @@
+using UnityEngine;
+
+public class NextSongState : AGameState
+{
+    private bool displayNext;
+
+    // ------------------------------------------------------
+    public NextSongState()
+    {
+    }
+
+    // ------------------------------------------------------
+    public override GameCore.Phase state
+    {
+        get
+        {
+            return GameCore.Phase.NextSong;
+        }
+    }
+
+    // ------------------------------------------------------
+    public override void Enter()
+    {
+        TrackData currData = GameCore.Singleton<GameCore.GameController>.Instance.GetTrackData();
+
+        if (currData)
+        {
+            if (GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.Class)
+            {
+                if (GameCore.Singleton<GameCore.GameController>.Instance.CurrentMode == GameCore.Mode.Left ||
+                    GameCore.Singleton<GameCore.GameController>.Instance.CurrentMode == GameCore.Mode.Right)
+                {
+                    GameCore.Singleton<GameCore.GameController>.Instance.ClassElapsedSec += currData.LengthSec;
+                }
+                else
+                {
+                    GameCore.Singleton<GameCore.GameController>.Instance.ClassElapsedSec += GameCore.Singleton<GameCore.GameController>.Instance.Session.GetPlayedSec();
+                }
+            }
+        }
+
+        this.displayNext = false;
+
+        if (GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.Class && GameCore.Singleton<GameCore.GameController>.Instance.ClassElapsedSec < GameCore.Singleton<GameCore.GameController>.Instance.ClassDurationSec)
+        {
+            this.displayNext = true;
+
+            if (this.Hud)
+            {
+                this.Hud.DisplayNextSong();
+            }
+        }
+    }
+
+    // ------------------------------------------------------
+    public override GameCore.Phase Manage()
+    {
+        if ((this.Hud != null && this.Hud.Continue) || !this.displayNext)
+        {
+            if (!this.displayNext)
+            {
+                if (GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.Song)
+                {
+                    GameCore.Singleton<GameCore.Analytics>.Instance.LogEvent("gp_song_complete");
+                }
+                else if (GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.Class)
+                {
+                    GameCore.Singleton<GameCore.Analytics>.Instance.LogEvent("gp_song_inclass_complete");
+                }
+
+                return GameCore.Phase.Result;
+            }
+
+            LoadingMgr.LoadLevel("GameRoot");
+        }
+
+        return base.Manage();
+
+    }
+
+    // ------------------------------------------------------
+    public override void Exit()
+    {
+
+    }
+}

@@ -1,0 +1,102 @@
+using UnityEngine;
+
+/**************************************************************************/
+/*! 
+    @class OutroState
+*/
+/**************************************************************************/
+public class OutroState : AGameState
+{
+    private bool toManage;
+
+
+	// ------------------------------------------------------
+	public OutroState() 
+	{
+	}
+
+
+    // ------------------------------------------------------
+	public override GameCore.Phase state 
+    {
+		get 
+        {
+			return GameCore.Phase.Outro;
+		}
+	}
+	
+	
+    // ------------------------------------------------------
+	public override void Enter()
+	{
+		this.toManage = false;
+
+        float performance = GameCore.Singleton<GameCore.GameController>.Instance.Session.GetPerformance();
+
+        string outroAnim;
+
+        if (performance >= 4.0f) // euphoria perfect
+        {
+            outroAnim = "OutroPerfect";
+        }
+        else if (performance >= 2.0f) // Good
+        {
+            outroAnim = "OutroGood";
+        }
+        else // ok
+        {
+            outroAnim = "OutroOk";
+        }
+
+        GameCore.Singleton<GameCore.GameController>.Instance.GetDancer().PlayAnim(outroAnim, this.OnAnimEnd);
+        bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.SwitchCamera("Cam" + outroAnim);
+
+        GameObject obj = GameObject.Find("OutroSound");
+
+        if (obj != null)
+        {
+            GameCore.AudioUtility.ApplyVolume(obj.GetComponent<AudioSource>(), GameCore.ChoiceKind.Dance);
+            obj.GetComponent<AudioSource>().Play();
+        }
+
+        if (this.Hud)
+        {
+            this.Hud.DisplayFlash();
+            this.Hud.RemoveDisplay(true);
+        }
+
+        if (GameCore.Singleton<GameCore.GameController>.Instance.Motion != null)
+        {
+            GameCore.Singleton<GameCore.GameController>.Instance.Motion.Refresh();
+        }
+	}
+
+
+    // ------------------------------------------------------
+	public override GameCore.Phase Manage()
+	{
+		if(this.toManage)
+		{
+			bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.SwitchCamera("CamOutroVenue");
+			return GameCore.Phase.NextSong;
+		}
+		else
+		{
+			return base.Manage();
+		}
+	}
+	
+	
+    // ------------------------------------------------------
+	public override void Exit()
+	{
+
+	}
+	
+	
+    private void OnAnimEnd()
+	{
+		this.toManage = true;
+	}
+
+}

@@ -1,0 +1,27 @@
+using UnityEngine;
+using GameCore;
+
+/*	This class will play requested sounds.
+
+*/
+
+public class RootSceneAudioListener : MonoBehaviour
+{
+
+	SoundPlayer HandleMenuSounds = new SoundPlayer ();
+
+	void Awake(){
+		DontDestroyOnLoad (gameObject);
+
+		InitializeMenuSounds ();
+	}
+
+	void InitializeMenuSounds(){
+		HandleMenuSounds.Initialize (gameObject, 1);
+		HandleMenuSounds.Initialize (Clock.OtherSounds);
+	}
+
+	public void PlaySound(string SoundName){
+		HandleMenuSounds.PlaySoundStart (SoundName);
+	}
+}

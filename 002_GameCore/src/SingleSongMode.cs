@@ -1,0 +1,178 @@
+using UnityEngine;
+using System.Collections;
+
+using GameCore;
+
+public class SingleSongMode : GameMode
+{
+	AssetBundle _bundle;
+	AssetBundle _trackBundle
+	{
+		get
+		{
+			return _bundle;
+		}
+
+		set
+		{
+			if(_bundle != null)
+				_bundle.Unload(true);
+
+			_bundle = value;
+		}
+	}
+	
+	public override Tier gameMode { get { return Tier.singlesong; } }
+	
+	
+	protected override void PreLoadStart()
+	{
+		base.PreLoadStart();
+		string name = Singleton<GameController>.instance.GetCurrentSongInfos().SongTitle;
+	}
+
+	protected override void PostLoadStart()
+	{
+		base.PostLoadStart();
+		Singleton<CameraDirector>.instance.OnLoadingEnd();
+		if(!Singleton<CameraDirector>.instance.PlayCamera("CamIntroVenue", false))
+			Singleton<CameraDirector>.instance.PlayCamera("Main Camera", false);
+	}
+
+	/**
+	 * Loader 
+	 **/ 
+	protected override IEnumerator Load()
+	{
+		// Loading Bundle_Venue
+		EVenue venue = Singleton<GameController>.instance.venue;
+		string VenueBundle = "Venue_"+venue.ToString();
+		AsyncOperation LevelLoaderASync = Application.LoadLevelAdditiveAsync(VenueBundle);
+		yield return LevelLoaderASync;
+		
+		yield return StartCoroutine(BuildTrack(Singleton<GameController>.instance.GetCurrentSongInfos().ID));
+		
+		EDancer dancer = Singleton<GameController>.instance.dancer;
+		string DancerBundle = "Dancer_"+dancer.ToString();
+		LevelLoaderASync = Application.LoadLevelAdditiveAsync(DancerBundle);
+		yield return LevelLoaderASync;
+	}
+	
+	protected IEnumerator GetTrackBundle(int id)
+	{
+		_trackBundle = null;
+		
+		string path = Singleton<DownloadManager>.instance.GetLocalBundlePath(id);
+		if(path != string.Empty)
+		{
+			if(!path.Contains("://"))
+				path = "file://" + path;
+			
+			if(path.Contains("file://"))
+			{
+				WWW bundle = new WWW(path);
+				yield return bundle;
+				if(bundle.error == null)
+					_trackBundle = bundle.assetBundle;
+			}
+			else
+			{
+				yield return StartCoroutine(Singleton<BundleLoader>.instance.GetBundle(path, id));
+				_trackBundle = Singleton<BundleLoader>.instance.bundle;
+			}
+			
+			if(!_trackBundle)
+			{
+				GoBackToMenu(id);
+				yield break;
+			}
+			
+			TextAsset trackAsset = (TextAsset)_trackBundle.Load("Track_" + id, typeof(TextAsset));
+			if(trackAsset == null)
+			{
+				GoBackToMenu(id);
+				yield break;
+			}
+			
+			byte [] newBinaries = KeyStore.Decrypt( trackAsset.bytes );
+				
+			// Create Bundle from decrypted file
+			AssetBundleCreateRequest getAssetBundleCreateRequest = AssetBundle.CreateFromMemory(newBinaries);
+			yield return getAssetBundleCreateRequest;
+			_trackBundle = getAssetBundleCreateRequest.assetBundle;
+		}
+	}
+	
+	protected virtual IEnumerator BuildTrack(int id)
+	{
+		yield return StartCoroutine(GetTrackBundle(id));
+		
+		if(null != _trackBundle)
+		{
+			string animName = Singleton<GameController>.instance.GetCurrentDancerName();
+			animName+="@"+Singleton<GameController>.instance.GetCurrentSongInfos().AnimName;
+			
+			Object animation = null;
+			try
+			{
+				animation = _trackBundle.Load( animName );
+				GameObject animationObj = (GameObject)Instantiate(animation);
+				animationObj.tag = "DancerAnimation";
+			}
+			catch(System.Exception)
+			{
+				GoBackToMenu(id);
+				yield break;
+			}
+			
+			AssetBundleRequest getAnnotation = _trackBundle.LoadAsync("Track_Single_"+id, typeof(TextAsset));
+			yield return getAnnotation;
+			
+			TextAsset annotationFile = getAnnotation.asset as TextAsset;
+			if(annotationFile == null)
+			{
+				GoBackToMenu(id);
+				yield break;
+			}
+			
+			// Audio is now loaded in bundle
+			AssetBundleRequest getAudio = _trackBundle.LoadAsync("Track_Single_"+id, typeof(AudioClip));
+			yield return getAudio;
+			
+			AudioClip audioFile = getAudio.asset as AudioClip;
+			if(audioFile == null)
+			{
+				GoBackToMenu(id);
+				yield break;
+			}
+			
+			GameObject newTrack = (GameObject)Instantiate(Resources.Load("Track"));
+	
+			newTrack.GetComponent<AudioSource>().clip = audioFile;
+			newTrack.GetComponent<AudioSource>().time = 0;
+			
+			Track track = newTrack.GetComponent("Track") as Track;			
+			track.TrackFile = annotationFile;
+		
+			_trackBundle.Unload(false);
+		}
+	}
+
+	private void GoBackToMenu(int id)
+	{
+		Singleton<DownloadManager>.instance.RemoveInLocalBundle(id);
+		MessageBoxData messageContent = new MessageBoxData
+			{
+				kind = Kind.OK,
+				text = "BUNDLE_LOADING_FAILED"
+			};
+		MessageBox.OnMessageBoxResult += OnLoadFailMessageBox;
+        MessageBox.DisplayMessageBox(messageContent);
+	}
+	
+	private void OnLoadFailMessageBox(Status Result)
+	{
+		MessageBox.OnMessageBoxResult -= OnLoadFailMessageBox;
+		LoadingMgr.LoadLevel("MenuRoot");
+	}
+}

@@ -1,0 +1,60 @@
+using UnityEngine;
+
+/**************************************************************************/
+/*! 
+    @class VideoPlayState
+*/
+/**************************************************************************/
+public class VideoPlayState : AGameState
+{
+    private bool toManage;			// when the play is over for the game state manager
+
+
+	// ------------------------------------------------------
+	public VideoPlayState() 
+	{
+	}
+
+
+	// ------------------------------------------------------
+	public override GameCore.Phase state 
+    {
+		get 
+        {
+			return GameCore.Phase.Play;
+		}
+	}
+	
+	
+	// ------------------------------------------------------
+	public override void Enter()
+	{
+		this.toManage = false;
+		
+		if(this.Hud)
+		{
+			this.Hud.DisplayHUD();
+		}
+	}
+
+
+	// ------------------------------------------------------
+	public override GameCore.Phase Manage()
+	{
+		if(this.toManage)
+		{
+			return GameCore.Phase.Outro;
+		}
+		else
+		{
+			return base.Manage();
+		}
+	}
+	
+	
+	// ------------------------------------------------------
+	public override void Exit()
+	{
+
+	}
+}
