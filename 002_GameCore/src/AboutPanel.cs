@@ -21,7 +21,7 @@ public class AboutPanel : BasePanel
     protected override void OnEnable()
     {
         base.OnEnable();
-        var profile = GameCore.Singleton<GameCore.PlaylistProvider>.instance.GetLocalProfile();
+        var profile = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentUser();
         if (profile != null)
         {
             _IsSocialSharingActivated = profile.SocialSharingActivated;
@@ -60,11 +60,11 @@ public class AboutPanel : BasePanel
     private void Save()
     {
 
-        var profile = GameCore.Singleton<GameCore.PlaylistProvider>.instance.GetLocalProfile();
+        var profile = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentUser();
         if (profile != null)
         {
             profile.SocialSharingActivated = _IsSocialSharingActivated;
-            GameCore.Singleton<GameCore.PlaylistProvider>.instance.SaveProfile();
+            GameCore.Singleton<GameCore.PlaylistProvider>.Instance.UpdateUser();
 
         }
 
@@ -127,7 +127,7 @@ public class AboutPanel : BasePanel
     private void RestorePurchases()
     {
 
-        GameCore.Singleton<GameCore.BillingManager>.instance.QueryInventory();
+        GameCore.Singleton<GameCore.BillingManager>.Instance.QueryInventory();
 
     }
 #endregion

@@ -25,7 +25,7 @@ public class AchievementsPanel : CarouselBase
     }
     protected override void OnEnable()
     {
-        DisplayedElement = 0;
+        SelectedButtonIndex = 0;
         InitializeDisplay();
         base.OnEnable();
         SetInformation();
@@ -50,7 +50,7 @@ public class AchievementsPanel : CarouselBase
     protected override void OnStateChanged()
     {
         base.OnStateChanged();
-        if(Selection == CarouselSelection.Center)
+        if(carouselState == CarouselState.NORMAL)
         {
             if(!_AchievementDisplayed)
             {
@@ -99,20 +99,20 @@ public class AchievementsPanel : CarouselBase
     private void SetInformation()
     {
 		GameCore.AchievementManager achMgr = null;
-		GameCore.ChoreographyData profile = GameCore.Singleton<GameCore.PlaylistProvider>.instance.GetLocalProfile();
+		GameCore.ChoreographyData profile = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentUser();
 		if(profile != null)
-			achMgr = profile.AchievementsManager;
-        string loc = "ACHIEVEMENT_" + string.Format("{0:00}", DisplayedElement) + "_NAME";
+			achMgr = profile.Awards;
+        string loc = "ACHIEVEMENT_" + string.Format("{0:00}", SelectedButtonIndex) + "_NAME";
         AchievementName.key = loc;
         AchievementName.Localize();
 
-        loc = "ACHIEVEMENT_" + string.Format("{0:00}", DisplayedElement) + "_DESC";
+        loc = "ACHIEVEMENT_" + string.Format("{0:00}", SelectedButtonIndex) + "_DESC";
         AchievementDescription.key  = loc;
         AchievementDescription.Localize();
 
         int current = 0;
         int ofActions = 0;
-        _AchievCompleted = achMgr != null && achMgr.IsActionDone((Achievement)DisplayedElement, ref current, ref ofActions);
+        _AchievCompleted = achMgr != null && achMgr.IsActionDone((Achievement)SelectedButtonIndex, ref current, ref ofActions);
         if(_AchievCompleted)
         {
 

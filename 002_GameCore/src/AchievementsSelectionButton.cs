@@ -32,14 +32,14 @@ public class AchievementsSelectionButton : CarouselButton
     public void SetAchievement(Achievement AchievementEnum)
     {
 		GameCore.AchievementManager achMgr = null;
-		GameCore.ChoreographyData profile = GameCore.Singleton<GameCore.PlaylistProvider>.instance.GetLocalProfile();
+		GameCore.ChoreographyData profile = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentUser();
 		if(profile != null)
-			achMgr = profile.AchievementsManager;
+			achMgr = profile.Awards;
         if (achMgr != null && achMgr.IsAchievementUnlocked(AchievementEnum))
         {
-            if (GameCore.Clock.Enum2TileSelectorMenu.ContainsKey(AchievementEnum))
+            if (GameCore.Clock.AchievementTracks.ContainsKey(AchievementEnum))
             {
-                _Background.spriteName = GameCore.Clock.Enum2TileSelectorMenu[AchievementEnum];
+                _Background.spriteName = GameCore.Clock.AchievementTracks[AchievementEnum];
             }
         }
         else

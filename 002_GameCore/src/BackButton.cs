@@ -54,7 +54,7 @@ public class BackButton : RootElement {
     #region Local methods
     private void OnClick()
     {
-        if (RootStatus == RootElement.RootState.Showed)
+        if (m_CurrentState == E_State.ACTIVE)
         {
             gameObject.SendMessageUpwards("GoBack");
         }
@@ -66,7 +66,7 @@ public class BackButton : RootElement {
         {
             if (Activated)
             {
-                if (RootStatus == RootState.Showed)
+                if (m_CurrentState == E_State.ACTIVE)
                 {
                     if (Input.GetKeyDown(KeyCode.Escape))
                     {

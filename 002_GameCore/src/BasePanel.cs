@@ -50,7 +50,7 @@ public class BasePanel : MonoBehaviour
             TweenAlpha alphaTween = GetComponent<TweenAlpha>();
             ForwardTweener = alphaTween;
             alphaTween.from = 0f;
-            ForwardTweener.duration = Singleton<SessionState>.instance.TransitionDuration;
+            ForwardTweener.duration = Singleton<SessionState>.Instance.TransitionDuration;
         }
 
         if (ForwardTweener != null)

@@ -15,23 +15,23 @@ public class CalibrationState : AGameState
 	
 	public override Phase state
 	{
-		get { return Phase.Calibration; }
+		get { return Phase.CALIBRATION; }
 	}
 	
 	public override void Enter()
 	{
         _calibrationIsCorrect = false;
-        if (display) display.DisplayCalibration();
+        if (Hud) Hud.DisplayCalibration();
 		_actualCalibrationTime = 0f;
 		_isWarmingUp = true;
-		Singleton<CameraDirector>.instance.PlayCamera();
+		Singleton<CameraDirector>.Instance.PlayCamera();
 		MotionSkeleton.Reset();
 		    
-        if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.ShowScore();
+        if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.ShowScore();
         _validated = false;
         MotionSkeleton.EnableHighPreview(true);
 
-		_haloVenue = Singleton<GameController>.instance.GetCurrentVenue().gameObject;
+		_haloVenue = Singleton<GameController>.Instance.GetDancer().gameObject;
 		Renderer [] allRenderers = _haloVenue.GetComponentsInChildren<Renderer>();
 		foreach (Renderer r in allRenderers) {
 			r.enabled = false;
@@ -52,33 +52,33 @@ public class CalibrationState : AGameState
 			return base.Manage();
 		}
 
-		float successRating = Singleton<GameController>.instance.skeletonScore.getNormalizedHitValue(-2, 0);
+		float successRating = Singleton<GameController>.Instance.skeletonScore.getNormalizedHitValue(-2, 0);
 
-		if (display.IsCalibrationPassed) successRating = 1f;
+		if (Hud.IsCalibrationPassed) successRating = 1f;
         _calibrationIsCorrect = (successRating >= 0.8f);
         if (!_validated && _calibrationIsCorrect)
         {
             _validated = true;
-            display.ValidateCalibration();
+            Hud.ValidateCalibration();
         }
 		
-        if (display.Continue)
+        if (Hud.Continue)
         {
             return OutState;
         }
 		
-		if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.DisplayScore(false);
+		if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.DisplayScore(false);
 		
 		return base.Manage();
 	}
 	
 	public override void Exit ()
 	{
-		Singleton<CameraDirector>.instance.StopCamera();
-		if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.ResetSkeletonScore();
+		Singleton<CameraDirector>.Instance.StopCamera();
+		if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.ResetSkeletonScore();
         MotionSkeleton.EnableHighPreview(false);
 
-		_haloVenue = Singleton<GameController>.instance.GetCurrentVenue().gameObject;
+		_haloVenue = Singleton<GameController>.Instance.GetDancer().gameObject;
 		Renderer [] allRenderers = _haloVenue.GetComponentsInChildren<Renderer>();
 		foreach (Renderer r in allRenderers) {
 			r.enabled = true;

@@ -40,13 +40,13 @@ public class CameraDancer : MonoBehaviour
 		distanceNew = Random.Range(distanceMin2, distanceMax2);
         cameraStateType = CameraState.Follow;
 
-		EuphoriaTracker.m_ChangeEuphoryEvent += OnEuphoryChange;
+		EuphoriaTracker.OnLevelChanged += OnEuphoryChange;
         TrackEventKey.ActionTriggered += OnActionScore;
 	}
 
 	void OnDestroy()
 	{
-		EuphoriaTracker.m_ChangeEuphoryEvent -= OnEuphoryChange;
+		EuphoriaTracker.OnLevelChanged -= OnEuphoryChange;
         TrackEventKey.ActionTriggered -= OnActionScore;
 	}
 

@@ -237,11 +237,11 @@ public class CoachPanel : BasePanel
         {    
             // Stores the objective built by SaveAndCreate, so pickedObjective must already be set
             // when this runs.
-            cProfile.cachedObjective = pickedObjective;
+            cProfile.Goal = pickedObjective;
             Singleton<PlaylistProvider>.Instance.UpdateUser();
             
             // Game settings
-            Singleton<GameController>.Instance.currentGroundSpeed = 0f;
+            Singleton<GameController>.Instance.ElapsedTime = 0f;
             // Launching marks the objective as freshly created and moves to the comment page;
             // saving only returns to the previous page.
             if(Launch)
@@ -270,13 +270,13 @@ public class CoachPanel : BasePanel
 
     void CheckObjectiveExistence()
     {
-        DanceMove objective = Singleton<PlaylistProvider>.Instance.GetCurrentUser().cachedObjective;
+        DanceMove objective = Singleton<PlaylistProvider>.Instance.GetCurrentUser().Goal;
         // if the player already has an objective
         if (objective != null) 
         {
             // Only period and measure are restored; the target number keeps its current value.
             ObjectiveType = objective.Length;
-            LimitType = objective.Type;
+            LimitType = objective.Kind;
         }
     }
 
@@ -333,17 +333,17 @@ public class CoachPanel : BasePanel
             // generate objective
             if(LimitType == Mode.TIME)
             {
-                pickedObjective = new TimeObjective((float)baseCalorieValue,ObjectiveType);
+                pickedObjective = new DurationDanceMove((float)baseCalorieValue,ObjectiveType);
                 // Time targets are stored as minutes times 60, e.g. 30 minutes gives 1800; calorie
                 // targets are stored unchanged.
-                Singleton<GameController>.Instance.defaultGroundSpeed = 60f * baseCalorieValue;
-                Singleton<GameController>.Instance.defaultSpeedtype = Mode.TIME;
+                Singleton<GameController>.Instance.SessionLength = 60f * baseCalorieValue;
+                Singleton<GameController>.Instance.SelectedMode = Mode.TIME;
             }
             else
             {
-                pickedObjective = new CaloriesObjective((float)baseCalorieValue,ObjectiveType);
-                Singleton<GameController>.Instance.defaultGroundSpeed = baseCalorieValue;
-                Singleton<GameController>.Instance.defaultSpeedtype = Mode.CALORIES;
+                pickedObjective = new AmountDanceMove((float)baseCalorieValue,ObjectiveType);
+                Singleton<GameController>.Instance.SessionLength = baseCalorieValue;
+                Singleton<GameController>.Instance.SelectedMode = Mode.CALORIES;
             }
              
             // the objective is already reached
@@ -352,8 +352,8 @@ public class CoachPanel : BasePanel
                 // An objective already counted as completed needs confirmation; the handler is
                 // subscribed before the box is displayed so the answer is caught.
                 MessageBoxData mbData = new MessageBoxData();
-                mbData.type = Kind.CONFIRM;
-                mbData.localizationKey = "MENU_OBJECTIVE_POPUP_COMPLETE";
+                mbData.ButtonState = Kind.CONFIRM;
+                mbData.AssociatedMessage = "MENU_OBJECTIVE_POPUP_COMPLETE";
                 
                 MessageBox.OnMessageBoxResult += OnObjectiveCompleteResult;
                 MessageBox.DisplayMessageBox(mbData);

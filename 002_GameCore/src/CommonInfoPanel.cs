@@ -116,8 +116,8 @@ public class CommonInfoPanel : RootElement
 		else
 		{
 			MessageBoxData mbData = new MessageBoxData();
-			mbData.localizationKey = "MENU_STORE_DISABLED";
-			mbData.type = Kind.INFORMATION;
+			mbData.AssociatedMessage = "MENU_STORE_DISABLED";
+			mbData.ButtonState = Kind.OK;
 			MessageBox.DisplayMessageBox(mbData);
 		}
 	}
@@ -131,12 +131,12 @@ public class CommonInfoPanel : RootElement
         {
             if(ProfileLabel) 
             {
-                ProfileLabel.text = currentUser.userName;
+                ProfileLabel.text = currentUser.Name;
             }
             
             if(ObjectivePanel)
             {
-                DanceMove currentObjective = currentUser.cachedObjective;
+                DanceMove currentObjective = currentUser.Goal;
                 ObjectivePanel.SetActive(needObjective && (currentObjective != null));
                 if(needObjective && currentObjective != null)
                 {
@@ -160,7 +160,7 @@ public class CommonInfoPanel : RootElement
         {
             if(ObjectivePanel)
             {
-                DanceMove currentObjective = currentUser.cachedObjective;
+                DanceMove currentObjective = currentUser.Goal;
 				// True when this element is shown and the panel's visibility differs from what
 				// SetInformation would now choose, e.g. the objective was deleted while the panel
 				// was visible.

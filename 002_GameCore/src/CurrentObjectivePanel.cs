@@ -37,13 +37,13 @@ public class CurrentObjectivePanel : BasePanel
 		ChoreographyData currentUser = Singleton<PlaylistProvider>.Instance.GetCurrentUser();
 
          // store objective info in the game settings
-        DanceMove objective = currentUser.cachedObjective;
+        DanceMove objective = currentUser.Goal;
         if(objective != null)
         {
-            Singleton<GameController>.Instance.defaultSpeedtype = objective.Type;
+            Singleton<GameController>.Instance.SelectedMode = objective.Kind;
             // Time limits become minutes times 60, truncated, e.g. 30 gives 1800; calorie limits
             // are only truncated, e.g. 450.7 gives 450.
-            Singleton<GameController>.Instance.defaultGroundSpeed = (int)((objective.Type == Mode.TIME) ? objective.Limit * 60f : objective.Limit);
+            Singleton<GameController>.Instance.SessionLength = (int)((objective.Kind == Mode.TIME) ? objective.Target * 60f : objective.Target);
         }
         
         GoToNextPage("MenuInstantClassStarting");
@@ -55,14 +55,14 @@ public class CurrentObjectivePanel : BasePanel
 	{
 		// retrieve the current objective
 		ChoreographyData currentUser = Singleton<PlaylistProvider>.Instance.GetCurrentUser();
-        DanceMove objective = currentUser.cachedObjective;
+        DanceMove objective = currentUser.Goal;
         
         // invalid input
         if(objective == null) return;
                 
         if(CurrentObjectiveTypeLabel)
         {
-            CurrentObjectiveTypeLabel.key = (objective.Type == Mode.CALORIES) ? "MENU_COACH_INPUT_CALORIES" : "MENU_COACH_INPUT_TIME";
+            CurrentObjectiveTypeLabel.key = (objective.Kind == Mode.CALORIES) ? "MENU_COACH_INPUT_CALORIES" : "MENU_COACH_INPUT_TIME";
             CurrentObjectiveTypeLabel.Localize();
         }
 		
@@ -77,14 +77,14 @@ public class CurrentObjectivePanel : BasePanel
 		{
             string durationString = Clock.GetKeyForDuration(objective);
 			// Clock picks the duration key from the objective, and the raw limit fills it.
-			ObjectiveDetails.text = string.Format(Localization.instance.Get(durationString),objective.Limit);
+			ObjectiveDetails.text = string.Format(Localization.instance.Get(durationString),objective.Target);
 		}
 		
 		// set objective value (X time ; X calories)
 		if (ObjectiveValue) 
 		{
-            string type = (objective.Type == Mode.TIME) ? "MENU_FULL_INSTANT_MINUTE" : "MENU_FULL_COACH_CALORIES";
-			ObjectiveValue.text = string.Format(Localization.instance.Get(type),(int)objective.Limit);
+            string type = (objective.Kind == Mode.TIME) ? "MENU_FULL_INSTANT_MINUTE" : "MENU_FULL_COACH_CALORIES";
+			ObjectiveValue.text = string.Format(Localization.instance.Get(type),(int)objective.Target);
 		}
 		
 		//set confirmation visibility
@@ -108,7 +108,7 @@ public class CurrentObjectivePanel : BasePanel
 		// set objective comment		
 		if(CommentLabel)
 		{
-            string type = (objective.Type == Mode.TIME) ? "MENU_FULL_INSTANT_MINUTE" : "MENU_FULL_COACH_CALORIES";
+            string type = (objective.Kind == Mode.TIME) ? "MENU_FULL_INSTANT_MINUTE" : "MENU_FULL_COACH_CALORIES";
 			CommentLabel.text = string.Empty;
 			// The remaining amount is rounded to the nearest unit, e.g. 12.6 gives 13.
 			CommentLabel.text += "\n"+Localization.instance.Get("MENU_OBJECTIVE_REMAINING")+" "+string.Format(Localization.instance.Get(type), (int)(objective.Remaining()+0.5f));
@@ -127,8 +127,8 @@ public class CurrentObjectivePanel : BasePanel
 	void DeleteObjective()
 	{
 		MessageBoxData mbData = new MessageBoxData();
-		mbData.localizationKey = "MENU_OBJECTIVE_DELETION";
-		mbData.type = Kind.CONFIRM;
+		mbData.AssociatedMessage = "MENU_OBJECTIVE_DELETION";
+		mbData.ButtonState = Kind.CONFIRM;
 		MessageBox.DisplayMessageBox(mbData);
 		
 		// The callback unsubscribes itself first, so each confirmation is handled once.
@@ -151,7 +151,7 @@ public class CurrentObjectivePanel : BasePanel
 		ChoreographyData currentUser = Singleton<PlaylistProvider>.Instance.GetCurrentUser();
 		
 		// reset current profile objective
-        currentUser.cachedObjective = null;
+        currentUser.Goal = null;
         Singleton<PlaylistProvider>.Instance.UpdateUser();
 		
 		StaysInStack = false;

@@ -25,7 +25,7 @@ public class DisclaimerPage : MonoBehaviour
 		disappearTweenAlpha.from = 1;
 		disappearTweenAlpha.to = 0;
 		disappearTweenAlpha.method = UITweener.Method.EaseIn;
-		disappearTweenAlpha.duration = Singleton<SessionState>.Instance.PageTransitionDuration;
+		disappearTweenAlpha.duration = Singleton<SessionState>.Instance.TransitionDuration;
 		disappearTweenAlpha.onFinished += FinishedTweener;
 		// Disabled so the fade waits for Disappear.
 		disappearTweenAlpha.enabled = false;

@@ -13,30 +13,30 @@ public class DisclaimerState : AGameState
     public override void Enter()
     {
         _disclaimerSkipped = false;
-        if (display) display.DisplayDisclaimer();
-        if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.ShowScore();
+        if (Hud) Hud.DisplayDisclaimer();
+        if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.ShowScore();
 
         MotionSkeleton.EnableHighPreview(true);
     }
 
     public override Phase Manage()
     {
-        _disclaimerSkipped = display.Continue;
+        _disclaimerSkipped = Hud.Continue;
 
 
         if (_disclaimerSkipped)
         {
-			if (Singleton<GameController>.instance.gameMode != Tier.dancecontest)
-                return Phase.Calibration;
+			if (Singleton<GameController>.Instance.CurrentTier != Tier.PARTY)
+                return Phase.CALIBRATION;
             return Phase.MemberChange;
         }
 
-        if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.DisplayScore(false);
+        if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.DisplayScore(false);
         return base.Manage();
     }
 
     public override void Exit()
     {
-        if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.ResetSkeletonScore();
+        if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.ResetSkeletonScore();
     }
 }

@@ -5,12 +5,12 @@ public class EndState : AGameState
 {
     public override Phase state
     {
-        get { return Phase.End; }
+        get { return Phase.TrackList; }
     }
 
     public override void Enter()
     {
-        if (display) display.DisplayEnd();
+        if (Hud) Hud.DisplayEnd();
     }
 
     public override Phase Manage()

@@ -8,12 +8,12 @@ public class EuphorySound : MonoBehaviour {
 	
 	void OnDestroy()
 	{
-        EuphoriaTracker.m_ChangeEuphoryEvent -= OnEuphoryChange;
+        EuphoriaTracker.OnLevelChanged -= OnEuphoryChange;
 	}
 
 	// Use this for initialization
 	void Start () {
-		EuphoriaTracker.m_ChangeEuphoryEvent += OnEuphoryChange;
+		EuphoriaTracker.OnLevelChanged += OnEuphoryChange;
 	}
 	
 	// Update is called once per frame

@@ -11,7 +11,7 @@ public class EuphoryVenue : MonoBehaviour
 	// Use this for initialization
 	void Start()
 	{
-		EuphoriaTracker.m_ChangeEuphoryEvent += EuphoryChange;
+		EuphoriaTracker.OnLevelChanged += EuphoryChange;
 
 		foreach(GameObject g in Decors)
 		{
@@ -31,7 +31,7 @@ public class EuphoryVenue : MonoBehaviour
 
 	void OnDestroy()
 	{
-		EuphoriaTracker.m_ChangeEuphoryEvent -= EuphoryChange;
+		EuphoriaTracker.OnLevelChanged -= EuphoryChange;
 	}
 
 	void EuphoryChange(Outcome pLevel, bool pUp)

@@ -89,9 +89,9 @@ public class ExtraPanel : CarouselBase
     protected override void OnStateChanged()
     {
         base.OnStateChanged();
-        switch(m_CurrentState)
+        switch(carouselState)
         {
-        case E_State.ACTIVE:
+        case CarouselState.NORMAL:
             // wasActive makes each transition play once; since it starts true, the first ACTIVE
             // state plays nothing and the first other state plays the tweener backward.
             if(!wasActive)

@@ -8,7 +8,7 @@ public class Firework : MonoBehaviour
 
 	void OnDestroy()
 	{
-		EuphoriaTracker.m_ChangeEuphoryEvent -= OnEuphoryChange;
+		EuphoriaTracker.OnLevelChanged -= OnEuphoryChange;
 	}
 
 	// Use this for initialization
@@ -16,7 +16,7 @@ public class Firework : MonoBehaviour
 	{
 		m_Smoke = GetComponent<ParticleSystem>();
 		m_Sound = GetComponent<AudioSource>();
-		EuphoriaTracker.m_ChangeEuphoryEvent += OnEuphoryChange;
+		EuphoriaTracker.OnLevelChanged += OnEuphoryChange;
 	}
 
 	void HandleTrackActionOnActionScore(Source _Score)

@@ -49,7 +49,7 @@ public class FullClassLongPanel : BasePanel
         {
             MessageBoxData msgData = new MessageBoxData();
             msgData.AssociatedMessage = "MENU_STORE_DISABLED";
-            msgData.ButtonState = Kind.ONLY_OK;
+            msgData.ButtonState = Kind.OK;
             MessageBox.DisplayMessageBox(msgData);
         }
     }
@@ -67,14 +67,14 @@ public class FullClassLongPanel : BasePanel
             bool tracksInstalled = CheckTracksInstalled(package);
             if (tracksInstalled)
             {
-                Singleton<GameController>.Instance.GameMode = Tier.SESSION;
-                Singleton<GameController>.Instance.SessionType = Mode.FULL_CLASS;
+                Singleton<GameController>.Instance.CurrentTier = Tier.Class;
+                Singleton<GameController>.Instance.SelectedMode = Mode.FULL_CLASS;
                 Singleton<GameController>.Instance.PackageID = PackageID;
                 Singleton<GameController>.Instance.FirstTrackIndex = 0;
-                Singleton<GameController>.Instance.SessionDurationInSeconds = 0.0f;
+                Singleton<GameController>.Instance.SessionLength = 0.0f;
                 foreach (TrackData track in package.Tracks)
-                    Singleton<GameController>.Instance.SessionDurationInSeconds += track.LengthSec;
-                Singleton<GameController>.Instance.SessionDurationInSeconds -= 10;
+                    Singleton<GameController>.Instance.SessionLength += track.LengthSec;
+                Singleton<GameController>.Instance.SessionLength -= 10;
                 GoToNextPage("MenuInstantClassStarting");
             }
             else
@@ -115,7 +115,7 @@ public class FullClassLongPanel : BasePanel
                 {
                     // Tracks that are already installed or pending are skipped, and the start
                     // result is not used.
-                    bool Started = Singleton<DownloadManager>.Instance.DownloadFile(package);
+                    bool Started = Singleton<DownloadManager>.Instance.CheckAndDownloadTrack(package);
                 }
             }
         }

@@ -12,21 +12,21 @@ public class FullClassPanel : BasePanel
     void GoToLongClass()
     {
         Singleton<SessionState>.Instance.ClassType = 2;
-        menuRoot.MenuMode = MenuRoot.MenuMode.FULL_CLASS;
+        menuRoot.CurrentMenuMode = MenuRoot.MenuMode.FULL_CLASS;
         GoToNextPage("MenuFullClassLong");
     }
 
     void GoToShortClass()
     {
         Singleton<SessionState>.Instance.ClassType = 1;
-        menuRoot.MenuMode = MenuRoot.MenuMode.FULL_CLASS;
+        menuRoot.CurrentMenuMode = MenuRoot.MenuMode.FULL_CLASS;
         GoToNextPage("MenuFullClassSelection");
     }
 
     void GoToCustomPlaylist()
     {
         Singleton<SessionState>.Instance.ClassType = 3;
-        menuRoot.MenuMode = MenuRoot.MenuMode.FULL_CLASS;
+        menuRoot.CurrentMenuMode = MenuRoot.MenuMode.FULL_CLASS;
         GoToNextPage("MenuSongSelection");
     }
 

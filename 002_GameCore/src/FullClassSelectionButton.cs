@@ -162,7 +162,7 @@ public class FullClassSelectionButton : CarouselButton
     {
         // Queries the store by the current package's product ID, so a package must have been set
         // first.
-        bool bought = Singleton<StoreManager>.Instance.IsPackageBought(CurrentPackage.StoreProductID);
+        bool bought = Singleton<StoreManager>.Instance.IsAlbumOwned(CurrentPackage.StoreProductID);
 
         return bought;
     }

@@ -179,7 +179,7 @@ public class FullClassSelectionPanel : CarouselBase
     void GoToStore()
     {
         // Para que no pueda entrar en el transitioning va tener que estar en estado Waiting = 0
-        if (CurrentState != EListState.WAITING)
+        if (carouselState != CarouselState.NORMAL)
         {
             return;
         }
@@ -195,35 +195,35 @@ public class FullClassSelectionPanel : CarouselBase
         {
             MessageBoxData msgData = new MessageBoxData();
             msgData.AssociatedMessage = "MENU_STORE_DISABLED";
-            msgData.ButtonState = Kind.ONLY_OK;
+            msgData.ButtonState = Kind.OK;
             MessageBox.DisplayMessageBox(msgData);
         }
     }
 
     void ClassSelected(string PackageID)
     {
-        if (CurrentState != EListState.WAITING)
+        if (carouselState != CarouselState.NORMAL)
         {
             return;
         }
         // The pack is taken from CurrentIndex, not from the PackageID argument.
-        Package PackageToTest = Singleton<StoreManager>.Instance.Packages[ElementList[CurrentIndex]];
+        Package PackageToTest = Singleton<StoreManager>.Instance.Packages[ElementList[SelectedButtonIndex]];
         bool TracksAreInstalled = CheckTracksInstalled(PackageToTest);
 
         if (TracksAreInstalled)
         {
-            Singleton<GameController>.Instance.GameMode = Tier.SESSION;
-            Singleton<GameController>.Instance.SessionType = Mode.FULL_CLASS;
-            Singleton<GameController>.Instance.PackageID = ElementList[CurrentIndex];
+            Singleton<GameController>.Instance.CurrentTier = Tier.Class;
+            Singleton<GameController>.Instance.SelectedMode = Mode.FULL_CLASS;
+            Singleton<GameController>.Instance.PackageID = ElementList[SelectedButtonIndex];
             Singleton<GameController>.Instance.FirstTrackIndex = 0;
-            Singleton<GameController>.Instance.SessionDurationInSeconds = 0.0f;
+            Singleton<GameController>.Instance.SessionLength = 0.0f;
             for (int i = 0; i < PackageToTest.Tracks.Count; i++)
             {
-                Singleton<GameController>.Instance.SessionDurationInSeconds += PackageToTest.Tracks[i].LengthSec;
+                Singleton<GameController>.Instance.SessionLength += PackageToTest.Tracks[i].LengthSec;
             }
             // Duration is the summed track length minus 10 seconds: tracks of 180, 200 and 220
             // seconds give 590.
-            Singleton<GameController>.Instance.SessionDurationInSeconds -= 10;
+            Singleton<GameController>.Instance.SessionLength -= 10;
 
             GoToNextPage("MenuInstantClassStarting");
         }
@@ -254,12 +254,12 @@ public class FullClassSelectionPanel : CarouselBase
         {
             // The pack is looked up by CurrentIndex when the box answers, so this relies on the
             // carousel still showing the same element as in ClassSelected.
-            Package correspondingPackage = Singleton<StoreManager>.Instance.Packages[ElementList[CurrentIndex]];
+            Package correspondingPackage = Singleton<StoreManager>.Instance.Packages[ElementList[SelectedButtonIndex]];
             for (int i = 0; i < correspondingPackage.Tracks.Count; i++)
             {
                 if (correspondingPackage.Tracks[i].Status != TrackData.DownloadStatus.INSTALLED && correspondingPackage.Tracks[i].Status != TrackData.DownloadStatus.PENDING)
                 {
-                    bool Started = Singleton<DownloadManager>.Instance.DownloadFile(correspondingPackage.Tracks[i]);
+                    bool Started = Singleton<DownloadManager>.Instance.CheckAndDownloadTrack(correspondingPackage.Tracks[i]);
                 }
             }
         }

@@ -10,11 +10,11 @@ public class FullSinglePanel : MonoBehaviour
 	{
 	    if(SingleSongPanel)
         {
-            SingleSongPanel.SetActive(Singleton<GameController>.Instance.GameType == Tier.SingleSong);
+            SingleSongPanel.SetActive(Singleton<GameController>.Instance.CurrentTier == Tier.SINGLE);
         }
         if (FullClassPanel)
         {
-            FullClassPanel.SetActive(Singleton<GameController>.Instance.GameType == Tier.FullClass);
+            FullClassPanel.SetActive(Singleton<GameController>.Instance.CurrentTier == Tier.Class);
         }
 	}
 }

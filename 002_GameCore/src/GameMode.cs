@@ -13,7 +13,7 @@ public abstract class GameMode : MellatroMonoBehaviour
     public abstract Tier gameMode {get;}
 
 	private Phase _state = Phase.NONE;
-    protected AGameState[] States = new AGameState[12];
+    protected AGameState[] States = new AGameState[14];
 
 	public Phase State
     {
@@ -95,7 +95,7 @@ public abstract class GameMode : MellatroMonoBehaviour
                 State = Phase.CALIBRATION;
 
                 if (_StateOut != Phase.CALIBRATION
-                    && _StateOut != Phase.RESULTS)
+                    && _StateOut != Phase.Result)
                 {
                     ((CalibrationState)States[(int)Phase.CALIBRATION]).SetOutState(_StateOut);
                 }
@@ -108,7 +108,7 @@ public abstract class GameMode : MellatroMonoBehaviour
         if (State == Phase.PAUSE)
         {
             if (_StateOut != Phase.CALIBRATION
-                    && _StateOut != Phase.RESULTS
+                    && _StateOut != Phase.Result
                         && _StateOut != Phase.QUIT)
             {
                 ((CalibrationState)States[(int)Phase.CALIBRATION]).SetOutState(_StateOut);

@@ -111,7 +111,7 @@ public class GaugeFeedbackManager : MonoBehaviour
 					aGaugeAudio.Stop();
 				}			
 				aGaugeAudio.clip = aSfx[(int)Type];
-				AudioUtility.SetSoundMode(aGaugeAudio, ChoiceKind.Sfx);
+				AudioUtility.setSourceAudioSettings(aGaugeAudio, ChoiceKind.Sfx);
 				aGaugeAudio.Play();
 			}
 		}

@@ -62,7 +62,7 @@ public class HUDLTS : MonoBehaviour
 	        SelectedSpeed = NewSpeed;
 	        if(SpeedNameLabel)
 	        {
-	            SpeedNameLabel.key = SelectedSpeed == Speed.Normal ? "HUD_LTS_SPEED_NORMAL" : "HUD_LTS_SPEED_SLOW";
+	            SpeedNameLabel.key = SelectedSpeed == Speed.Fast ? "HUD_LTS_SPEED_NORMAL" : "HUD_LTS_SPEED_SLOW";
 	            SpeedNameLabel.Localize();
 	        }
             if (NewSpeedBlockTweener)

@@ -164,7 +164,7 @@ public class HUDManager : MonoBehaviour
 	{
         if (this.CuesMgr)
         {
-            if (beat % Singleton<GameController>.Instance.GetTrack().BeatModuloFactor == 0)
+            if (beat % Singleton<GameController>.Instance.GetTrackData().BeatModuloFactor == 0)
             {
                 this.CuesMgr.OnBeat(beat);
             }
@@ -616,7 +616,7 @@ public class HUDManager : MonoBehaviour
 
 		MenuSound.AddMenuSfx(Clock.ButtonValidation);
 		
-		if (Singleton<GameController>.Instance.GameType == Tier.CustomClass)
+		if (Singleton<GameController>.Instance.CurrentTier == Tier.Class)
 		{
 			MenuSound.AddMenuSfx(Clock.CalibrationSuccessFull);
 		}
@@ -679,7 +679,7 @@ public class HUDManager : MonoBehaviour
 			{
 				string MsgStr = "HUD_";
 				MessageBoxData DisplayParams = new MessageBoxData();
-				DisplayParams.Type = Kind.Info;
+				DisplayParams.ButtonState = Kind.OK;
 				
 				if(SocialMessageQueue[0].PostType == SocialPostResult.SocialPostType.Facebook)
 				{
@@ -690,7 +690,7 @@ public class HUDManager : MonoBehaviour
 					MsgStr += "TWITTER_";
 				}
 				MsgStr += SocialMessageQueue[0].Succeeded ? "SUCCEED" : "FAILED"; 
-				DisplayParams.Message = MsgStr;
+				DisplayParams.AssociatedMessage = MsgStr;
 				
 				MessageBox.DisplayMessageBox(DisplayParams);
 			}

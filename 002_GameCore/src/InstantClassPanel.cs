@@ -34,10 +34,10 @@ public class InstantClassPanel : BasePanel
 
     void StartInstantClass()
     {
-        Singleton<GameController>.Instance.SessionDurationInSeconds = 60.0f * DurationInMinutes;
-        Singleton<GameController>.Instance.ElapsedSessionSeconds = 0.0f;
-        Singleton<GameController>.Instance.SessionType = Mode.FULL_CLASS;
-        Singleton<GameController>.Instance.PlaylistIndex = -1;
+        Singleton<GameController>.Instance.SessionLength = 60.0f * DurationInMinutes;
+        Singleton<GameController>.Instance.ElapsedTime = 0.0f;
+        Singleton<GameController>.Instance.SelectedMode = Mode.FULL_CLASS;
+        Singleton<GameController>.Instance.currentPlayListIndex = -1;
         GoToNextPage("MenuInstantClassStarting");
         ForwardTweener.Play(false);
     }

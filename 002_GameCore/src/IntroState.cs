@@ -18,19 +18,19 @@ public class IntroState : AGameState
         _camEnd = false;
         _animEnd = false;
 
-        if (Singleton<CameraDirector>.instance.actualCam != "CamIntro")
+        if (Singleton<CameraDirector>.Instance.CurrentCameraName != "CamIntro")
         {
-            Singleton<CameraDirector>.instance.PlayCamera("CamIntroVenue", OnCamEnd);
+            Singleton<CameraDirector>.Instance.PlayCamera("CamIntroVenue", OnCamEnd);
         }
 		else
 		{
-			Singleton<GameController>.instance.GetCurrentVenue().ResumeAnim(OnAnimEnd);
+			Singleton<GameController>.Instance.GetDancer().ResumeAnim(OnAnimEnd);
 		}
-        Singleton<GameController>.instance.GetCurrentVenue().ResumeAnim(OnCamEnd);
-		if(display)
+        Singleton<GameController>.Instance.GetDancer().ResumeAnim(OnCamEnd);
+		if(Hud)
 		{
-			display.RemoveDisplay(false);
-			display.DisplayPauseButton();
+			Hud.RemoveDisplay(false);
+			Hud.DisplayPauseButton();
 		}
 		
 		_Out = Phase.MemberChange;
@@ -40,15 +40,15 @@ public class IntroState : AGameState
 	{
 		if(_camEnd)
         {
-            Singleton<GameController>.instance.GetCurrentVenue().PlayAnim("Intro", OnAnimEnd);
-            Singleton<CameraDirector>.instance.PlayCamera("CamIntro");
+            Singleton<GameController>.Instance.GetDancer().PlayAnim("Intro", OnAnimEnd);
+            Singleton<CameraDirector>.Instance.PlayCamera("CamIntro");
 
  			if (!_soundPlayed)
             {
 				GameObject go = GameObject.Find ("IntroSound");
 				if (go != null)
 				{
-					AudioUtility.SetVolume(go.GetComponent<AudioSource>(), ChoiceKind.VOICE);
+					AudioUtility.setSourceAudioSettings(go.GetComponent<AudioSource>(), ChoiceKind.VOICE);
 					go.GetComponent<AudioSource>().Play ();		
 				}
                 _soundPlayed = true;
@@ -65,15 +65,15 @@ public class IntroState : AGameState
 
     public override void Exit()
     {
-		Singleton<GameController>.instance.GetCurrentVenue().PauseAnim();
+		Singleton<GameController>.Instance.GetDancer().PauseAnim();
 		if(_Out == Phase.Score)
 		{
-			if (display)
+			if (Hud)
             {
-                display.DisplayFlash();
+                Hud.DisplayFlash();
             }
 		}
-        if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.HideScore();
+        if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.HideScore();
     }
 
     private void OnCamEnd()

@@ -41,59 +41,59 @@ public class LTSPlayState : AGameState
     public override void Enter()
     {
 
-        Singleton<CameraDirector>.instance.PlayCamera("Main Camera");
+        Singleton<CameraDirector>.Instance.PlayCamera("Main Camera");
         Track.OnTrackEnd += OnTrackEnd;
         Track.OnBeat += OnBeat;
 
-        if (_actualStep != display.SelectedStep)
+        if (_actualStep != Hud.SelectedStep)
         {
             _actualSpeed = Speed.Slow;
         }
-        _actualStep = display.SelectedStep;
+        _actualStep = Hud.SelectedStep;
 
 		var clip = (AudioClip)Resources.Load ("Tutorial_"+GetDanceType(_actualStep));
 		
-		if(Singleton<GameController>.instance.GetTrack())
+		if(Singleton<GameController>.Instance.GetTrack())
 		{
-			if(Singleton<GameController>.instance.GetTrack().GetComponent<AudioSource>())
+			if(Singleton<GameController>.Instance.GetTrack().GetComponent<AudioSource>())
 			{
-				Singleton<GameController>.instance.GetTrack().GetComponent<AudioSource>().clip = clip;
+				Singleton<GameController>.Instance.GetTrack().GetComponent<AudioSource>().clip = clip;
 			}
 		}
 		
 		TextAsset annotationFile = (TextAsset)Resources.Load ("Tutorial_"+_actualStep.ToString()+"_"+_actualSpeed.ToString());
-		Singleton<GameController>.instance.GetTrack().TrackFile=annotationFile;
+		Singleton<GameController>.Instance.GetTrack().TrackFile=annotationFile;
 		
-		if(Singleton<GameController>.instance.GetTrack() != null)
+		if(Singleton<GameController>.Instance.GetTrack() != null)
 		{
 			AudioClip stepClip = _trackList[(int)_actualStep/4];
-			Singleton<GameController>.instance.GetTrack().StopTrack();
-			Singleton<GameController>.instance.GetTrack().GetComponent<AudioSource>().clip = stepClip;
-			Singleton<GameController>.instance.GetTrack().ReadTrackFileDynamic();
-			Singleton<GameController>.instance.GetTrack().PlayTrack();
+			Singleton<GameController>.Instance.GetTrack().StopTrack();
+			Singleton<GameController>.Instance.GetTrack().GetComponent<AudioSource>().clip = stepClip;
+			Singleton<GameController>.Instance.GetTrack().ReadTrackFileDynamic();
+			Singleton<GameController>.Instance.GetTrack().PlayTrack();
 		}
 	
 		PlayAnim(_actualStep, _actualSpeed);
 
-        if (display)
+        if (Hud)
         {
-            display.DisplayHUD();
-            display.UpdateLTSHUD(_actualStep, _actualSpeed);
+            Hud.DisplayHUD();
+            Hud.UpdateLTSHUD(_actualStep, _actualSpeed);
         }
         
-        if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.ShowScore();
+        if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.ShowScore();
 	}
 	
 	public override Phase Manage()
 	{
-		if(display)
+		if(Hud)
 		{
-			if (display.SelectedStep != _actualStep)
+			if (Hud.SelectedStep != _actualStep)
 			{
-				OnRequestStepChange(display.SelectedStep);
+				OnRequestStepChange(Hud.SelectedStep);
 			}
 			
-			if(display.NeedToggleSpeed)
+			if(Hud.NeedToggleSpeed)
 			{
 				_speedPress = _pressChangeLength*2;
 			}
@@ -116,25 +116,25 @@ public class LTSPlayState : AGameState
 
 			if (stepRatio >= 1)
             {
-                display.CycleSteps();
+                Hud.CycleSteps();
                 _stepPress = 0;
             }
-			display.SetStepAndSpeedFilling(stepRatio > 0.99f ? stepRatio : 0, speedRatio > 0.99f ? speedRatio : 0);
+			Hud.SetStepAndSpeedFilling(stepRatio > 0.99f ? stepRatio : 0, speedRatio > 0.99f ? speedRatio : 0);
 			
 		}   
 		
-		if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.DisplayScore(false);
+		if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.DisplayScore(false);
 		return base.Manage();
 	}
 	
 	public override void Exit()
 	{
-        Singleton<GameController>.instance.GetTrack().PauseTrack();
-        Singleton<GameController>.instance.GetCurrentVenue().PauseAnim();
+        Singleton<GameController>.Instance.GetTrack().PauseTrack();
+        Singleton<GameController>.Instance.GetDancer().PauseAnim();
 
         Track.OnTrackEnd -= OnTrackEnd;
         Track.OnBeat -= OnBeat;
-        if (Singleton<GameController>.instance.skeletonScore != null) Singleton<GameController>.instance.skeletonScore.ResetSkeletonScore();
+        if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.ResetSkeletonScore();
 	}
 	
 	public void OnRequestStepChange(Steps step)
@@ -149,18 +149,18 @@ public class LTSPlayState : AGameState
 
     protected void OnRequestStepChange(Steps step, Speed speed)
     {
-        if (Singleton<GameController>.instance.GetCurrentVenue() != null)
+        if (Singleton<GameController>.Instance.GetDancer() != null)
         {
-            Singleton<GameController>.instance.GetCurrentVenue().PlayAnim("Idles", WrapMode.Loop);
+            Singleton<GameController>.Instance.GetDancer().PlayAnim("Idles", WrapMode.Loop);
         }
-		Singleton<GameController>.instance.GetTrack().AnnotPlayer.ClearAllEvents();
+		Singleton<GameController>.Instance.GetTrack().AnnotPlayer.ClearAllEvents();
 		
 		var clip = _trackList[(int)step/4];
 		
-		Singleton<GameController>.instance.GetTrack().StopTrack();
-		Singleton<GameController>.instance.GetTrack().GetComponent<AudioSource>().clip = clip;
-		Singleton<GameController>.instance.GetTrack().ReadTrackFileDynamic();
-		Singleton<GameController>.instance.GetTrack().PlayTrack();
+		Singleton<GameController>.Instance.GetTrack().StopTrack();
+		Singleton<GameController>.Instance.GetTrack().GetComponent<AudioSource>().clip = clip;
+		Singleton<GameController>.Instance.GetTrack().ReadTrackFileDynamic();
+		Singleton<GameController>.Instance.GetTrack().PlayTrack();
 		
 		_actualStep = step;
 		_actualSpeed = speed;
@@ -182,10 +182,10 @@ public class LTSPlayState : AGameState
 			
 			if(annotationFile != null)
 			{
-				Singleton<GameController>.instance.GetTrack().AnnotPlayer.ClearAllEvents();
-                Singleton<GameController>.instance.GetTrack().TrackFile=annotationFile;
+				Singleton<GameController>.Instance.GetTrack().AnnotPlayer.ClearAllEvents();
+                Singleton<GameController>.Instance.GetTrack().TrackFile=annotationFile;
                 
-                Singleton<GameController>.instance.GetTrack().ReadTrackFileDynamic();
+                Singleton<GameController>.Instance.GetTrack().ReadTrackFileDynamic();
 			}
 			
             _needToChangeMode = false;
@@ -193,9 +193,9 @@ public class LTSPlayState : AGameState
             AsyncOperation async = Resources.UnloadUnusedAssets();
         }
 
-        if (display)
+        if (Hud)
         {
-            display.UpdateLTSHUD(_actualStep, _actualSpeed);
+            Hud.UpdateLTSHUD(_actualStep, _actualSpeed);
         }
     }
 
@@ -206,10 +206,10 @@ public class LTSPlayState : AGameState
 
     public void OnBeat(int beat)
     {
-        if (Singleton<GameController>.instance.GetCurrentVenue() != null)
+        if (Singleton<GameController>.Instance.GetDancer() != null)
         {
-            var pos = (Singleton<GameController>.instance.GetTrack().GetComponent<AudioSource>().time);
-            Singleton<GameController>.instance.GetCurrentVenue().SeekAnim(pos % Singleton<GameController>.instance.GetCurrentVenue().GetAnimLength());
+            var pos = (Singleton<GameController>.Instance.GetTrack().GetComponent<AudioSource>().time);
+            Singleton<GameController>.Instance.GetDancer().SeekAnim(pos % Singleton<GameController>.Instance.GetDancer().GetAnimLength());
         }
     }
 
@@ -217,16 +217,16 @@ public class LTSPlayState : AGameState
     {
         string anim = step.ToString() + "_" + speed.ToString();
 
-        if (Singleton<GameController>.instance.GetCurrentVenue() != null)
+        if (Singleton<GameController>.Instance.GetDancer() != null)
         {
-            Singleton<GameController>.instance.GetCurrentVenue().PlayAnim(anim, WrapMode.Loop);
+            Singleton<GameController>.Instance.GetDancer().PlayAnim(anim, WrapMode.Loop);
         }
     }
 
     private void OnTrackEnd()
     {
-        Singleton<GameController>.instance.GetTrack().StopTrack();
-        Singleton<GameController>.instance.GetTrack().PlayTrack();
-        Singleton<GameController>.instance.GetTrack().AnnotPlayer.ReStart();
+        Singleton<GameController>.Instance.GetTrack().StopTrack();
+        Singleton<GameController>.Instance.GetTrack().PlayTrack();
+        Singleton<GameController>.Instance.GetTrack().AnnotPlayer.ReStart();
     }
 }

@@ -30,18 +30,18 @@ public class LearnTheStepsMode : GameMode
 
     protected override IEnumerator Load()
     {
-        Singleton<GameController>.Instance.VenueSelected = EVenue.NYN;
-        string venue = "Venue_" + Singleton<GameController>.Instance.VenueSelected;
+        Singleton<GameController>.Instance.Venue = EVenue.NYN;
+        string venue = "Venue_" + Singleton<GameController>.Instance.Venue;
         yield return Application.LoadLevelAdditiveAsync(venue);
 
         UnityEngine.Object.Instantiate(Resources.Load("Track"));
 
         // Dancer
-        Singleton<GameController>.Instance.DancerSelected = EDancer.BetoC3;
-        string dancer = "Dancer_" + Singleton<GameController>.Instance.DancerSelected;
+        Singleton<GameController>.Instance.Dancer = EDancer.BetoC3;
+        string dancer = "Dancer_" + Singleton<GameController>.Instance.Dancer;
         yield return Application.LoadLevelAdditiveAsync(dancer);
 
-        LTSPlayState pState = (LTSPlayState)States[(int)Phase.PLAY];
+        LTSPlayState pState = (LTSPlayState)States[(int)Phase.Score];
         pState.OnLoad();
     }
 }

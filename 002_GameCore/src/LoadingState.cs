@@ -18,14 +18,14 @@ public class LoadingState : AGameState
     {
         if (!LoadingMgr.IsLoadingInProgress)
         {
-            if (Singleton<GameController>.instance.applicationInitialized)
+            if (Singleton<GameController>.Instance.applicationInitialized)
             {
-                if(Singleton<PlaylistProvider>.instance.GetProfile().isRegistered)
+                if(Singleton<PlaylistProvider>.Instance.GetCurrentUser().isRegistered)
                 {
                     OutState = Phase.Disclaimer;
                 }
             }
-            Singleton<GameController>.instance.applicationInitialized = false;
+            Singleton<GameController>.Instance.applicationInitialized = false;
             return OutState;
         }
         return base.Manage();

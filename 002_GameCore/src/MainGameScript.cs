@@ -41,7 +41,7 @@ public class MainGameScript : MellatroMonoBehaviour
     [DebuggerHidden]
     protected override IEnumerator Load()
     {
-        Tier _GameMode = Singleton<GameController>.Instance.GameMode;
+        Tier _GameMode = Singleton<GameController>.Instance.CurrentTier;
 
         string Scene = string.Empty;
 
@@ -51,6 +51,7 @@ public class MainGameScript : MellatroMonoBehaviour
                 Scene = "GameMode_Single";
                 break;
             case Tier.PARTY:
+            case Tier.Class:
                 Scene = "GameMode_Single";
                 break;
             case Tier.LEARNTHESTEPS:

@@ -34,19 +34,19 @@ public class MainMenuPanel : BasePanel
     // Metodos de cambio de pagina (pasan por aqui porque pueden contener data extra)
     void GoToSingleSong()
     {
-        menuRoot.MenuMode = MenuRoot.MenuMode.SINGLE_SONG;
+        menuRoot.CurrentMenuMode = MenuRoot.MenuMode.PLAY;
         GoToNextPage("MenuSongSelection");
     }
 
     void GoToInstantClass()
     {
-        menuRoot.MenuMode = MenuRoot.MenuMode.FULL_CLASS;
+        menuRoot.CurrentMenuMode = MenuRoot.MenuMode.FULL_CLASS;
         GoToNextPage("MenuFullClass");
     }
 
     void GoToCoachClass()
     {
-        menuRoot.MenuMode = MenuRoot.MenuMode.COACH_CLASS;
+        menuRoot.CurrentMenuMode = MenuRoot.MenuMode.COACH_CLASS;
         GoToNextPage("MenuCoachComment");
     }
 
@@ -55,16 +55,16 @@ public class MainMenuPanel : BasePanel
         // The reset comes first so that it cannot overwrite the practice settings written after
         // it.
         Singleton<GameController>.Instance.ResetDataToDefaults();
-        Singleton<GameController>.Instance.GameMode = Tier.PRACTICEMODE;
+        Singleton<GameController>.Instance.CurrentTier = Tier.LEARNTHESTEPS;
         Singleton<GameController>.Instance.Venue = EVenue.NYN;
-        Singleton<GameController>.Instance.SetToCurrentDisplayedSong(101);
+        Singleton<GameController>.Instance.SetTrack(101);
         GoToGameOnFwdComplete = true;
         ForwardTweener.Play(false);
     }
 
     void GoToProgress()
     {
-        menuRoot.MenuMode = MenuRoot.MenuMode.PROGRESS_TRACKER;
+        menuRoot.CurrentMenuMode = MenuRoot.MenuMode.PROGRESS_TRACKER;
         GoToNextPage("MenuProgressTracker");
     }
 

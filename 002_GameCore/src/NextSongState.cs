@@ -27,21 +27,21 @@ public class NextSongState : AGameState
         {
             if (GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.Class)
             {
-                if (GameCore.Singleton<GameCore.GameController>.Instance.CurrentMode == GameCore.Mode.Left ||
-                    GameCore.Singleton<GameCore.GameController>.Instance.CurrentMode == GameCore.Mode.Right)
+                if (GameCore.Singleton<GameCore.GameController>.Instance.SelectedMode == GameCore.Mode.Left ||
+                    GameCore.Singleton<GameCore.GameController>.Instance.SelectedMode == GameCore.Mode.Right)
                 {
-                    GameCore.Singleton<GameCore.GameController>.Instance.ClassElapsedSec += currData.LengthSec;
+                    GameCore.Singleton<GameCore.GameController>.Instance.ElapsedTime += currData.LengthSec;
                 }
                 else
                 {
-                    GameCore.Singleton<GameCore.GameController>.Instance.ClassElapsedSec += GameCore.Singleton<GameCore.GameController>.Instance.Session.GetPlayedSec();
+                    GameCore.Singleton<GameCore.GameController>.Instance.ElapsedTime += GameCore.Singleton<GameCore.GameController>.Instance.Session.GetPlayedSec();
                 }
             }
         }
 
         this.displayNext = false;
 
-        if (GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.Class && GameCore.Singleton<GameCore.GameController>.Instance.ClassElapsedSec < GameCore.Singleton<GameCore.GameController>.Instance.ClassDurationSec)
+        if (GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.Class && GameCore.Singleton<GameCore.GameController>.Instance.ElapsedTime < GameCore.Singleton<GameCore.GameController>.Instance.SessionLength)
         {
             this.displayNext = true;
 
@@ -59,7 +59,7 @@ public class NextSongState : AGameState
         {
             if (!this.displayNext)
             {
-                if (GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.Song)
+                if (GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.SINGLE)
                 {
                     GameCore.Singleton<GameCore.Analytics>.Instance.LogEvent("gp_song_complete");
                 }

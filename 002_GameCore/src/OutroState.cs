@@ -49,13 +49,13 @@ public class OutroState : AGameState
         }
 
         GameCore.Singleton<GameCore.GameController>.Instance.GetDancer().PlayAnim(outroAnim, this.OnAnimEnd);
-        bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.SwitchCamera("Cam" + outroAnim);
+        bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("Cam" + outroAnim);
 
         GameObject obj = GameObject.Find("OutroSound");
 
         if (obj != null)
         {
-            GameCore.AudioUtility.ApplyVolume(obj.GetComponent<AudioSource>(), GameCore.ChoiceKind.Dance);
+            GameCore.AudioUtility.setSourceAudioSettings(obj.GetComponent<AudioSource>(), GameCore.ChoiceKind.Dance);
             obj.GetComponent<AudioSource>().Play();
         }
 
@@ -65,9 +65,9 @@ public class OutroState : AGameState
             this.Hud.RemoveDisplay(true);
         }
 
-        if (GameCore.Singleton<GameCore.GameController>.Instance.Motion != null)
+        if (GameCore.Singleton<GameCore.GameController>.Instance.Detector != null)
         {
-            GameCore.Singleton<GameCore.GameController>.Instance.Motion.Refresh();
+            GameCore.Singleton<GameCore.GameController>.Instance.Detector.Refresh();
         }
 	}
 
@@ -77,7 +77,7 @@ public class OutroState : AGameState
 	{
 		if(this.toManage)
 		{
-			bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.SwitchCamera("CamOutroVenue");
+			bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("CamOutroVenue");
 			return GameCore.Phase.NextSong;
 		}
 		else

@@ -19,7 +19,7 @@ public class PauseState : AGameState
     {
 		get 
         {
-			return GameCore.Phase.Pause;
+			return GameCore.Phase.PAUSE;
 		}
 	}
 

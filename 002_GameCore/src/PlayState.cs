@@ -16,7 +16,7 @@ public class PlayState : AGameState
     {
         get
         {
-            return GameCore.Phase.Play;
+            return GameCore.Phase.Score;
         }
     }
 
@@ -37,11 +37,11 @@ public class PlayState : AGameState
 
         Track.OnTrackEnd += this.OnTrackEnd;
         Track.OnBeat += this.OnBeat;
-        GameCore.EuphoriaTracker.EuphoriaChanged += this.OnEuphoryChange;
+        GameCore.EuphoriaTracker.OnLevelChanged += this.OnEuphoryChange;
 
         if (GameCore.Singleton<GameCore.CameraDirector>.Instance.CurrentCameraName != "CamEuphoria")
         {
-            bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.SwitchCamera("Main Camera");
+            bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("Main Camera");
         }
 
         if (GameCore.Singleton<GameCore.GameController>.Instance.GetTrack() != null)
@@ -60,9 +60,9 @@ public class PlayState : AGameState
             this.Hud.PlayDancerCuesAnim(GameCore.Singleton<GameCore.GameController>.Instance.GetTrackData().AnimName);
         }
 
-        if (GameCore.Singleton<GameCore.GameController>.Instance.Motion != null)
+        if (GameCore.Singleton<GameCore.GameController>.Instance.Detector != null)
         {
-            GameCore.Singleton<GameCore.GameController>.Instance.Motion.Resume();
+            GameCore.Singleton<GameCore.GameController>.Instance.Detector.Resume();
         }
     }
 
@@ -75,9 +75,9 @@ public class PlayState : AGameState
             return GameCore.Phase.Outro;
         }
 
-        if (GameCore.Singleton<GameCore.GameController>.Instance.Motion != null)
+        if (GameCore.Singleton<GameCore.GameController>.Instance.Detector != null)
         {
-            GameCore.Singleton<GameCore.GameController>.Instance.Motion.Refresh(true);
+            GameCore.Singleton<GameCore.GameController>.Instance.Detector.Refresh(true);
         }
 
         return base.Manage();
@@ -87,9 +87,9 @@ public class PlayState : AGameState
     // ------------------------------------------------------
     public override void Exit()
     {
-        if (GameCore.Singleton<GameCore.GameController>.Instance.Motion != null)
+        if (GameCore.Singleton<GameCore.GameController>.Instance.Detector != null)
         {
-            GameCore.Singleton<GameCore.GameController>.Instance.Motion.Suspend();
+            GameCore.Singleton<GameCore.GameController>.Instance.Detector.Suspend();
         }
 
         if (GameCore.Singleton<GameCore.GameController>.Instance.GetTrack() != null) GameCore.Singleton<GameCore.GameController>.Instance.GetTrack().PauseTrack();
@@ -102,7 +102,7 @@ public class PlayState : AGameState
 
         Track.OnTrackEnd -= this.OnTrackEnd;
         Track.OnBeat -= this.OnBeat;
-        GameCore.EuphoriaTracker.EuphoriaChanged -= this.OnEuphoryChange;
+        GameCore.EuphoriaTracker.OnLevelChanged -= this.OnEuphoryChange;
     }
 
 
@@ -118,9 +118,9 @@ public class PlayState : AGameState
 
     private void OnEuphoryChange(GameCore.Outcome pEuphory, bool pIsUp)
     {
-        if (pEuphory == GameCore.Outcome.hot)
+        if (pEuphory == GameCore.Outcome.EUPHORY)
         {
-            bool _loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.SwitchCamera("CamEuphoria", this.OnDummy);
+            bool _loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("CamEuphoria", this.OnDummy);
             if (pIsUp)
             {
                 if (!RenderSettings.fog)
@@ -135,7 +135,7 @@ public class PlayState : AGameState
         }
         else
         {
-            if (pEuphory == GameCore.Outcome.nice && !pIsUp)
+            if (pEuphory == GameCore.Outcome.HIGHEUPHORY && !pIsUp)
             {
                 if (this.Hud)
                 {
@@ -145,7 +145,7 @@ public class PlayState : AGameState
 
             RenderSettings.fog = false;
 
-            bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.SwitchCamera("Main Camera");
+            bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("Main Camera");
         }
     }
 

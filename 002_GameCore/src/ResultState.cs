@@ -61,14 +61,14 @@ public class ResultState : AGameState
                 bool isSupriseFan = GameCore.Singleton<GameCore.GameController>.Instance.Session.GetSurpriseFanRatio() >= 1.0f ? true : false;
                 
                 // Es un evento de levelup y ha llegado a cierto score?
-                if (class_event.LevelUpGoal.IsReached() || isFeaturedFan || isSupriseFan)
+                if (class_event.Goal.IsCompleted() || isFeaturedFan || isSupriseFan)
                 {
 			        action = GameCore.Phase.Reward;
 			        GameCore.Singleton<GameCore.GameController>.Instance.IsLevelUp = true;		
 			    }
 			    
 			    int randomValue = Random.Range(0, 5);
-			    var isAsolShow = class_event.HasShow  && (((GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.Class) || randomValue < 1));
+			    var isAsolShow = class_event.SocialSharingActivated  && (((GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.Class) || randomValue < 1));
 			    if (isAsolShow)
 			    {
 			        action = GameCore.Phase.Rating;

@@ -17,11 +17,11 @@ public class RootSceneAudioListener : MonoBehaviour
 	}
 
 	void InitializeMenuSounds(){
-		HandleMenuSounds.Initialize (gameObject, 1);
-		HandleMenuSounds.Initialize (Clock.OtherSounds);
+		HandleMenuSounds.Init (gameObject, 1);
+		HandleMenuSounds.AddMenuSfx (Clock.OtherSounds);
 	}
 
 	public void PlaySound(string SoundName){
-		HandleMenuSounds.PlaySoundStart (SoundName);
+		HandleMenuSounds.PlayMenuSound (SoundName);
 	}
 }

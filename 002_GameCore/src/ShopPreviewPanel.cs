@@ -268,8 +268,8 @@ public class ShopPreviewPanel : MonoBehaviour {
 	private void DisplayWatingMessageBox ()
 	{
 		MessageBoxData MessageInfos = new MessageBoxData();
-		MessageInfos.MessageKey = "MENU_SHOP_WAIT";
-		MessageInfos.Buttons = Kind.None;
+		MessageInfos.AssociatedMessage = "MENU_SHOP_WAIT";
+		MessageInfos.ButtonState = Kind.None;
 		MessageBox.DisplayMessageBox(MessageInfos);
 	}
 
@@ -302,7 +302,7 @@ public class ShopPreviewPanel : MonoBehaviour {
 	// The first found Downloading or Downloaded (in this order).
 	private TrackData.DownloadStatus CheckPackageDownloadingStatus()
 	{
-		TrackData.DownloadStatus packageDownloadingStatus = TrackData.DownloadStatus.Uninstalled;
+		TrackData.DownloadStatus packageDownloadingStatus = TrackData.DownloadStatus.DOWNLOADABLE;
 		if (_currentAlbum != null)
 		{
 			for (int counterTrack = 0; counterTrack < _currentAlbum.Tracks.Count; counterTrack++)
@@ -310,7 +310,7 @@ public class ShopPreviewPanel : MonoBehaviour {
 				if(packageDownloadingStatus != _currentAlbum.Tracks[counterTrack].Status)
 				{
 					packageDownloadingStatus = _currentAlbum.Tracks[counterTrack].Status;
-					if (packageDownloadingStatus == TrackData.DownloadStatus.Downloading)
+					if (packageDownloadingStatus == TrackData.DownloadStatus.INSTALLING)
 						break;
 				}
 			}
@@ -331,15 +331,15 @@ public class ShopPreviewPanel : MonoBehaviour {
 				TrackData.DownloadStatus packageDownloadingStatus = CheckPackageDownloadingStatus();
 				switch (packageDownloadingStatus)
 				{
-				case TrackData.DownloadStatus.Uninstalled:
+				case TrackData.DownloadStatus.DOWNLOADABLE:
 					buttonLabel = Localization.instance.Get("MENU_SHOP_DOWNLOAD");
 					break;
-				case TrackData.DownloadStatus.Downloading:
+				case TrackData.DownloadStatus.INSTALLING:
 					buttonLabel = Localization.instance.Get("MENU_SONG_DOWNLOADING");
 					buttonSprite = "Menu_Button_Popup_Pressed";
 					buttonIsActive = false;
 					break;
-				case TrackData.DownloadStatus.Downloaded:
+				case TrackData.DownloadStatus.INSTALLED:
 					buttonLabel = Localization.instance.Get("MENU_PACKAGE_DOWNLOADED");
 					buttonSprite = "Menu_Button_Popup_Pressed";
 					buttonIsActive = false;

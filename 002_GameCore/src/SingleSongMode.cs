@@ -22,21 +22,21 @@ public class SingleSongMode : GameMode
 		}
 	}
 	
-	public override Tier gameMode { get { return Tier.singlesong; } }
+	public override Tier gameMode { get { return Tier.SINGLE; } }
 	
 	
 	protected override void PreLoadStart()
 	{
 		base.PreLoadStart();
-		string name = Singleton<GameController>.instance.GetCurrentSongInfos().SongTitle;
+		string name = Singleton<GameController>.Instance.GetTrackData().SongTitle;
 	}
 
 	protected override void PostLoadStart()
 	{
 		base.PostLoadStart();
-		Singleton<CameraDirector>.instance.OnLoadingEnd();
-		if(!Singleton<CameraDirector>.instance.PlayCamera("CamIntroVenue", false))
-			Singleton<CameraDirector>.instance.PlayCamera("Main Camera", false);
+		Singleton<CameraDirector>.Instance.OnLoadingEnd();
+		if(!Singleton<CameraDirector>.Instance.PlayCamera("CamIntroVenue", false))
+			Singleton<CameraDirector>.Instance.PlayCamera("Main Camera", false);
 	}
 
 	/**
@@ -45,14 +45,14 @@ public class SingleSongMode : GameMode
 	protected override IEnumerator Load()
 	{
 		// Loading Bundle_Venue
-		EVenue venue = Singleton<GameController>.instance.venue;
+		EVenue venue = Singleton<GameController>.Instance.Venue;
 		string VenueBundle = "Venue_"+venue.ToString();
 		AsyncOperation LevelLoaderASync = Application.LoadLevelAdditiveAsync(VenueBundle);
 		yield return LevelLoaderASync;
 		
-		yield return StartCoroutine(BuildTrack(Singleton<GameController>.instance.GetCurrentSongInfos().ID));
+		yield return StartCoroutine(BuildTrack(Singleton<GameController>.Instance.GetTrackData().ID));
 		
-		EDancer dancer = Singleton<GameController>.instance.dancer;
+		EDancer dancer = Singleton<GameController>.Instance.Dancer;
 		string DancerBundle = "Dancer_"+dancer.ToString();
 		LevelLoaderASync = Application.LoadLevelAdditiveAsync(DancerBundle);
 		yield return LevelLoaderASync;
@@ -62,7 +62,7 @@ public class SingleSongMode : GameMode
 	{
 		_trackBundle = null;
 		
-		string path = Singleton<DownloadManager>.instance.GetLocalBundlePath(id);
+		string path = Singleton<DownloadManager>.Instance.GetLocalBundlePath(id);
 		if(path != string.Empty)
 		{
 			if(!path.Contains("://"))
@@ -77,8 +77,8 @@ public class SingleSongMode : GameMode
 			}
 			else
 			{
-				yield return StartCoroutine(Singleton<BundleLoader>.instance.GetBundle(path, id));
-				_trackBundle = Singleton<BundleLoader>.instance.bundle;
+				yield return StartCoroutine(Singleton<BundleLoader>.Instance.GetBundle(path, id));
+				_trackBundle = Singleton<BundleLoader>.Instance.bundle;
 			}
 			
 			if(!_trackBundle)
@@ -109,8 +109,8 @@ public class SingleSongMode : GameMode
 		
 		if(null != _trackBundle)
 		{
-			string animName = Singleton<GameController>.instance.GetCurrentDancerName();
-			animName+="@"+Singleton<GameController>.instance.GetCurrentSongInfos().AnimName;
+			string animName = Singleton<GameController>.Instance.GetCurrentDancerName();
+			animName+="@"+Singleton<GameController>.Instance.GetTrackData().AnimName;
 			
 			Object animation = null;
 			try
@@ -160,11 +160,11 @@ public class SingleSongMode : GameMode
 
 	private void GoBackToMenu(int id)
 	{
-		Singleton<DownloadManager>.instance.RemoveInLocalBundle(id);
+		Singleton<DownloadManager>.Instance.RemoveInLocalBundle(id);
 		MessageBoxData messageContent = new MessageBoxData
 			{
-				kind = Kind.OK,
-				text = "BUNDLE_LOADING_FAILED"
+				ButtonState = Kind.OK,
+				AssociatedMessage = "BUNDLE_LOADING_FAILED"
 			};
 		MessageBox.OnMessageBoxResult += OnLoadFailMessageBox;
         MessageBox.DisplayMessageBox(messageContent);

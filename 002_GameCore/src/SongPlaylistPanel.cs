@@ -23,7 +23,7 @@ public class SongPlaylistPanel : MonoBehaviour {
 	// Use this for initialization
 	void OnEnable ()
 	{	
-		ChoreographyData mySelection = Singleton<PlaylistProvider>.Instance.GetSongSelection();
+		ChoreographyData mySelection = Singleton<PlaylistProvider>.Instance.GetCurrentUser();
 		_songNumbers = new UILabel[SongButtons.Length];
 		for (int counter = 0 ; counter < SongButtons.Length ; ++counter)
 		{
@@ -32,7 +32,7 @@ public class SongPlaylistPanel : MonoBehaviour {
 
 		if (mySelection != null)
 		{
-			_playlistPageCount = mySelection.SelectedTrackIDs.Length / SongButtons.Length - 1;
+			_playlistPageCount = mySelection.TrackIDs.Length / SongButtons.Length - 1;
 			UpdateInformation();
 		}
 	}

@@ -37,15 +37,15 @@ public class SongSelectionPanel : CarouselBase
         // See if we are in SINGLE mode
         if (this.SingleSongPanel)
         {
-            this.SingleSongPanel.gameObject.SetActive(MenuRoot.MenuMode == MenuRoot.MenuMode.PLAY);
+            this.SingleSongPanel.gameObject.SetActive(MenuRoot.CurrentMenuMode == MenuRoot.MenuMode.PLAY);
             this.SingleSongPanel.transform.localPosition = new Vector3(0,
-                (MenuRoot.MenuMode == MenuRoot.MenuMode.PLAY) ? 0 : -300,
+                (MenuRoot.CurrentMenuMode == MenuRoot.MenuMode.PLAY) ? 0 : -300,
                 0
             );
         }
 
         // Retrieve current playlist from the profile
-        GameCore.ChoreographyData animPlaylist = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetPlaylist();
+        GameCore.ChoreographyData animPlaylist = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentUser();
         if (animPlaylist != null)
         {
             this.CurrentPlaylist = new int[animPlaylist.TrackIDs.Length];
@@ -61,14 +61,14 @@ public class SongSelectionPanel : CarouselBase
         //See is we are in the playlist part
         if (this.PlaylistPanel)
         {
-            this.PlaylistPanel.gameObject.SetActive(MenuRoot.MenuMode != MenuRoot.MenuMode.PLAY);
+            this.PlaylistPanel.gameObject.SetActive(MenuRoot.CurrentMenuMode != MenuRoot.MenuMode.PLAY);
             this.PlaylistPanel.transform.localPosition = new Vector3(0,
-                (MenuRoot.MenuMode == MenuRoot.MenuMode.PLAY) ? -300 : 0,
+                (MenuRoot.CurrentMenuMode == MenuRoot.MenuMode.PLAY) ? -300 : 0,
                 0
             );
 
             // Update the playlist info
-            if (MenuRoot.MenuMode != MenuRoot.MenuMode.PLAY)
+            if (MenuRoot.CurrentMenuMode != MenuRoot.MenuMode.PLAY)
             {
                 this.PlaylistPanel.SendMessage("UpdateChecking", 0);
                 this.PlaylistPanel.SendMessage("UpdateInformation");
@@ -79,11 +79,11 @@ public class SongSelectionPanel : CarouselBase
 
         int LastIndex = SelectedButtonIndex;
 
-        if (MenuRoot.MenuMode == MenuRoot.MenuMode.PLAY)
+        if (MenuRoot.CurrentMenuMode == MenuRoot.MenuMode.PLAY)
         {
             if (GameCore.Singleton<GameCore.SessionState>.Instance.ReturnToLastTrack) // REVENIR A LA DERNIERE CHANSON
             {
-                LastIndex = GetIndexFromID(GameCore.Singleton<GameCore.SessionState>.Instance.LastTrackID);
+                LastIndex = GetIndexFromID(GameCore.Singleton<GameCore.SessionState>.Instance.LastTrackId);
                 GameCore.Singleton<GameCore.SessionState>.Instance.ReturnToLastTrack = false;
             }
 
@@ -112,11 +112,11 @@ public class SongSelectionPanel : CarouselBase
         if (carouselState != CarouselState.NORMAL)
             return;
 
-        if (MenuRoot.MenuMode == MenuRoot.MenuMode.PLAY)
+        if (MenuRoot.CurrentMenuMode == MenuRoot.MenuMode.PLAY)
         {
             // Play the selected track
-            GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier = GameCore.Tier.MODE_ONE_SONG;
-            GameCore.Singleton<GameCore.SessionState>.Instance.LastTrackID = this.trackIDList[this.SelectedButtonIndex];
+            GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier = GameCore.Tier.SINGLE;
+            GameCore.Singleton<GameCore.SessionState>.Instance.LastTrackId = this.trackIDList[this.SelectedButtonIndex];
             GameCore.Singleton<GameCore.GameController>.Instance.SetTrack(this.trackIDList[this.SelectedButtonIndex]);
 
             if (MenuRoot.SelectedVenue == EVenue.None)
@@ -149,7 +149,7 @@ public class SongSelectionPanel : CarouselBase
         if (carouselState != CarouselState.NORMAL)
             return;
         
-        GameCore.Singleton<GameCore.BillingManager>.Instance.Purchase(ProductID);
+        GameCore.Singleton<GameCore.BillingManager>.Instance.TryToPurchaseProduct(ProductID);
     }
 
     private void SongMissing()
@@ -166,7 +166,7 @@ public class SongSelectionPanel : CarouselBase
         int intTrackID = int.Parse(TrackID);
         if (GameCore.Singleton<GameCore.DownloadManager>.Instance.GetTrack(intTrackID))
         {
-            if (!(GameCore.Singleton<GameCore.DownloadManager>.Instance.DownloadTrack(GameCore.Singleton<GameCore.DownloadManager>.Instance.GetTrack(intTrackID))))
+            if (!(GameCore.Singleton<GameCore.DownloadManager>.Instance.CheckAndDownloadTrack(GameCore.Singleton<GameCore.DownloadManager>.Instance.GetTrack(intTrackID))))
                 DisplayConnectionError();
         }
     }
@@ -183,7 +183,7 @@ public class SongSelectionPanel : CarouselBase
         else if (!this.firstReveal)
         {
             // Check to see if there are some new songs 
-            if (MenuRoot.MenuMode == MenuRoot.MenuMode.PLAY)
+            if (MenuRoot.CurrentMenuMode == MenuRoot.MenuMode.PLAY)
             {
                 if (MenuRoot.NeedToCheckTracks)
                 {
@@ -198,7 +198,7 @@ public class SongSelectionPanel : CarouselBase
             // Update the playlist info
             if (!this.firstReveal)
             {
-                if (MenuRoot.MenuMode != MenuRoot.MenuMode.PLAY) // mode playlist
+                if (MenuRoot.CurrentMenuMode != MenuRoot.MenuMode.PLAY) // mode playlist
                 {
                     // This will update the panel lock status
                     if (this.PlaylistPanel)
@@ -210,7 +210,7 @@ public class SongSelectionPanel : CarouselBase
 
     protected override void InitializeElementList()
     {
-        if (MenuRoot.MenuMode == MenuRoot.MenuMode.PLAY)
+        if (MenuRoot.CurrentMenuMode == MenuRoot.MenuMode.PLAY)
         {
             this.trackIDList.Clear();
 
@@ -300,8 +300,8 @@ public class SongSelectionPanel : CarouselBase
     void InitializeDownloadQuery()
     {
         GameCore.MessageBoxData question = new GameCore.MessageBoxData();
-        question.Text = "SONG_SELECTION_POPUP_DOWNLOAD_ALL";
-        question.Kind = GameCore.Kind.YESNO;
+        question.AssociatedMessage = "SONG_SELECTION_POPUP_DOWNLOAD_ALL";
+        question.ButtonState = GameCore.Kind.CONFIRM;
 
         MessageBox.DisplayMessageBox(question);
         MessageBox.OnMessageBoxResult += OnMessageBoxClose;
@@ -334,8 +334,8 @@ public class SongSelectionPanel : CarouselBase
     void DisplayConnectionError()
     {
         GameCore.MessageBoxData question = new GameCore.MessageBoxData();
-        question.Text = "SONG_SELECTION_POPUP_CONNEXION_ERROR";
-        question.Kind = GameCore.Kind.OK;
+        question.AssociatedMessage = "SONG_SELECTION_POPUP_CONNEXION_ERROR";
+        question.ButtonState = GameCore.Kind.OK;
         MessageBox.DisplayMessageBox(question);
 
         // pas de event ici desormais l'action est simple
@@ -382,13 +382,13 @@ public class SongSelectionPanel : CarouselBase
         {
             // Display track note
 
-            GameCore.ChoreographyData playlist = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetPlaylist();
+            GameCore.ChoreographyData playlist = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentUser();
             if (playlist != null)
             {
                 float StarValue = 0.0f;
-                foreach (GameCore.PlaylistEntry entry in playlist.Entries)
+                foreach (GameCore.PlaylistEntry entry in playlist.Playlist)
                 {
-                    if (entry.TrackID == this.trackIDList[this.SelectedButtonIndex])
+                    if (entry.TrackId == this.trackIDList[this.SelectedButtonIndex])
                         StarValue = entry.Score;
                 }
 
@@ -450,7 +450,7 @@ public class SongSelectionPanel : CarouselBase
     {
         base.GoBack();
 
-        if (MenuRoot.MenuMode != MenuRoot.MenuMode.PLAY)
+        if (MenuRoot.CurrentMenuMode != MenuRoot.MenuMode.PLAY)
         {
             if (this.PlaylistPanel)
                 this.PlaylistPanel.SendMessage("PlugCheckboxes", false);
@@ -465,13 +465,13 @@ public class SongSelectionPanel : CarouselBase
             return;
 
         //Set parameters for module launch
-        GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier = GameCore.Tier.MODE_PLAYLIST;
-        GameCore.Singleton<GameCore.GameController>.Instance.CurrentMode = GameCore.Mode.FULLCLASS;
+        GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier = GameCore.Tier.Class;
+        GameCore.Singleton<GameCore.GameController>.Instance.SelectedMode = GameCore.Mode.FULL_CLASS;
 
         isGameLaunched = true;
 
         // Save current playlist to profile
-        GameCore.ChoreographyData animPlaylist = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetPlaylist();
+        GameCore.ChoreographyData animPlaylist = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentUser();
 
         GameCore.Singleton<GameCore.GameController>.Instance.EndTime = GameCore.Clock.GetTime(-1);
 
@@ -493,7 +493,7 @@ public class SongSelectionPanel : CarouselBase
         if (MenuRoot != null)
             MenuRoot.LaunchGameJingle();
 
-        GameCore.Singleton<GameCore.PlaylistProvider>.Instance.SavePlaylist();
+        GameCore.Singleton<GameCore.PlaylistProvider>.Instance.UpdateUser();
 
         ForwardTweener.Play(false);
     }

@@ -217,7 +217,7 @@ public class StatisticsPanel : BasePanel {
 	/// Date.
 	/// </param>
 	private void UpdateStatisticsPanel(StatisticsTimeSpanPanel TimeSpanPanel, DateTime Date, bool ShouldTweenValues, bool UpdateInformation) {
-		ChoreographyData StatisticsData = Singleton<PlaylistProvider>.Instance.GetChoreographyData();
+		ChoreographyData StatisticsData = Singleton<PlaylistProvider>.Instance.GetCurrentUser();
 		if (StatisticsData == null) { return; }
 		Sample[] Information = null;
 		DateTime StartDate = DateHelper.Round_to_Beginning_of_Day(Date);
@@ -312,7 +312,7 @@ public class StatisticsPanel : BasePanel {
 	/// Computes the maximums.
 	/// </summary>
 	private void ComputeMaximums() {
-		ChoreographyData StatisticsData = Singleton<PlaylistProvider>.Instance.GetChoreographyData();
+		ChoreographyData StatisticsData = Singleton<PlaylistProvider>.Instance.GetCurrentUser();
 		if (StatisticsData == null) { return; }
 
 		DateTime Today = DateTime.Today;
@@ -329,8 +329,8 @@ public class StatisticsPanel : BasePanel {
 		DateTime CurrentPanelFinalDate = StartDate.AddDays(6);
 		MaximumsWeek.Weight = 0.0f;
 		MaximumsWeek.TopTechniquePercentage = 0.0f;
-		MaximumsWeek.CaloriesBurnt = new TimeSpan(0, 0, 0);
-		MaximumsWeek.CaloriesBurntInCalories = 0.0f;
+		MaximumsWeek.Duration = new TimeSpan(0, 0, 0);
+		MaximumsWeek.Calories = 0.0f;
 		MaximumsWeek.Score = 0;
 		for (int i = WeekCount - 1; i >= 0; --i)
 		{
@@ -343,11 +343,11 @@ public class StatisticsPanel : BasePanel {
 				if (CurrentData.TopTechniquePercentage > MaximumsWeek.TopTechniquePercentage) {
 					MaximumsWeek.TopTechniquePercentage = CurrentData.TopTechniquePercentage;
 				}
-				if (CurrentData.CaloriesBurnt.TotalSeconds > MaximumsWeek.CaloriesBurnt.TotalSeconds) {
-					MaximumsWeek.CaloriesBurnt = CurrentData.CaloriesBurnt;
+				if (CurrentData.Duration.TotalSeconds > MaximumsWeek.Duration.TotalSeconds) {
+					MaximumsWeek.Duration = CurrentData.Duration;
 				}
-				if (CurrentData.CaloriesBurntInCalories > MaximumsWeek.CaloriesBurntInCalories) { // CALORIES
-					MaximumsWeek.CaloriesBurntInCalories = CurrentData.CaloriesBurntInCalories;
+				if (CurrentData.Calories > MaximumsWeek.Calories) { // CALORIES
+					MaximumsWeek.Calories = CurrentData.Calories;
 				}
 				if (CurrentData.Score > MaximumsWeek.Score) { // POINTS
 					MaximumsWeek.Score = CurrentData.Score;
@@ -363,8 +363,8 @@ public class StatisticsPanel : BasePanel {
 		int CurrentFinalDay = 31;
 		MaximumsMonth.Weight = 0.0f;
 		MaximumsMonth.TopTechniquePercentage = 0.0f;
-		MaximumsMonth.CaloriesBurnt = new TimeSpan(0, 0, 0);
-		MaximumsMonth.CaloriesBurntInCalories = 0.0f;
+		MaximumsMonth.Duration = new TimeSpan(0, 0, 0);
+		MaximumsMonth.Calories = 0.0f;
 		MaximumsMonth.Score = 0;
 		for (int i = MonthCount - 1; i >= 0; --i)
 		{
@@ -380,11 +380,11 @@ public class StatisticsPanel : BasePanel {
 				if (CurrentData.TopTechniquePercentage > MaximumsMonth.TopTechniquePercentage) { 
 					MaximumsMonth.TopTechniquePercentage = CurrentData.TopTechniquePercentage;
 				}
-				if (CurrentData.CaloriesBurnt > MaximumsMonth.CaloriesBurnt) {
-					MaximumsMonth.CaloriesBurnt = CurrentData.CaloriesBurnt;
+				if (CurrentData.Duration > MaximumsMonth.Duration) {
+					MaximumsMonth.Duration = CurrentData.Duration;
 				}
-				if (CurrentData.CaloriesBurntInCalories > MaximumsMonth.CaloriesBurntInCalories) { // CALORIES
-					MaximumsMonth.CaloriesBurntInCalories = CurrentData.CaloriesBurntInCalories;
+				if (CurrentData.Calories > MaximumsMonth.Calories) { // CALORIES
+					MaximumsMonth.Calories = CurrentData.Calories;
 				}
 				if (CurrentData.Score > MaximumsMonth.Score) { // POINTS
 					MaximumsMonth.Score = CurrentData.Score;
@@ -422,8 +422,8 @@ public class StatisticsPanel : BasePanel {
 				ValueToShow.IsActive = false;
 				break;
 			case StatisticType.Calories:
-				ValueToShow.X = (int)Data.CaloriesBurntInCalories;
-				ValueToShow.Y = (int)CurrentData.CaloriesBurntInCalories;
+				ValueToShow.X = (int)Data.Calories;
+				ValueToShow.Y = (int)CurrentData.Calories;
 				ValueToShow.IsActive = false;
 				break;
 			case StatisticType.Score:
@@ -432,8 +432,8 @@ public class StatisticsPanel : BasePanel {
 				ValueToShow.IsActive = false;
 				break;
 			case StatisticType.Time:
-				ValueToShow.X = (int)(Data.CaloriesBurnt.TotalSeconds + 0.5); // SECONDS
-				ValueToShow.Y = (int)(CurrentData.CaloriesBurnt.TotalSeconds + 0.5);
+				ValueToShow.X = (int)(Data.Duration.TotalSeconds + 0.5); // SECONDS
+				ValueToShow.Y = (int)(CurrentData.Duration.TotalSeconds + 0.5);
 				ValueToShow.IsActive = true;
 				break;
 			case StatisticType.Weight:

@@ -10,11 +10,12 @@ public class TrackData : MonoBehaviour {
 	
 	public enum DownloadStatus
 	{
-		Out = 0,
-		ToBeInstall = 1,
-		Installed = 2,
-		Installing = 4,
-		Pause = 3
+		AVAILABLE = 0,
+		DOWNLOADABLE = 1,
+		INSTALLED = 2,
+		INSTALLING = 4,
+		PENDING = 3,
+		MISSING = 5
 	}
 	
     public int ID;
@@ -64,11 +65,11 @@ public class TrackData : MonoBehaviour {
 		get { return status; }
 		set { 
 		    status = value;
-		    if ( status == DownloadStatus.Installed || status == DownloadStatus.Out )
+		    if ( status == DownloadStatus.INSTALLED || status == DownloadStatus.AVAILABLE )
 		        installProgress = 100;
-		    else if ( status == DownloadStatus.ToBeInstall )
+		    else if ( status == DownloadStatus.DOWNLOADABLE )
 		        installProgress = 0;
-		    else if ( status == DownloadStatus.Pause)
+		    else if ( status == DownloadStatus.PENDING)
                 installProgress = 0;
 		}
 	}
@@ -76,24 +77,24 @@ public class TrackData : MonoBehaviour {
 	public int InstallProgress {
 		get { return installProgress; }
 		set { 
-			if ( Status == DownloadStatus.Out )
+			if ( Status == DownloadStatus.AVAILABLE )
 				installProgress = 100;
-			else if ( Status == DownloadStatus.ToBeInstall )
+			else if ( Status == DownloadStatus.DOWNLOADABLE )
 				installProgress = 0;
 			else if ( value >= 100 )
 			{
 				installProgress = 100;
-				Status = DownloadStatus.Installed;
+				Status = DownloadStatus.INSTALLED;
 			}
 			else if ( value == 0 )
 			{
 				installProgress = 0;
-				Status = DownloadStatus.Pause;
+				Status = DownloadStatus.PENDING;
 			}
 			else
 			{
 				installProgress = value;
-				Status = DownloadStatus.Installing;
+				Status = DownloadStatus.INSTALLING;
 			}
 		}
 	}
@@ -119,10 +120,10 @@ public class TrackData : MonoBehaviour {
 
 		if (PreInstall)
 		{
-			Status = DownloadStatus.Out;		
+			Status = DownloadStatus.AVAILABLE;		
 		}
 		else
-			Status = DownloadStatus.ToBeInstall;
+			Status = DownloadStatus.DOWNLOADABLE;
 	}
 	
 	void OnEnable() {

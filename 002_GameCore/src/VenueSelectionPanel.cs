@@ -16,13 +16,13 @@ public class VenueSelectionPanel : CarouselBase {
 	}
 
 	protected override void OnEnable() {
-		CurrentElementIndex = ((int)menuRoot.CurrentTrackVenue) + 1;
+		SelectedButtonIndex = ((int)menuRoot.CurrentTrackVenue) + 1;
 		base.OnEnable();
 		SetVenueName();
 	}
 
 	private void VenueSelected() {
-		menuRoot.SelectedVenue = (EVenue)(CurrentElementIndex-1);
+		menuRoot.SelectedVenue = (EVenue)(SelectedButtonIndex-1);
 		menuRoot.SendMessage("GoBack");
 	}
 
@@ -40,7 +40,7 @@ public class VenueSelectionPanel : CarouselBase {
 
 	protected override void OnStateChanged () {
 		base.OnStateChanged();
-		if (CurrentState == EPanelStatus.Idle) {
+		if (carouselState == CarouselState.NORMAL) {
 			if (!VenueNameTweenedOut) {
 				if (VenueName != null) {
 					SetVenueName();
@@ -62,7 +62,7 @@ public class VenueSelectionPanel : CarouselBase {
 	}
 
 	private void SetVenueName() {
-		EVenue WhichVenue = (EVenue)(CurrentElementIndex-1);
+		EVenue WhichVenue = (EVenue)(SelectedButtonIndex-1);
 		VenueName.key = "MENU_SONG_VENUE_" + WhichVenue.ToString().ToUpper();
 		VenueName.Localize();
 	}

@@ -21,7 +21,7 @@ public class VideoIntroState : AGameState
     {
 		get 
         {
-			return GameCore.Phase.VideoIntro;
+			return GameCore.Phase.Intro;
 		}
 	}
 	
@@ -43,7 +43,7 @@ public class VideoIntroState : AGameState
 	{
 		if(this.toManage)
 		{
-			return GameCore.Phase.Play;
+			return GameCore.Phase.Score;
 		}
 		else
 		{

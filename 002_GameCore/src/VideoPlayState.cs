@@ -21,7 +21,7 @@ public class VideoPlayState : AGameState
     {
 		get 
         {
-			return GameCore.Phase.Play;
+			return GameCore.Phase.Score;
 		}
 	}
 	

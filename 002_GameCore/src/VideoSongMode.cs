@@ -5,19 +5,19 @@ using GameCore;
 
 public class VideoSongMode : GameMode
 {
-	public override Tier gameMode { get { return Tier.videosong; } }
+	public override Tier gameMode { get { return Tier.VIDEO; } }
 	
 	
 	protected override void PreLoadStart()
 	{
 		base.PreLoadStart();
-		string name = Singleton<GameController>.instance.GetCurrentSongInfos().SongTitle;
+		string name = Singleton<GameController>.Instance.GetTrackData().SongTitle;
 	}
 
 	protected override IEnumerator Load()
 	{
 		string trackBundle = "Track_Video_";
-		trackBundle+=Singleton<GameController>.instance.GetCurrentSongInfos().ID;
+		trackBundle+=Singleton<GameController>.Instance.GetTrackData().ID;
 		AsyncOperation LevelLoaderASync = Application.LoadLevelAdditiveAsync(trackBundle);
 		yield return LevelLoaderASync;
 	}

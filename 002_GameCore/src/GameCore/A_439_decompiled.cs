@@ -45,11 +45,11 @@ namespace GameCore
 	public enum ChoiceKind
 	{
 		Invalid = -1,
-		First,
-		Second,
-		Third,
-		Fourth,
-		Fifth
+		MUSIC,
+		Sfx,
+		VOICE,
+		Dance,
+		Preview
 	}
 
 	internal enum Stage
@@ -62,26 +62,28 @@ namespace GameCore
 
 	public enum Tier
 	{
-		First,
-		Second,
-		Third,
-		Fourth,
-		Fifth
+		SINGLE,
+		PARTY,
+		Class,
+		LEARNTHESTEPS,
+		VIDEO,
+		Medium
 	}
 
 	public enum Mode
 	{
-		First,
-		Second,
-		Third,
-		Fourth
+		TIME,
+		CALORIES,
+		FULL_CLASS,
+		Left,
+		Right
 	}
 
 	public enum Layout
 	{
-		First,
-		Second,
-		Third
+		DAILY,
+		WEEKLY,
+		MONTHLY
 	}
 
 	public enum Toggle
@@ -92,17 +94,17 @@ namespace GameCore
 
 	public enum Outcome
 	{
-		Idle,
-		Running,
-		Paused,
-		Done,
+		NOEUPHORY,
+		LOWEUPHORY,
+		HIGHEUPHORY,
+		EUPHORY,
 		Failed = -1
 	}
 
 	public enum ShapeFlags
 	{
 		Low = 1,
-		Mid,
+		Medium,
 		High = 4
 	}
 
@@ -115,28 +117,29 @@ namespace GameCore
 
 	public enum Phase
 	{
-		Invalid = -1,
-		Step0,
-		Step1,
-		Step2,
-		Step3,
-		Step4,
-		Step5,
-		Step6,
-		Step7,
-		Step8,
-		Step9,
-		Step10,
-		Step11,
-		Step12
+		NONE = -1,
+		Loading,
+		Disclaimer,
+		CALIBRATION,
+		MemberChange,
+		Intro,
+		Score,
+		PAUSE,
+		Outro,
+		NextSong,
+		Result,
+		Rating,
+		Reward,
+		TrackList,
+		QUIT
 	}
 
 	public enum Source
 	{
-		First,
-		Second,
-		Third,
-		Fourth
+		Miss,
+		Nice,
+		Hot,
+		Mellatro
 	}
 
 	public interface IMotionListener
@@ -178,18 +181,17 @@ namespace GameCore
 
 	public enum Kind
 	{
-		First,
-		Second,
-		Third,
-		Fourth
+		OK,
+		CONFIRM,
+		OKCANCEL,
+		None
 	}
 
 	public enum Status
 	{
-		First,
-		Second,
-		Third,
-		Fourth,
-		Fifth
+		OK,
+		CANCEL,
+		YES,
+		NO
 	}
 }

@@ -137,7 +137,7 @@ namespace GameCore
 		DateTime birthDate;
 		float height;
 		DanceMove goal;
-		AwardSet awards;
+		AchievementManager awards;
 		bool usesMetric;
 		List<ActivityStats> history = new List<ActivityStats>();
 		int[] counters = new int[16];
@@ -159,7 +159,7 @@ namespace GameCore
 			UsesMetric = metric;
 			Height = profileHeight;
 			history.Add(new ActivityStats(DateTime.Now, profileWeight));
-			awards = new AwardSet();
+			awards = new AchievementManager();
 		}
 
 		internal ChoreographyData(string profileName, Toggle profileGender, DateTime birthday, float profileHeight, float profileWeight, DateTime weightDate, bool metric)
@@ -170,7 +170,7 @@ namespace GameCore
 			UsesMetric = metric;
 			Height = profileHeight;
 			history.Add(new ActivityStats(weightDate, profileWeight));
-			awards = new AwardSet();
+			awards = new AchievementManager();
 		}
 
 		internal string Name
@@ -209,7 +209,7 @@ namespace GameCore
 			set { goal = value; }
 		}
 
-		internal AwardSet Awards
+		internal AchievementManager Awards
 		{
 			get { return awards; }
 			set { awards = value; }

@@ -16,6 +16,33 @@ namespace GameCore
 
 		internal static Dictionary<string, string> OtherSounds;
 
+		/// <summary>Sounds of the in-game buttons.</summary>
+		internal static Dictionary<string, string> ButtonValidation;
+
+		/// <summary>In-game highlights of a class.</summary>
+		internal static Dictionary<string, string> CalibrationSuccessFull;
+
+		/// <summary>In-game highlights of a song or a lesson, with the tutorial sounds.</summary>
+		internal static Dictionary<string, string> CalibrationSuccessLong;
+
+		/// <summary>The current time in seconds.</summary>
+		internal static float GetTime()
+		{
+			return Time.realtimeSinceStartup;
+		}
+
+		/// <summary>The time the given seconds from now; a negative delay gives an end that never comes.</summary>
+		internal static float GetTime(int delaySeconds)
+		{
+			return delaySeconds < 0 ? float.MaxValue : GetTime() + delaySeconds;
+		}
+
+		/// <summary>The language key of an objective's wording, by measure and period ("{0}" takes its target).</summary>
+		internal static string GetKeyForDuration(DanceMove objective)
+		{
+			return "MENU_OBJECTIVE_" + objective.Kind + "_" + objective.Length;
+		}
+
 		static Clock() {
 			Dictionary<Achievement, string> dictionary = new Dictionary<Achievement, string>();
 			dictionary.Add(Achievement.BronzeStar, "Menu_Medal_Star_Bronze");
@@ -80,6 +107,12 @@ namespace GameCore
 				{"LaunchGame", "LaunchTrack"}
 
 			};
+
+			ButtonValidation = GameSounds;
+			CalibrationSuccessFull = HighlightSounds;
+			CalibrationSuccessLong = new Dictionary<string, string>(HighlightSounds);
+			foreach (KeyValuePair<string, string> sound in TutoSounds)
+				CalibrationSuccessLong.Add(sound.Key, sound.Value);
 		}
 	}
 }

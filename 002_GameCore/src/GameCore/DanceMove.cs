@@ -77,7 +77,7 @@ namespace GameCore
 
 		public override Mode Kind
 		{
-			get { return Mode.Calories; }
+			get { return Mode.CALORIES; }
 		}
 
 		public override float Progress
@@ -121,7 +121,7 @@ namespace GameCore
 
 		public override Mode Kind
 		{
-			get { return Mode.Duration; }
+			get { return Mode.TIME; }
 		}
 	}
 }

@@ -32,7 +32,7 @@ namespace GameCore
 		internal static int CurrentInstallingTrack {
 			get {
 				foreach (TrackData t in Singleton<DownloadManager>.Instance.tracks) {
-					if ( t.Status == TrackData.DownloadStatus.Out )
+					if ( t.Status == TrackData.DownloadStatus.INSTALLING )
 						return t.ID;
 				}
 				return 0;

@@ -253,9 +253,9 @@ public class LoadingMgr : MonoBehaviour
     {
         UseCoachTips = false;
         // Coach tips are used only in sessions that are not full classes.
-        if (Singleton<GameController>.Instance.GameMode == Tier.SESSION)
+        if (Singleton<GameController>.Instance.CurrentTier == Tier.Class)
         {
-            if (Singleton<GameController>.Instance.SessionType != Mode.FULL_CLASS)
+            if (Singleton<GameController>.Instance.SelectedMode != Mode.FULL_CLASS)
             {
                 UseCoachTips = true;
             }

@@ -9,5 +9,15 @@ namespace GameCore
 		{
 			this.encoding = new UTF8Encoding();
 		}
+
+		internal byte[] GetBytes(string text)
+		{
+			return encoding.GetBytes(text);
+		}
+
+		internal string GetString(byte[] bytes)
+		{
+			return encoding.GetString(bytes);
+		}
 	}
 }
