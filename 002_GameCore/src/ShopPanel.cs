@@ -168,17 +168,17 @@ public class ShopPanel : BasePanel
 		float iOppositePackagesSum = 0.0f;
 		if (CorePackButton != null)
 		{
-			CorePackButton.SetPackIDFromCategory(Package.PackageCategory.Technique);
+			CorePackButton.SetPackIDFromCategory(Package.PackageCategory.CORE);
 			iOppositePackagesSum += CorePackButton.PackagePrice();
 		}
 		if (BangingPackButton != null)
 		{
-			BangingPackButton.SetPackIDFromCategory(Package.PackageCategory.Combat);
+			BangingPackButton.SetPackIDFromCategory(Package.PackageCategory.BANGING);
 			iOppositePackagesSum += BangingPackButton.PackagePrice();
 		}
 		if (CardioPackButton != null)
 		{
-			CardioPackButton.SetPackIDFromCategory(Package.PackageCategory.Festivity);
+			CardioPackButton.SetPackIDFromCategory(Package.PackageCategory.CARDIO);
 			iOppositePackagesSum += CardioPackButton.PackagePrice();
 		}
 		

@@ -263,7 +263,7 @@ public class SongSelectionPanel : CarouselBase
             if ((this.trackIDList != null)) // if there's an element
             {
                 if (trackIDList.Count > CurrentElement && CurrentElement >= 0) // if element is in the list
-                    ((SongSelectionButton)Buttons[ButtonIndex]).SetTrackID(this.trackIDList[CurrentElement], MenuRoot.SelectedVenue, this.currentlySelectedPlaylistTrackID, MenuRoot.MenuMode);
+                    ((SongSelectionButton)Buttons[ButtonIndex]).SetTrackID(this.trackIDList[CurrentElement], MenuRoot.SelectedVenue, this.currentlySelectedPlaylistTrackID, MenuRoot.CurrentMenuMode);
             }
         }
     }

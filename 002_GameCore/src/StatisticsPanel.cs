@@ -427,8 +427,8 @@ public class StatisticsPanel : BasePanel {
 				ValueToShow.IsActive = false;
 				break;
 			case StatisticType.Score:
-				ValueToShow.X = Data.Score;
-				ValueToShow.Y = CurrentData.Score;
+				ValueToShow.X = (int)Data.Score;
+				ValueToShow.Y = (int)CurrentData.Score;
 				ValueToShow.IsActive = false;
 				break;
 			case StatisticType.Time:

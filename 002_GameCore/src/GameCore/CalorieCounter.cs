@@ -6,6 +6,11 @@ namespace GameCore
 {
 	sealed class ActivityStats : IMotionListener
 	{
+		internal float TopTechniquePercentage;
+
+		public void OnFrameReceived(ConfigFileReader reader) { throw new System.NotImplementedException(); }
+		public void OnVoiceReceived(TextFileWriter writer) { throw new System.NotImplementedException(); }
+
 		protected DateRecord date;
 		TimeSpan duration;
 		float calories;
@@ -100,6 +105,9 @@ namespace GameCore
 
 	sealed class PlaylistEntry : IMotionListener
 	{
+		public void OnFrameReceived(ConfigFileReader reader) { throw new System.NotImplementedException(); }
+		public void OnVoiceReceived(TextFileWriter writer) { throw new System.NotImplementedException(); }
+
 		int trackId;
 		int playCount;
 		float score;
@@ -129,6 +137,19 @@ namespace GameCore
 
 	sealed class ChoreographyData : IMotionListener
 	{
+		internal int[] TrackIDs = new int[16];
+		internal bool SocialSharingActivated = true;
+		internal bool isRegistered { get { throw new System.NotImplementedException(); } }
+		internal AchievementManager FeaturedMove { get { throw new System.NotImplementedException(); } }
+		internal static bool IsMetric() { throw new System.NotImplementedException(); }
+		internal ActivityStats GetStatisticsData(DateTime day) { throw new System.NotImplementedException(); }
+		internal ActivityStats GetDataWithinRange(DateTime from, DateTime to) { throw new System.NotImplementedException(); }
+		internal int GetEarliestAvailableDaysAgo() { throw new System.NotImplementedException(); }
+		internal ActivityStats GetMomentaneousPeriodMaximums(DateTime from, DateTime to) { throw new System.NotImplementedException(); }
+
+		public void OnFrameReceived(ConfigFileReader reader) { throw new System.NotImplementedException(); }
+		public void OnVoiceReceived(TextFileWriter writer) { throw new System.NotImplementedException(); }
+
 		static int profileCount;
 		internal static float DefaultHeight;
 		internal static float DefaultWeight;

@@ -4,6 +4,11 @@ namespace GameCore
 {
 	public abstract partial class DanceMove : IMotionListener
 	{
+		void UpdateDates() { throw new System.NotImplementedException(); }
+		public float Completion() { throw new System.NotImplementedException(); }
+		public float Remaining() { throw new System.NotImplementedException(); }
+		public bool IsCompleted() { throw new System.NotImplementedException(); }
+
 		bool reached;
 		Layout length;
 		DateTime startDate;

@@ -5,6 +5,18 @@ namespace GameCore
 {
 	sealed class DownloadManager: Singleton<DownloadManager>, IMotionListener
 	{
+		internal bool Register(TrackData track) { throw new System.NotImplementedException(); }
+		internal TrackData GetTrack(int id) { throw new System.NotImplementedException(); }
+		internal int GetTrackCount() { throw new System.NotImplementedException(); }
+		internal TrackData GetTrackAt(int index) { throw new System.NotImplementedException(); }
+		internal bool CheckAndDownloadTrack(TrackData track) { throw new System.NotImplementedException(); }
+		internal bool DownloadAllTracks() { throw new System.NotImplementedException(); }
+		internal string GetLocalBundlePath(int id) { throw new System.NotImplementedException(); }
+		internal void RemoveInLocalBundle(int id) { throw new System.NotImplementedException(); }
+
+		public void OnFrameReceived(ConfigFileReader reader) { throw new System.NotImplementedException(); }
+		public void OnVoiceReceived(TextFileWriter writer) { throw new System.NotImplementedException(); }
+
 		static string downloadPath;
 		List<TrackData> tracks;
 		bool isDownloading;

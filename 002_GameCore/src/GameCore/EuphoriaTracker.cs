@@ -4,6 +4,8 @@ namespace GameCore
 {
 	sealed class EuphoriaTracker
 	{
+		internal void Reset() { throw new System.NotImplementedException(); }
+
 		static int levelCount;
 		static int minLevel;
 		static int maxLevel;

@@ -4,6 +4,11 @@ namespace GameCore
 {
 	public sealed class MotionDetector
 	{
+		internal void Resume() { throw new System.NotImplementedException(); }
+		internal void Suspend() { throw new System.NotImplementedException(); }
+		internal void Refresh() { throw new System.NotImplementedException(); }
+		internal void Refresh(bool scoring) { throw new System.NotImplementedException(); }
+
 		public enum MotionType
 		{
 			None = 0,
@@ -13,7 +18,8 @@ namespace GameCore
 			Down = 4,
 			Forward = 5,
 			Backward = 6,
-			Both = 7
+			Both = 7,
+			FeetTooClose = 8
 		}
 
 		public delegate void MotionTypeHandler(MotionDetector.MotionType type);

@@ -5,6 +5,17 @@ namespace GameCore
 {
     internal sealed class SessionData : IMotionListener
     {
+		internal SessionRecord CurrentRecord;
+		internal void StartTrack(int trackId) { throw new System.NotImplementedException(); }
+		internal void EndTrack() { throw new System.NotImplementedException(); }
+		internal void DiscardTrack() { throw new System.NotImplementedException(); }
+		internal float GetPerformance() { throw new System.NotImplementedException(); }
+		internal float GetPlayedSec() { throw new System.NotImplementedException(); }
+		internal float GetSurpriseFanRatio() { throw new System.NotImplementedException(); }
+
+		public void OnFrameReceived(ConfigFileReader reader) { throw new System.NotImplementedException(); }
+		public void OnVoiceReceived(TextFileWriter writer) { throw new System.NotImplementedException(); }
+
         #region -----✄Constructeur✄-----
         internal SessionData ()
         {

@@ -5,6 +5,9 @@ namespace GameCore
 {
 	public sealed partial class DateRecord : IMotionListener
 	{
+		public void Set(DateTime date) { throw new System.NotImplementedException(); }
+		public static DateTime ToDateTime(DateRecord record) { throw new System.NotImplementedException(); }
+
 		int day;
 		int month;
 		int year;
@@ -53,6 +56,11 @@ namespace GameCore
 	
 	public sealed class TimeRecord: IMotionListener
 	{
+		public static TimeSpan ToTimeSpan(TimeRecord record) { throw new System.NotImplementedException(); }
+
+		public void OnFrameReceived(ConfigFileReader reader) { throw new System.NotImplementedException(); }
+		public void OnVoiceReceived(TextFileWriter writer) { throw new System.NotImplementedException(); }
+
 		int hours;
 		int minutes;
 		int seconds;

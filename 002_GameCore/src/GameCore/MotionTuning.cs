@@ -1,0 +1,6 @@
+namespace GameCore
+{
+	sealed class MotionTuning
+	{
+	}
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class StarDisplay : MonoBehaviour
+{
+	public void SetScoreCoefficient(float coefficient) { throw new System.NotImplementedException(); }
+}
