@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using UnityEngine;
 using Xunit;
@@ -19,6 +20,18 @@ namespace Game.Tests
             Host.EchoLog = false;
             Host.PersistentDataPath = DataPath;
             Device.Reset();
+            ResetSingletons();
+        }
+
+        /// <summary>The game's services start afresh, as in a new run of the application.</summary>
+        static void ResetSingletons()
+        {
+            foreach (Type t in typeof(EntryPoint).Assembly.GetTypes())
+            {
+                Type b = t.BaseType;
+                if (b != null && b.IsGenericType && b.GetGenericTypeDefinition() == typeof(GameCore.Singleton<>))
+                    b.GetField("instanceField", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            }
         }
 
         public virtual void Dispose()
