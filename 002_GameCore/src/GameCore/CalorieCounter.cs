@@ -8,8 +8,31 @@ namespace GameCore
 	{
 		internal float TopTechniquePercentage;
 
-		public void OnFrameReceived(ConfigFileReader reader) { throw new System.NotImplementedException(); }
-		public void OnVoiceReceived(TextFileWriter writer) { throw new System.NotImplementedException(); }
+		public void OnFrameReceived(ConfigFileReader reader)
+		{
+			TimeRecord time = new TimeRecord();
+			reader.Read(date);
+			reader.Read(time);
+			DurationTime = time;
+			calories = reader.ReadFloat();
+			moves = reader.ReadInt();
+			score = reader.ReadFloat();
+			sessions = reader.ReadInt();
+			weight = reader.ReadFloat();
+			TopTechniquePercentage = reader.ReadFloat();
+		}
+
+		public void OnVoiceReceived(TextFileWriter writer)
+		{
+			writer.Write(date);
+			writer.Write(DurationTime);
+			writer.Write(calories);
+			writer.Write(moves);
+			writer.Write(score);
+			writer.Write(sessions);
+			writer.Write(weight);
+			writer.Write(TopTechniquePercentage);
+		}
 
 		protected DateRecord date;
 		TimeSpan duration;
@@ -22,6 +45,13 @@ namespace GameCore
 		internal ActivityStats()
 		{
 			date = new DateRecord();
+		}
+
+		/// <summary>An empty day with a weight in the given units, whoever the current user is.</summary>
+		internal ActivityStats(DateTime day, float userWeight, bool metric) : this()
+		{
+			Date = day;
+			weight = metric ? userWeight : userWeight / 2.2046225f;
 		}
 
 		internal ActivityStats(DateTime day, float userWeight)
@@ -105,8 +135,19 @@ namespace GameCore
 
 	sealed class PlaylistEntry : IMotionListener
 	{
-		public void OnFrameReceived(ConfigFileReader reader) { throw new System.NotImplementedException(); }
-		public void OnVoiceReceived(TextFileWriter writer) { throw new System.NotImplementedException(); }
+		public void OnFrameReceived(ConfigFileReader reader)
+		{
+			trackId = reader.ReadInt();
+			playCount = reader.ReadInt();
+			score = reader.ReadFloat();
+		}
+
+		public void OnVoiceReceived(TextFileWriter writer)
+		{
+			writer.Write(trackId);
+			writer.Write(playCount);
+			writer.Write(score);
+		}
 
 		int trackId;
 		int playCount;
@@ -139,20 +180,170 @@ namespace GameCore
 	{
 		internal int[] TrackIDs = new int[16];
 		internal bool SocialSharingActivated = true;
-		internal bool isRegistered { get { throw new System.NotImplementedException(); } }
-		internal AchievementManager FeaturedMove { get { throw new System.NotImplementedException(); } }
-		internal static bool IsMetric() { throw new System.NotImplementedException(); }
-		internal ActivityStats GetStatisticsData(DateTime day) { throw new System.NotImplementedException(); }
-		internal ActivityStats GetDataWithinRange(DateTime from, DateTime to) { throw new System.NotImplementedException(); }
-		internal int GetEarliestAvailableDaysAgo() { throw new System.NotImplementedException(); }
-		internal ActivityStats GetMomentaneousPeriodMaximums(DateTime from, DateTime to) { throw new System.NotImplementedException(); }
+		/// <summary>A profile is registered once it has a name; the guest profile has none.</summary>
+		internal bool isRegistered { get { return !string.IsNullOrEmpty(name); } }
 
-		public void OnFrameReceived(ConfigFileReader reader) { throw new System.NotImplementedException(); }
-		public void OnVoiceReceived(TextFileWriter writer) { throw new System.NotImplementedException(); }
+		/// <summary>The medals, whose IsFeatured tells a medal came with the last song.</summary>
+		internal AchievementManager FeaturedMove { get { return awards; } }
+
+		/// <summary>The current user's units; metric without a user.</summary>
+		internal static bool IsMetric()
+		{
+			ChoreographyData user = Singleton<PlaylistProvider>.Instance.GetCurrentUser();
+			return user == null || user.UsesMetric;
+		}
+
+		internal ActivityStats GetStatisticsData(DateTime day)
+		{
+			foreach (ActivityStats stats in history)
+			{
+				if (stats.Date == day.Date)
+					return stats;
+			}
+			return null;
+		}
+
+		/// <summary>The days from `from` to `to` inclusive added up (weight: the last day's, technique: the best), or null without any.</summary>
+		internal ActivityStats GetDataWithinRange(DateTime from, DateTime to)
+		{
+			ActivityStats total = null;
+			DateTime last = DateTime.MinValue;
+			foreach (ActivityStats stats in history)
+			{
+				if (stats.Date < from.Date || stats.Date > to.Date)
+					continue;
+				if (total == null)
+					total = new ActivityStats(from, 0f, true);
+				total.Duration += stats.Duration;
+				total.Calories += stats.Calories;
+				total.Score += stats.Score;
+				total.Moves += stats.Moves;
+				total.Sessions += stats.Sessions;
+				total.TopTechniquePercentage = Mathf.Max(total.TopTechniquePercentage, stats.TopTechniquePercentage);
+				if (stats.Date >= last)
+				{
+					last = stats.Date;
+					total.RawWeight = stats.RawWeight;
+				}
+			}
+			return total;
+		}
+
+		internal int GetEarliestAvailableDaysAgo()
+		{
+			DateTime earliest = DateTime.Today;
+			foreach (ActivityStats stats in history)
+			{
+				if (stats.Date < earliest)
+					earliest = stats.Date;
+			}
+			return (DateTime.Today - earliest).Days;
+		}
+
+		/// <summary>The best single day of the range for each value; zero without any day.</summary>
+		internal ActivityStats GetMomentaneousPeriodMaximums(DateTime from, DateTime to)
+		{
+			ActivityStats max = new ActivityStats(from, 0f, true);
+			foreach (ActivityStats stats in history)
+			{
+				if (stats.Date < from.Date || stats.Date > to.Date)
+					continue;
+				if (stats.Duration > max.Duration)
+					max.Duration = stats.Duration;
+				max.Calories = Mathf.Max(max.Calories, stats.Calories);
+				max.Score = Mathf.Max(max.Score, stats.Score);
+				max.Moves = Math.Max(max.Moves, stats.Moves);
+				max.Sessions = Math.Max(max.Sessions, stats.Sessions);
+				max.RawWeight = Mathf.Max(max.RawWeight, stats.RawWeight);
+				max.TopTechniquePercentage = Mathf.Max(max.TopTechniquePercentage, stats.TopTechniquePercentage);
+			}
+			return max;
+		}
+
+		/// <summary>The objective is preceded by its Kind, or -1 for none.</summary>
+		public void OnFrameReceived(ConfigFileReader reader)
+		{
+			DateRecord birth = new DateRecord();
+			name = reader.ReadString();
+			gender = (Toggle)reader.ReadInt();
+			reader.Read(birth);
+			birthDate = DateRecord.ToDateTime(birth);
+			height = reader.ReadFloat();
+			usesMetric = reader.ReadBool();
+			int goalKind = reader.ReadInt();
+			if (goalKind == (int)Mode.TIME)
+				goal = new DurationDanceMove();
+			else if (goalKind == (int)Mode.CALORIES)
+				goal = new AmountDanceMove();
+			else
+				goal = null;
+			if (goal != null)
+				reader.Read(goal);
+			awards = new AchievementManager();
+			reader.Read(awards);
+			history = new List<ActivityStats>();
+			int count = reader.ReadInt();
+			for (int i = 0; i < count; i++)
+			{
+				ActivityStats stats = new ActivityStats();
+				reader.Read(stats);
+				history.Add(stats);
+			}
+			counters = new int[reader.ReadInt()];
+			for (int i = 0; i < counters.Length; i++)
+				counters[i] = reader.ReadInt();
+			soundEnabled = reader.ReadBool();
+			musicEnabled = reader.ReadBool();
+			playlist = new List<PlaylistEntry>();
+			count = reader.ReadInt();
+			for (int i = 0; i < count; i++)
+			{
+				PlaylistEntry entry = new PlaylistEntry();
+				reader.Read(entry);
+				playlist.Add(entry);
+			}
+			tutorialEnabled = reader.ReadBool();
+			notificationsEnabled = reader.ReadBool();
+			TrackIDs = new int[reader.ReadInt()];
+			for (int i = 0; i < TrackIDs.Length; i++)
+				TrackIDs[i] = reader.ReadInt();
+			SocialSharingActivated = reader.ReadBool();
+		}
+
+		public void OnVoiceReceived(TextFileWriter writer)
+		{
+			writer.Write(name);
+			writer.Write((int)gender);
+			writer.Write(new DateRecord(birthDate));
+			writer.Write(height);
+			writer.Write(usesMetric);
+			writer.Write(goal == null ? -1 : (int)goal.Kind);
+			if (goal != null)
+				writer.Write(goal);
+			writer.Write(awards);
+			writer.Write(history.Count);
+			foreach (ActivityStats stats in history)
+				writer.Write(stats);
+			writer.Write(counters.Length);
+			foreach (int counter in counters)
+				writer.Write(counter);
+			writer.Write(soundEnabled);
+			writer.Write(musicEnabled);
+			writer.Write(playlist.Count);
+			foreach (PlaylistEntry entry in playlist)
+				writer.Write(entry);
+			writer.Write(tutorialEnabled);
+			writer.Write(notificationsEnabled);
+			writer.Write(TrackIDs.Length);
+			foreach (int id in TrackIDs)
+				writer.Write(id);
+			writer.Write(SocialSharingActivated);
+		}
 
 		static int profileCount;
-		internal static float DefaultHeight;
-		internal static float DefaultWeight;
+		/// <summary>The guest's size: cm and kg.</summary>
+		internal static float DefaultHeight = 170f;
+		internal static float DefaultWeight = 70f;
 		string name;
 		Toggle gender;
 		DateTime birthDate;
@@ -179,7 +370,7 @@ namespace GameCore
 			BirthDate = birthday;
 			UsesMetric = metric;
 			Height = profileHeight;
-			history.Add(new ActivityStats(DateTime.Now, profileWeight));
+			history.Add(new ActivityStats(DateTime.Now, profileWeight, metric));
 			awards = new AchievementManager();
 		}
 
@@ -190,7 +381,7 @@ namespace GameCore
 			BirthDate = birthday;
 			UsesMetric = metric;
 			Height = profileHeight;
-			history.Add(new ActivityStats(weightDate, profileWeight));
+			history.Add(new ActivityStats(weightDate, profileWeight, metric));
 			awards = new AchievementManager();
 		}
 

@@ -1,13 +1,91 @@
 using System;
+using System.Collections.Generic;
+using UnityEngine;
 
 namespace GameCore
 {
 	public abstract partial class DanceMove : IMotionListener
 	{
-		void UpdateDates() { throw new System.NotImplementedException(); }
-		public float Completion() { throw new System.NotImplementedException(); }
-		public float Remaining() { throw new System.NotImplementedException(); }
-		public bool IsCompleted() { throw new System.NotImplementedException(); }
+		/// <summary>The current day, week (from Monday) or month; the deadline is the start of the next one.</summary>
+		void UpdateDates()
+		{
+			DateTime today = DateTime.Today;
+			switch (Length)
+			{
+				case Layout.DAILY:
+					StartDate = today;
+					Deadline = today.AddDays(1);
+					break;
+				case Layout.WEEKLY:
+					StartDate = DateHelper.BeginningOfWeek(today);
+					Deadline = StartDate.AddDays(7);
+					break;
+				default:
+					StartDate = new DateTime(today.Year, today.Month, 1);
+					Deadline = StartDate.AddMonths(1);
+					break;
+			}
+		}
+
+		public float Completion()
+		{
+			return Mathf.Clamp01(Progress / Target);
+		}
+
+		public float Remaining()
+		{
+			return Mathf.Max(0f, Target - Progress);
+		}
+
+		/// <summary>Progress from the current user's activity in the period, then whether it meets the target.</summary>
+		public bool IsCompleted()
+		{
+			ChoreographyData user = Singleton<PlaylistProvider>.Instance.GetCurrentUser();
+			if (user != null)
+				Refresh(user.History);
+			else
+				IsReached = Progress >= Target;
+			return IsReached;
+		}
+
+		/// <summary>Moves to the current period once the deadline has passed, and sums the days within it: minutes danced or calories.</summary>
+		internal void Refresh(List<ActivityStats> history)
+		{
+			if (DateTime.Now >= Deadline)
+				UpdateDates();
+			float sum = 0f;
+			foreach (ActivityStats day in history)
+			{
+				if (day.Date >= StartDate && day.Date < Deadline)
+					sum += (Kind == Mode.TIME) ? (float)day.Duration.TotalMinutes : day.Calories;
+			}
+			Progress = sum;
+			IsReached = Progress >= Target;
+		}
+
+		/// <summary>The subclass is not written: the owner writes Kind before the objective.</summary>
+		public void OnFrameReceived(ConfigFileReader reader)
+		{
+			DateRecord date = new DateRecord();
+			Length = (Layout)reader.ReadInt();
+			reader.Read(date);
+			StartDate = DateRecord.ToDateTime(date);
+			reader.Read(date);
+			Deadline = DateRecord.ToDateTime(date);
+			reached = reader.ReadBool();
+			Target = reader.ReadFloat();
+			Progress = reader.ReadFloat();
+		}
+
+		public void OnVoiceReceived(TextFileWriter writer)
+		{
+			writer.Write((int)Length);
+			writer.Write(new DateRecord(StartDate));
+			writer.Write(new DateRecord(Deadline));
+			writer.Write(reached);
+			writer.Write(Target);
+			writer.Write(Progress);
+		}
 
 		bool reached;
 		Layout length;
@@ -62,7 +140,7 @@ namespace GameCore
 		public bool IsReached
 		{
 			get { return reached; }
-			private set { }
+			private set { reached = value; }
 		}
 	}
 

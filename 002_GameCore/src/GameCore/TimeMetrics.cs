@@ -5,8 +5,40 @@ namespace GameCore
 {
 	public sealed partial class DateRecord : IMotionListener
 	{
-		public void Set(DateTime date) { throw new System.NotImplementedException(); }
-		public static DateTime ToDateTime(DateRecord record) { throw new System.NotImplementedException(); }
+		public void Set(DateTime date)
+		{
+			day = date.Day;
+			month = date.Month;
+			year = date.Year;
+			hour = date.Hour;
+			minute = date.Minute;
+			second = date.Second;
+		}
+
+		public static DateTime ToDateTime(DateRecord record)
+		{
+			return new DateTime(record.year, record.month, record.day, record.hour, record.minute, record.second);
+		}
+
+		public void OnFrameReceived(ConfigFileReader reader)
+		{
+			day = reader.ReadInt();
+			month = reader.ReadInt();
+			year = reader.ReadInt();
+			hour = reader.ReadInt();
+			minute = reader.ReadInt();
+			second = reader.ReadInt();
+		}
+
+		public void OnVoiceReceived(TextFileWriter writer)
+		{
+			writer.Write(day);
+			writer.Write(month);
+			writer.Write(year);
+			writer.Write(hour);
+			writer.Write(minute);
+			writer.Write(second);
+		}
 
 		int day;
 		int month;
@@ -56,10 +88,24 @@ namespace GameCore
 	
 	public sealed class TimeRecord: IMotionListener
 	{
-		public static TimeSpan ToTimeSpan(TimeRecord record) { throw new System.NotImplementedException(); }
+		public static TimeSpan ToTimeSpan(TimeRecord record)
+		{
+			return new TimeSpan(record.hours, record.minutes, record.seconds);
+		}
 
-		public void OnFrameReceived(ConfigFileReader reader) { throw new System.NotImplementedException(); }
-		public void OnVoiceReceived(TextFileWriter writer) { throw new System.NotImplementedException(); }
+		public void OnFrameReceived(ConfigFileReader reader)
+		{
+			hours = reader.ReadInt();
+			minutes = reader.ReadInt();
+			seconds = reader.ReadInt();
+		}
+
+		public void OnVoiceReceived(TextFileWriter writer)
+		{
+			writer.Write(hours);
+			writer.Write(minutes);
+			writer.Write(seconds);
+		}
 
 		int hours;
 		int minutes;
