@@ -21,5 +21,19 @@ namespace GameCore
             get { return TrackEventTime - (mNbBeatsDifficultyAdj * 60f / Bpm); }
         }
 
+        // ------------------------------------------------------
+        public override bool IsDue(float time)
+        {
+            return time >= HitTime;
+        }
+
+        // ------------------------------------------------------
+        // A cue entry with a non-zero id shows the dancer cues, one with id 0 hides them.
+        public override void Evaluate(float time)
+        {
+            if (CueActivated != null)
+                CueActivated(TrackEventId != 0);
+        }
+
     }
 }

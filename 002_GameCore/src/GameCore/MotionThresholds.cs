@@ -1,5 +1,6 @@
 namespace GameCore
 {
+	/// <summary>Grade of an amount of motion: Nice from the low threshold, Mellatro from the high one, Hot from halfway between.</summary>
 	public sealed class MotionThresholds
 	{
 		private float _lowThreshold;
@@ -7,5 +8,24 @@ namespace GameCore
 		private float _highThreshold;
 
 		private float _scale = 1f;
+
+		internal MotionThresholds(float low, float high, float scale)
+		{
+			this._lowThreshold = low;
+			this._highThreshold = high;
+			this._scale = scale;
+		}
+
+		internal Source Grade(float amount)
+		{
+			float value = amount * this._scale;
+			if (value >= this._highThreshold)
+				return Source.Mellatro;
+			if (value >= (this._lowThreshold + this._highThreshold) / 2f)
+				return Source.Hot;
+			if (value >= this._lowThreshold)
+				return Source.Nice;
+			return Source.Miss;
+		}
 	}
 }

@@ -10,11 +10,33 @@ namespace GameCore
 		internal int Misses;
 		/// <summary>Sum of the grades: Nice 1, Hot 2, Mellatro 3.</summary>
 		internal int Points;
+		/// <summary>Longest run of Mellatro grades in a row.</summary>
+		internal int BestMellatroRun;
 
 		/// <summary>Points over the best possible points, 0..1.</summary>
-		internal float Accuracy { get { throw new System.NotImplementedException(); } }
+		internal float Accuracy
+		{
+			get { return Moves + Misses == 0 ? 0f : Points / (3f * (Moves + Misses)); }
+		}
 
-		public void OnFrameReceived(ConfigFileReader reader) { throw new System.NotImplementedException(); }
-		public void OnVoiceReceived(TextFileWriter writer) { throw new System.NotImplementedException(); }
+		public void OnFrameReceived(ConfigFileReader reader)
+		{
+			TrackId = reader.ReadInt();
+			PlayedSec = reader.ReadFloat();
+			Moves = reader.ReadInt();
+			Misses = reader.ReadInt();
+			Points = reader.ReadInt();
+			BestMellatroRun = reader.ReadInt();
+		}
+
+		public void OnVoiceReceived(TextFileWriter writer)
+		{
+			writer.Write(TrackId);
+			writer.Write(PlayedSec);
+			writer.Write(Moves);
+			writer.Write(Misses);
+			writer.Write(Points);
+			writer.Write(BestMellatroRun);
+		}
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace GameCore
@@ -33,6 +34,43 @@ namespace GameCore
         public override float HitTime
         {
             get { return TrackEventTime + NiceBeforeSec; }
+        }
+
+        // ------------------------------------------------------
+        public override bool IsDue(float time)
+        {
+            return time >= HitTime;
+        }
+
+        // ------------------------------------------------------
+        // The grade is the best one the player reached in the Nice window around the beat: a detector sample
+        // reaches a grade when its motion is strong enough for it (MotionDetector.Grades) and its time lies in
+        // that grade's window (MellatroBefore/AfterSec inside HotBefore/AfterSec inside NiceBefore/AfterSec).
+        public override void Evaluate(float time)
+        {
+            Source grade = Source.Miss;
+            foreach (KeyValuePair<float, Source> sample in Singleton<GameController>.Instance.Detector.Grades(TrackEventId, EvalDuration, TrackEventTime - NiceBeforeSec, TrackEventTime + NiceAfterSec))
+            {
+                Source timing = WindowGrade(sample.Key - TrackEventTime);
+                Source reached = sample.Value < timing ? sample.Value : timing;
+                if (reached > grade)
+                    grade = reached;
+            }
+
+            if (ActionTriggered != null)
+                ActionTriggered(grade, TrackEventId, time);
+        }
+
+        // ------------------------------------------------------
+        static Source WindowGrade(float offset)
+        {
+            if (offset >= -MellatroBeforeSec && offset <= MellatroAfterSec)
+                return Source.Mellatro;
+            if (offset >= -HotBeforeSec && offset <= HotAfterSec)
+                return Source.Hot;
+            if (offset >= -NiceBeforeSec && offset <= NiceAfterSec)
+                return Source.Nice;
+            return Source.Miss;
         }
     }
 }
