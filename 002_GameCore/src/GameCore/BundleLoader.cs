@@ -7,6 +7,19 @@ namespace GameCore
 	{
 		internal AssetBundle bundle;
 
-		internal IEnumerator GetBundle(string url, int trackId) { throw new System.NotImplementedException(); }
+		/// <summary>Fetches a remote bundle into <see cref="bundle"/> (null on error); the loading
+		/// screen waits for the LoadEvent that ends it.</summary>
+		internal IEnumerator GetBundle(string url, int trackId)
+		{
+			bundle = null;
+			EventBus.Raise<LoadEvent>(LoadEvent.Id, new LoadEvent(false));
+			WWW www = new WWW(url);
+			yield return www;
+			if (www.error == null)
+				bundle = www.assetBundle;
+			else
+				Debug.Log("BundleLoader: track " + trackId + " bundle could not be loaded: " + www.error);
+			EventBus.Raise<LoadEvent>(LoadEvent.Id, new LoadEvent(true));
+		}
 	}
 }

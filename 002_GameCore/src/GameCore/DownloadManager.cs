@@ -1,24 +1,215 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 namespace GameCore
 {
 	sealed class DownloadManager: Singleton<DownloadManager>, IMotionListener
 	{
-		internal bool Register(TrackData track) { throw new System.NotImplementedException(); }
-		internal TrackData GetTrack(int id) { throw new System.NotImplementedException(); }
-		internal int GetTrackCount() { throw new System.NotImplementedException(); }
-		internal TrackData GetTrackAt(int index) { throw new System.NotImplementedException(); }
-		internal bool CheckAndDownloadTrack(TrackData track) { throw new System.NotImplementedException(); }
-		internal bool DownloadAllTracks() { throw new System.NotImplementedException(); }
-		internal string GetLocalBundlePath(int id) { throw new System.NotImplementedException(); }
-		internal void RemoveInLocalBundle(int id) { throw new System.NotImplementedException(); }
+		const string SaveFileName = "downloads.sav";
 
-		public void OnFrameReceived(ConfigFileReader reader) { throw new System.NotImplementedException(); }
-		public void OnVoiceReceived(TextFileWriter writer) { throw new System.NotImplementedException(); }
+		/// <summary>Adds a track once (by ID) and gives it back its saved status.</summary>
+		internal bool Register(TrackData track)
+		{
+			if (GetTrack(track.ID))
+				return false;
+			tracks.RemoveAll(t => !t);
+			LoadStatuses();
+			TrackData.DownloadStatus saved;
+			if (!track.PreInstall && savedStatus.TryGetValue(track.ID, out saved))
+			{
+				// A download cut short starts again; an installed bundle must still be there.
+				if (saved == TrackData.DownloadStatus.PENDING || saved == TrackData.DownloadStatus.INSTALLING
+					|| (saved == TrackData.DownloadStatus.INSTALLED && !File.Exists(LocalFile(track.ID))))
+					saved = TrackData.DownloadStatus.DOWNLOADABLE;
+				track.Status = saved;
+			}
+			tracks.Add(track);
+			return true;
+		}
+
+		internal TrackData GetTrack(int id)
+		{
+			foreach (TrackData t in tracks)
+				if (t && t.ID == id)
+					return t;
+			return null;
+		}
+
+		internal int GetTrackCount()
+		{
+			return tracks.Count;
+		}
+
+		internal TrackData GetTrackAt(int index)
+		{
+			return tracks[index];
+		}
+
+		/// <summary>Queues the download of a track that is owned and not on the device yet.</summary>
+		internal bool CheckAndDownloadTrack(TrackData track)
+		{
+			if (Application.internetReachability == NetworkReachability.NotReachable)
+				return false;
+			if (track.Status != TrackData.DownloadStatus.DOWNLOADABLE)
+				return false;
+			track.Status = TrackData.DownloadStatus.PENDING;
+			queue.Add(track);
+			DownloadNext();
+			return true;
+		}
+
+		internal bool DownloadAllTracks()
+		{
+			bool started = false;
+			foreach (TrackData track in tracks.ToArray())
+				if (track.Status == TrackData.DownloadStatus.DOWNLOADABLE)
+					started |= CheckAndDownloadTrack(track);
+			return started;
+		}
+
+		/// <summary>The downloaded bundle; a pre-installed track that is not on the device is read
+		/// from the content server. "" when there is none.</summary>
+		internal string GetLocalBundlePath(int id)
+		{
+			string path = LocalFile(id);
+			if (File.Exists(path))
+				return path;
+			TrackData track = GetTrack(id);
+			if (track && track.Status == TrackData.DownloadStatus.AVAILABLE)
+				return RemoteFile(id);
+			return string.Empty;
+		}
+
+		internal void RemoveInLocalBundle(int id)
+		{
+			string path = LocalFile(id);
+			if (File.Exists(path))
+				File.Delete(path);
+			TrackData track = GetTrack(id);
+			if (track && !track.PreInstall)
+				track.Status = TrackData.DownloadStatus.DOWNLOADABLE;
+			Save();
+		}
+
+		public void OnFrameReceived(ConfigFileReader reader)
+		{
+			savedStatus.Clear();
+			for (int i = reader.ReadInt(); i > 0; i--)
+			{
+				int id = reader.ReadInt();
+				savedStatus[id] = (TrackData.DownloadStatus)reader.ReadInt();
+			}
+		}
+
+		public void OnVoiceReceived(TextFileWriter writer)
+		{
+			writer.Write(savedStatus.Count);
+			foreach (KeyValuePair<int, TrackData.DownloadStatus> item in savedStatus)
+			{
+				writer.Write(item.Key);
+				writer.Write((int)item.Value);
+			}
+		}
+
+		static string LocalFile(int id)
+		{
+			downloadPath = Application.persistentDataPath;
+			return Path.Combine(downloadPath, "Track_" + id + ".unity3d");
+		}
+
+		static string RemoteFile(int id)
+		{
+			return Singleton<AppSettings>.Instance.TrackContentUrl + "Track_" + id + ".unity3d";
+		}
+
+		// One download at a time, on a hidden object kept across scenes.
+		void DownloadNext()
+		{
+			if (isDownloading && host)
+				return;
+			isDownloading = false;
+			if (queue.Count == 0)
+				return;
+			if (!host)
+			{
+				GameObject go = new GameObject("DownloadManager");
+				Object.DontDestroyOnLoad(go);
+				host = go.AddComponent<CoroutineScheduler>();
+			}
+			TrackData track = queue[0];
+			queue.RemoveAt(0);
+			isDownloading = true;
+			host.StartCoroutine(Download(track));
+		}
+
+		IEnumerator Download(TrackData track)
+		{
+			WWW www = new WWW(RemoteFile(track.ID));
+			track.InstallProgress = 1;
+			if (startedDownload != null)
+				startedDownload(track);
+			while (!www.isDone)
+			{
+				track.InstallProgress = Mathf.Clamp((int)(www.progress * 100f), 1, 99);
+				yield return null;
+			}
+			if (www.error == null)
+			{
+				File.WriteAllBytes(LocalFile(track.ID), www.bytes);
+				track.InstallProgress = 100;
+			}
+			else
+			{
+				Debug.Log("DownloadManager: track " + track.ID + " could not be downloaded: " + www.error);
+				track.Status = TrackData.DownloadStatus.DOWNLOADABLE;
+			}
+			Save();
+			isDownloading = false;
+			if (finishedDownload != null)
+				finishedDownload(track);
+			DownloadNext();
+		}
+
+		static string SaveFile
+		{
+			get { return Path.Combine(Application.persistentDataPath, SaveFileName); }
+		}
+
+		// Read once per data folder.
+		void LoadStatuses()
+		{
+			string path = SaveFile;
+			if (savedFrom == path)
+				return;
+			savedFrom = path;
+			savedStatus.Clear();
+			if (!File.Exists(path))
+				return;
+			ConfigFileReader reader = new ConfigFileReader(path);
+			if (reader.IsLoaded)
+				reader.Read(this);
+		}
+
+		void Save()
+		{
+			LoadStatuses();
+			foreach (TrackData t in tracks)
+				if (t)
+					savedStatus[t.ID] = t.Status;
+			TextFileWriter writer = new TextFileWriter(SaveFile);
+			writer.Write(this);
+			writer.Close();
+		}
+
+		Dictionary<int, TrackData.DownloadStatus> savedStatus = new Dictionary<int, TrackData.DownloadStatus>();
+		string savedFrom;
+		List<TrackData> queue = new List<TrackData>();
+		CoroutineScheduler host;
 
 		static string downloadPath;
-		List<TrackData> tracks;
+		List<TrackData> tracks = new List<TrackData>();
 		bool isDownloading;
 		
 		static DownloadManager.StartedDownloadHandler startedDownload;

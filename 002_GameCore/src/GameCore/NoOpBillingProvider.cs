@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace GameCore
@@ -8,6 +9,20 @@ namespace GameCore
         public NoOpBillingProvider (string[] pProductIds) : base (pProductIds)
         {
             available = true;
+        }
+
+        // No store on this platform: nothing is sold, so nothing is owned.
+        public override void QueryInventory ()
+        {
+            if (InventoryReceived != null)
+                InventoryReceived (new List<ProductData> ());
+        }
+
+        // A purchase never succeeds without a store.
+        public override void PurchaseProduct (string pId)
+        {
+            if (ProductPurchaseFailed != null)
+                ProductPurchaseFailed (pId);
         }
 
         ~NoOpBillingProvider ()

@@ -29,5 +29,16 @@ namespace GameCore
 		public int MellatroCoinsCost;
 		public Package Parent;
 		public List<TrackData> Tracks = new List<TrackData>();
+
+		// The catalogue lives across scenes, like the tracks.
+		void Awake()
+		{
+			DontDestroyOnLoad(this.gameObject);
+		}
+
+		void OnEnable()
+		{
+			Singleton<StoreManager>.Instance.Register(this);
+		}
 	}
 }

@@ -1,14 +1,98 @@
 using System;
+using System.IO;
 using UnityEngine;
 
 namespace GameCore
 {
+	/// <summary>The player's coins: earned on the offer wall (TrialpayIntegration), spent on packs.</summary>
 	sealed class TapPointsManager : Singleton<TapPointsManager>
 	{
 		internal Action<int> CreditsObtained;
 
-		internal void AskForCredits() { throw new System.NotImplementedException(); }
-		internal void RetireScorePoint(int amount) { throw new System.NotImplementedException(); }
-		internal void AddScorePoint() { throw new System.NotImplementedException(); }
+		const string SaveFileName = "credits.sav";
+
+		int credits;
+		string loadedFrom;
+		TapPointsHandler handler;
+
+		string Vic
+		{
+			get { return Singleton<AppSettings>.Instance.Get("TrialpayVic", string.Empty); }
+		}
+
+		string Sid
+		{
+			get { return Singleton<AppSettings>.Instance.Get("TrialpaySid", string.Empty); }
+		}
+
+		/// <summary>Asks the offer wall for the points earned; the answer comes through CreditsObtained.</summary>
+		internal void AskForCredits()
+		{
+			if (!handler)
+			{
+				GameObject go = new GameObject("TapPointsHandler");
+				UnityEngine.Object.DontDestroyOnLoad(go);
+				handler = go.AddComponent<TapPointsHandler>();
+				TrialpayIntegration.SetCallbackHandler(handler);
+			}
+			TrialpayIntegration.query(Vic, Sid);
+		}
+
+		internal void RetireScorePoint(int amount)
+		{
+			Load();
+			credits -= amount;
+			Save();
+			if (CreditsObtained != null)
+				CreditsObtained(credits);
+		}
+
+		/// <summary>Opens the offer wall, where coins are earned.</summary>
+		internal void AddScorePoint()
+		{
+			TrialpayIntegration.openOfferwall(Vic, Sid);
+		}
+
+		/// <summary>The offer wall's balance: points earned since the last reply (TrialpayIntegration
+		/// withdraws them once reported), added to the coins kept here.</summary>
+		internal void OnPointsReceived(string balance)
+		{
+			Load();
+			int points = int.Parse(balance);
+			if (points != 0)
+			{
+				credits += points;
+				Save();
+			}
+			if (CreditsObtained != null)
+				CreditsObtained(credits);
+		}
+
+		static string SaveFile
+		{
+			get { return Path.Combine(Application.persistentDataPath, SaveFileName); }
+		}
+
+		// Read once per data folder.
+		void Load()
+		{
+			string path = SaveFile;
+			if (loadedFrom == path)
+				return;
+			loadedFrom = path;
+			credits = 0;
+			if (!File.Exists(path))
+				return;
+			ConfigFileReader reader = new ConfigFileReader(path);
+			if (reader.IsLoaded)
+				credits = reader.ReadInt();
+		}
+
+		void Save()
+		{
+			TextFileWriter writer = new TextFileWriter(SaveFile);
+			writer.Write(credits);
+			writer.Close();
+		}
 	}
 }
