@@ -6,6 +6,11 @@ public enum E_State
 	INACTIVE
 }
 
+/// <summary>
+/// An element of the menu root shared by the pages (back button, header): MenuRoot makes it appear
+/// or disappear after each page transition. It is ACTIVE while shown, and its object is inactive
+/// while hidden.
+/// </summary>
 public abstract class RootElement : MonoBehaviour
 {
 	protected E_State m_CurrentState = E_State.INACTIVE;
@@ -16,6 +21,20 @@ public abstract class RootElement : MonoBehaviour
 
 	protected virtual void OnEnable()
 	{
+	}
+
+	public void Appear()
+	{
+		gameObject.SetActive(true);
+		m_CurrentState = E_State.ACTIVE;
+		SpecificOnAppear();
+	}
+
+	public void Disappear()
+	{
+		m_CurrentState = E_State.INACTIVE;
+		SpecificOnDisappear();
+		gameObject.SetActive(false);
 	}
 
 	protected abstract void SpecificOnAppear();
