@@ -1,19 +1,23 @@
 using UnityEngine;
 
 /// <summary>
-/// A button of a page: a click (NGUI OnClick) sends MessageToSend up to the page, unless the button
-/// is Inactive.
+/// A button of a page: a click (NGUI OnClick) sends MessageToSend (with VariableToSend, unless that
+/// is empty) up to the page, unless the button is Inactive.
 /// </summary>
 public class MenuButton : MonoBehaviour
 {
 	public string MessageToSend;
+	public string VariableToSend;
 	public bool Inactive;
 
 	void OnClick()
 	{
 		if (Inactive || string.IsNullOrEmpty(MessageToSend))
 			return;
-		SendMessageUpwards(MessageToSend, SendMessageOptions.DontRequireReceiver);
+		if (string.IsNullOrEmpty(VariableToSend))
+			SendMessageUpwards(MessageToSend, SendMessageOptions.DontRequireReceiver);
+		else
+			SendMessageUpwards(MessageToSend, VariableToSend, SendMessageOptions.DontRequireReceiver);
 	}
 
 	public void SetLabel(string text)

@@ -80,10 +80,11 @@ public class MenuRoot : MonoBehaviour
 	{
 		GameObject first = FindPage(FirstPage);
 		currentPage = first;
-		// Back from a game through "change song": the song page opens over the main menu.
+		// Back from a game through "change song": the song page opens over the main menu, on the last song.
 		if (Singleton<SessionState>.Instance.QuitGame)
 		{
 			Singleton<SessionState>.Instance.QuitGame = false;
+			Singleton<SessionState>.Instance.ReturnToLastTrack = true;
 			GameObject songPage = FindPage(SongPage);
 			if (songPage != null)
 			{
@@ -95,9 +96,12 @@ public class MenuRoot : MonoBehaviour
 		if (currentPage == null)
 			Debug.LogError("MenuRoot: no page named " + FirstPage);
 
-		// Every page was enabled when the scene was built: the shown one starts afresh.
+		// Every page was enabled when the scene was built: the shown one starts afresh, its fade too.
 		foreach (GameObject page in pages.Values)
+		{
+			page.GetComponent<BasePanel>().ForwardTweener.enabled = false;
 			page.SetActive(false);
+		}
 		previewSource.Stop();
 		previewing = false;
 		if (currentPage != null)

@@ -85,6 +85,7 @@ public class SongSelectionButton : CarouselButton
                 MessageToSend = "LaunchTrackDownload";
                 VariableToSend = string.Format("{0:000}", TrackID);
                 break;
+            case TrackData.DownloadStatus.PENDING:
             case TrackData.DownloadStatus.INSTALLING:
                 MessageToSend = "SongMissing";
                 break;
@@ -184,6 +185,7 @@ public class SongSelectionButton : CarouselButton
 
                             break;
 
+                        case TrackData.DownloadStatus.PENDING:
                         case TrackData.DownloadStatus.INSTALLING:
                             ProgressValue = (float)trackData.InstallProgress / 100;
                             buyButton.spriteName = "Menu_Button_Download_LoadingEffect";

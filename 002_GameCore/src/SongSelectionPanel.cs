@@ -92,7 +92,7 @@ public class SongSelectionPanel : CarouselBase
                 LastIndex = GameCore.RandomSource.Range(0, GetElementCount() - 1);
             }
         }
-        else
+        else if (this.CurrentlySelectedPlaylistTrackID == 0) // the checked slot's song stays centred
             LastIndex = 0;
 
 
@@ -180,7 +180,7 @@ public class SongSelectionPanel : CarouselBase
             if (MenuRoot)
                 MenuRoot.SendMessage("LaunchGame");
         }
-        else if (!this.firstReveal)
+        else if (!this.firstReveal && !this.isNavigating) // not when the page fades out
         {
             // Check to see if there are some new songs 
             if (MenuRoot.CurrentMenuMode == MenuRoot.MenuMode.PLAY)
@@ -319,9 +319,9 @@ public class SongSelectionPanel : CarouselBase
             {
                 CanDownload = GameCore.Singleton<GameCore.DownloadManager>.Instance.DownloadAllTracks();
             }
-
-            this.carouselState = CarouselState.NORMAL;
         }
+
+        this.carouselState = CarouselState.NORMAL;
 
 
         // Remove event
