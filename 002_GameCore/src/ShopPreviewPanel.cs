@@ -52,6 +52,14 @@ public class ShopPreviewPanel : MonoBehaviour {
 		Singleton<BillingManager>.Instance.PurchaseFailed += OnPurchaseResumed;
 	}
 	
+	// Each opening fades in again and shows the pack given by SetProductID.
+	private void OnEnable()
+	{
+		_closing = false;
+		_transition.Play(true);
+		SetInformation();
+	}
+	
 	void OnDestroy()
 	{
 		if (_transition)
@@ -299,7 +307,7 @@ public class ShopPreviewPanel : MonoBehaviour {
 		SetBuyButtonInformation();
 	}
 	
-	// The first found Downloading or Downloaded (in this order).
+	// Downloading if a track is, else to download if a track still is, else the tracks' status.
 	private TrackData.DownloadStatus CheckPackageDownloadingStatus()
 	{
 		TrackData.DownloadStatus packageDownloadingStatus = TrackData.DownloadStatus.DOWNLOADABLE;
@@ -307,7 +315,7 @@ public class ShopPreviewPanel : MonoBehaviour {
 		{
 			for (int counterTrack = 0; counterTrack < _currentAlbum.Tracks.Count; counterTrack++)
 			{
-				if(packageDownloadingStatus != _currentAlbum.Tracks[counterTrack].Status)
+				if(counterTrack == 0 || packageDownloadingStatus != TrackData.DownloadStatus.DOWNLOADABLE || _currentAlbum.Tracks[counterTrack].Status == TrackData.DownloadStatus.INSTALLING)
 				{
 					packageDownloadingStatus = _currentAlbum.Tracks[counterTrack].Status;
 					if (packageDownloadingStatus == TrackData.DownloadStatus.INSTALLING)

@@ -70,8 +70,8 @@ namespace GameCore
 			Package package;
 			if (!Packages.TryGetValue(productId, out package) || !package)
 				return false;
-			// A pack inside an owned pack (Parent) comes with it.
-			return package.PreInstall || (package.Parent && IsAlbumOwned(package.Parent.StoreProductID));
+			// A pack inside an owned pack (Parent) comes with it; a pre-installed pack is not bought.
+			return package.Parent && IsAlbumOwned(package.Parent.StoreProductID);
 		}
 
 		/// <summary>OWNED: bought (store, coins or parent pack); AVAILABLE: pre-installed;
