@@ -25,7 +25,8 @@ public class CarouselButton : MonoBehaviour
 
 	void OnClick()
 	{
-		if (!Carousel.IsCentredAtRest(Slot))
+		// Outside a carousel (a page's plain row of buttons) a click always sends.
+		if (Carousel != null && !Carousel.IsCentredAtRest(Slot))
 		{
 			Carousel.TurnTo(Slot);
 			return;

@@ -243,7 +243,7 @@ public class FullClassSelectionPanel : CarouselBase
         bool AllInstalled = true;
         for (int i = 0; i < PackageToTest.Tracks.Count; i++)
         {
-            AllInstalled = AllInstalled && (PackageToTest.Tracks[i].Status == TrackData.DownloadStatus.INSTALLED || PackageToTest.Tracks[i].Status == TrackData.DownloadStatus.PENDING);
+            AllInstalled = AllInstalled && (PackageToTest.Tracks[i].Status == TrackData.DownloadStatus.INSTALLED || PackageToTest.Tracks[i].Status == TrackData.DownloadStatus.PENDING || PackageToTest.Tracks[i].Status == TrackData.DownloadStatus.AVAILABLE);
         }
         return AllInstalled;
     }

@@ -150,13 +150,13 @@ namespace GameCore
 				DownloadCompleted();
 		}
 
-		/// <summary>The tracks of an owned pack can be downloaded (or are installed); the others are
+		/// <summary>The tracks of an owned or pre-installed pack can be downloaded (or are installed); the others are
 		/// MISSING. Pre-installed tracks stay AVAILABLE and running downloads are left alone.</summary>
 		void RefreshTracks()
 		{
 			HashSet<TrackData> owned = new HashSet<TrackData>();
 			foreach (Package package in Packages.Values)
-				if (package && IsAlbumOwned(package.StoreProductID))
+				if (package && (package.PreInstall || IsAlbumOwned(package.StoreProductID)))
 					owned.UnionWith(package.Tracks);
 			foreach (Package package in Packages.Values)
 			{
