@@ -232,7 +232,7 @@ public class StatisticsPanel : BasePanel {
 				if (Data != null) {
 					Information[i] = GetValuesFromProfileData(Data);
 				}
-				Information[i].Weight = i; //days
+				Information[i].Weight = ((int)CurrentDate.DayOfWeek + 6) % 7; // the day of the week, from Monday
 				if (CurrentDate < EarliestPanelDate) {
 					EarliestPanelDate = CurrentDate;
 				}

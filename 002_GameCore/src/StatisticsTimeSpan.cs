@@ -49,15 +49,9 @@ public class StatisticsTimeSpan : MonoBehaviour {
 	}
 
 	public void UpdateDisplayedDates() {
-		int FirstDayIndex = 0;
-		int DayIndex = 0;
-		int ArrayDivisor = 1;
 		if (bars.Length == 7) {
-			FirstDayIndex = (DateHelper.GetTodayDayOfWeek() == DayOfWeek.Monday) ? 0 : 6;
-			ArrayDivisor = 7;
 			for (int i = 0; i < bars.Length; ++i) {
-				DayIndex = (FirstDayIndex+i)%ArrayDivisor;
-				bars[i].SetLocalization(DaysOfTheWeek[DayIndex]);
+				bars[i].SetLocalization(DaysOfTheWeek[bars[i].GetHistogramValue().Weight]);
 			}
 		}
 		else if (bars.Length == 4) {

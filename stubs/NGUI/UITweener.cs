@@ -65,13 +65,15 @@ public abstract class UITweener : MonoBehaviour
 
     void Update()
     {
-        float delta = StepDelta();
         float time = Time.realtimeSinceStartup;
         if (!mStarted)
         {
             mStarted = true;
             mStartTime = time + delay;
+            // A tween (re)started counts from now, not from before it was disabled.
+            mLastTime = time;
         }
+        float delta = StepDelta();
         if (time < mStartTime)
             return;
         mAmountPerDelta = amountPerDelta;
