@@ -82,6 +82,7 @@ public class LTSPlayState : AGameState
         }
         
         if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.ShowScore();
+        Singleton<GameController>.Instance.Detector.Resume();
 	}
 	
 	public override Phase Manage()
@@ -124,6 +125,7 @@ public class LTSPlayState : AGameState
 		}   
 		
 		if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.DisplayScore(false);
+		Singleton<GameController>.Instance.Detector.Refresh(true);
 		return base.Manage();
 	}
 	
@@ -131,6 +133,7 @@ public class LTSPlayState : AGameState
 	{
         Singleton<GameController>.Instance.GetTrack().PauseTrack();
         Singleton<GameController>.Instance.GetDancer().PauseAnim();
+        Singleton<GameController>.Instance.Detector.Suspend();
 
         Track.OnTrackEnd -= OnTrackEnd;
         Track.OnBeat -= OnBeat;

@@ -90,6 +90,7 @@ public class SingleSongMode : GameMode
 			TextAsset trackAsset = (TextAsset)_trackBundle.Load("Track_" + id, typeof(TextAsset));
 			if(trackAsset == null)
 			{
+				_trackBundle = null;
 				GoBackToMenu(id);
 				yield break;
 			}

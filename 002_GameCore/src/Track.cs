@@ -94,7 +94,7 @@ public class Track : MellatroMonoBehaviour
     public void PlayTrack(bool _listen)
     {
         lAudioSource.volume = GameCore.Singleton<GameCore.AudioSettings>.Instance.GetVolume(GameCore.ChoiceKind.MUSIC);
-        lAudioSource.PlayDelayed(lAudioSource.time);
+        lAudioSource.Play();
         if (_listen)
         {
             Coroutine lWaitCoroutine = StartCoroutine("WaitTrackEnd");

@@ -30,10 +30,16 @@ public class VideoPlayState : AGameState
 	public override void Enter()
 	{
 		this.toManage = false;
+		Track.OnTrackEnd += this.OnTrackEnd;
 		
 		if(this.Hud)
 		{
 			this.Hud.DisplayHUD();
+		}
+
+		if (GameCore.Singleton<GameCore.GameController>.Instance.GetTrack() != null)
+		{
+			GameCore.Singleton<GameCore.GameController>.Instance.GetTrack().PlayTrack();
 		}
 	}
 
@@ -55,6 +61,13 @@ public class VideoPlayState : AGameState
 	// ------------------------------------------------------
 	public override void Exit()
 	{
+		if (GameCore.Singleton<GameCore.GameController>.Instance.GetTrack() != null) GameCore.Singleton<GameCore.GameController>.Instance.GetTrack().PauseTrack();
+		Track.OnTrackEnd -= this.OnTrackEnd;
+	}
 
+
+	private void OnTrackEnd()
+	{
+		this.toManage = true;
 	}
 }
