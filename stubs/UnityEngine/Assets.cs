@@ -36,11 +36,6 @@ namespace UnityEngine
             return Load(path, typeof(Object));
         }
 
-        public static T Load<T>(string path) where T : Object
-        {
-            return (T)Load(path, typeof(T));
-        }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             Object registered;
@@ -178,7 +173,6 @@ namespace UnityEngine
         public bool playOnAwake = true;
         public bool bypassEffects;
         float m_Time;
-        float m_Delay;
         bool m_Playing;
 
         public bool isPlaying { get { return m_Playing; } }
@@ -199,22 +193,7 @@ namespace UnityEngine
         {
             if (clip == null)
                 return;
-            m_Delay = 0f;
             m_Playing = true;
-        }
-
-        public void PlayDelayed(float delay)
-        {
-            Play();
-            m_Delay = delay;
-        }
-
-        public void PlayOneShot(AudioClip oneShot)
-        {
-            if (clip == null)
-                clip = oneShot;
-            if (oneShot != null)
-                Debug.Log("PlayOneShot: " + oneShot.name);
         }
 
         public void Pause() { m_Playing = false; }
@@ -229,11 +208,6 @@ namespace UnityEngine
         {
             if (!m_Playing || clip == null)
                 return;
-            if (m_Delay > 0f)
-            {
-                m_Delay -= deltaTime;
-                return;
-            }
             m_Time += deltaTime * pitch;
             if (m_Time >= clip.length)
             {
@@ -333,8 +307,6 @@ namespace UnityEngine
             AnimationState s = this[name];
             return s != null ? s.clip : null;
         }
-
-        public int GetClipCount() { return m_States.Count; }
 
         public bool Play()
         {
@@ -480,7 +452,6 @@ namespace UnityEngine
         }
 
         public Color[] GetPixels() { return (Color[])m_Pixels.Clone(); }
-        public void SetPixels(Color[] colors) { m_Pixels = (Color[])colors.Clone(); }
         public void Apply() { }
 
         internal static Texture2D FromPng(string name, byte[] data)
@@ -705,9 +676,7 @@ namespace UnityEngine
         }
 
         public void Call(string methodName, params object[] args) { Record(methodName, args); }
-        public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
         public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
-        public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return default(T); }
         public T GetStatic<T>(string fieldName) { Record(fieldName, null); return default(T); }
         public void Dispose() { }
     }

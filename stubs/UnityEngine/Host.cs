@@ -54,7 +54,6 @@ namespace UnityEngine
         internal static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> s_PendingKeys = new HashSet<KeyCode>();
         static readonly List<KeyValuePair<Object, float>> s_Destroy = new List<KeyValuePair<Object, float>>();
-        static readonly List<Tuple<MonoBehaviour, string, float>> s_Invokes = new List<Tuple<MonoBehaviour, string, float>>();
         static readonly List<AsyncOperation> s_LevelLoads = new List<AsyncOperation>();
         internal static readonly Dictionary<string, Object> s_Resources = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
@@ -82,7 +81,6 @@ namespace UnityEngine
                     DestroyNow(go);
             GameObject.s_Scene.Clear();
             s_Destroy.Clear();
-            s_Invokes.Clear();
             s_LevelLoads.Clear();
             s_Resources.Clear();
             Resources.s_Loaded.Clear();
@@ -207,7 +205,6 @@ namespace UnityEngine
             s_PendingKeys.Clear();
 
             CompleteLevelLoads();
-            RunInvokes();
             foreach (GameObject go in GameObject.s_Scene.ToArray())
             {
                 if (!go.activeInHierarchy)
@@ -460,28 +457,7 @@ namespace UnityEngine
             c.m_Destroyed = true;
         }
 
-        internal static void ScheduleInvoke(MonoBehaviour mb, string method, float when)
-        {
-            s_Invokes.Add(Tuple.Create(mb, method, when));
-        }
 
-        static void RunInvokes()
-        {
-            foreach (Tuple<MonoBehaviour, string, float> entry in s_Invokes.ToArray())
-            {
-                if (entry.Item3 > s_Time + 1e-5f)
-                    continue;
-                s_Invokes.Remove(entry);
-                if (entry.Item1 && entry.Item1.gameObject.activeInHierarchy)
-                {
-                    MethodInfo m = Messages.Find(entry.Item1.GetType(), entry.Item2, null);
-                    if (m != null)
-                        Invoke(entry.Item1, m, null);
-                }
-            }
-        }
-
-        // ---- levels ----
 
         internal static AsyncOperation RequestLevel(string name, bool additive, bool async)
         {
@@ -553,10 +529,6 @@ namespace UnityEngine
         {
             m_Seconds = seconds;
         }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
     }
 
     /// <summary>A running coroutine: nested IEnumerators are run in place, each yield waits as Unity's does.</summary>

@@ -227,11 +227,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string value)
-        {
-            return tag == value;
-        }
-
         public void SetActive(bool value)
         {
             if (m_ActiveSelf == value)
@@ -318,17 +313,6 @@ namespace UnityEngine
                     found.Add(c as T);
             foreach (Transform child in go.m_Transform.m_Children)
                 CollectInChildren(child.gameObject, includeInactive, found);
-        }
-
-        public T GetComponentInParent<T>() where T : class
-        {
-            for (Transform t = m_Transform; t != null; t = t.parent)
-            {
-                T c = t.gameObject.GetComponent<T>();
-                if (c != null)
-                    return c;
-            }
-            return null;
         }
 
         // ---- Unity 4 component shortcuts ----
@@ -460,11 +444,6 @@ namespace UnityEngine
             return null;
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             foreach (GameObject go in s_Scene)
@@ -582,8 +561,6 @@ namespace UnityEngine
             set { m_GameObject.tag = value; }
         }
 
-        public bool CompareTag(string value) { return m_GameObject.tag == value; }
-
         public T GetComponent<T>() where T : class { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
         public Component GetComponent(string type) { return m_GameObject.GetComponent(type); }
@@ -591,7 +568,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() where T : class { return m_GameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() where T : class { return m_GameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) where T : class { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
-        public T GetComponentInParent<T>() where T : class { return m_GameObject.GetComponentInParent<T>(); }
 
         public Animation animation { get { return m_GameObject.animation; } }
         public AudioSource audio { get { return m_GameObject.audio; } }
@@ -641,11 +617,6 @@ namespace UnityEngine
                 if (m_GameObject != null && m_GameObject.activeInHierarchy && m_Awoken)
                     Host.EnabledChanged(this);
             }
-        }
-
-        public bool isActiveAndEnabled
-        {
-            get { return m_Enabled && m_GameObject != null && m_GameObject.activeInHierarchy; }
         }
     }
 
@@ -705,16 +676,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in m_Coroutines.ToArray())
                 c.Stop();
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            Host.ScheduleInvoke(this, methodName, Time.time + time);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 
@@ -798,11 +759,6 @@ namespace UnityEngine
             return current;
         }
 
-        public Transform FindChild(string name)
-        {
-            return Find(name);
-        }
-
         public Vector3 localPosition
         {
             get { return m_LocalPosition; }
@@ -821,12 +777,6 @@ namespace UnityEngine
             set { m_LocalScale = value; }
         }
 
-        public Vector3 localEulerAngles
-        {
-            get { return m_LocalRotation.eulerAngles; }
-            set { m_LocalRotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale); }
@@ -836,12 +786,6 @@ namespace UnityEngine
         {
             get { return m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation; }
             set { m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value; }
-        }
-
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
         }
 
         public Vector3 position
@@ -864,28 +808,6 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(rotation) * (point - position);
             Vector3 s = lossyScale;
             return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            Vector3 dir = worldPosition - position;
-            if (dir.sqrMagnitude > 0f)
-                rotation = Quaternion.LookRotation(dir);
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            localPosition = localPosition + translation;
-        }
-
-        public void Rotate(Vector3 eulerAngles)
-        {
-            localRotation = localRotation * Quaternion.Euler(eulerAngles);
         }
     }
 
