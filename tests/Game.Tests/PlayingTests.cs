@@ -396,6 +396,7 @@ namespace Game.Tests
             Assert.Equal(new[] { 7, 3, 3 }, new[] { record.TrackId, record.Moves, record.Misses });
             Assert.InRange(record.PlayedSec, 7.9f, 8.1f);
             Assert.Equal(1, Singleton<PlaylistProvider>.Instance.GetCurrentUser().Playlist.Single(e => e.TrackId == 7).PlayCount);
+            Assert.InRange(Singleton<PlaylistProvider>.Instance.GetCurrentUser().History.Last().Duration.TotalSeconds, 7.9, 8.1);   // the whole song counted
             Assert.Equal("CamOutroGood", Camera);
 
             Until(Phase.Result);

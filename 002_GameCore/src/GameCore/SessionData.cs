@@ -25,13 +25,7 @@ namespace GameCore
 		{
 			if (CurrentRecord == null)
 				return;
-			Track track = Singleton<GameController>.Instance.GetTrack();
-			if (track != null)
-			{
-				// A clip that has played out is stopped and back at 0: it was played up to its length.
-				AudioSource audio = track.GetComponent<AudioSource>();
-				AdvanceTo(audio.isPlaying || audio.clip == null ? audio.time : audio.clip.length);
-			}
+			CatchUp();
 			records.Add(CurrentRecord);
 			if (!completedIds.Contains(CurrentRecord.TrackId))
 				completedIds.Add(CurrentRecord.TrackId);
@@ -92,6 +86,19 @@ namespace GameCore
 				AdvanceTo(track.GetComponent<AudioSource>().time);
 		}
 
+		// The played seconds up to the track's time; raised first at the track's end, so the song's
+		// whole time is counted before the end of the song is recorded.
+		void CatchUp()
+		{
+			Track track = Singleton<GameController>.Instance.GetTrack();
+			if (track != null)
+			{
+				// A clip that has played out is stopped and back at 0: it was played up to its length.
+				AudioSource audio = track.GetComponent<AudioSource>();
+				AdvanceTo(audio.isPlaying || audio.clip == null ? audio.time : audio.clip.length);
+			}
+		}
+
 		void AdvanceTo(float trackTime)
 		{
 			if (CurrentRecord != null && trackTime > lastTrackTime)
@@ -135,6 +142,7 @@ namespace GameCore
             deviceId = SystemInfo.deviceUniqueIdentifier;
             TrackEventKey.ActionTriggered += OnActionTriggered;
             Track.OnBeat += OnBeat;
+            Track.OnTrackEnd += CatchUp;
         }
         #endregion -----✄Constructeur✄-----
 
