@@ -172,23 +172,14 @@ namespace GameCore
 			DownloadNext();
 		}
 
-		static string SaveFile
-		{
-			get { return Path.Combine(Application.persistentDataPath, SaveFileName); }
-		}
-
-		// Read once per data folder.
+		// Read once.
 		void LoadStatuses()
 		{
-			string path = SaveFile;
-			if (savedFrom == path)
+			if (statusesLoaded)
 				return;
-			savedFrom = path;
-			savedStatus.Clear();
-			if (!File.Exists(path))
-				return;
-			ConfigFileReader reader = new ConfigFileReader(path);
-			if (reader.IsLoaded)
+			statusesLoaded = true;
+			ConfigFileReader reader = ConfigFileReader.Open(SaveFileName);
+			if (reader != null)
 				reader.Read(this);
 		}
 
@@ -198,13 +189,13 @@ namespace GameCore
 			foreach (TrackData t in tracks)
 				if (t)
 					savedStatus[t.ID] = t.Status;
-			TextFileWriter writer = new TextFileWriter(SaveFile);
+			TextFileWriter writer = new TextFileWriter(ConfigFileReader.SavePath(SaveFileName));
 			writer.Write(this);
 			writer.Close();
 		}
 
 		Dictionary<int, TrackData.DownloadStatus> savedStatus = new Dictionary<int, TrackData.DownloadStatus>();
-		string savedFrom;
+		bool statusesLoaded;
 		List<TrackData> queue = new List<TrackData>();
 		CoroutineScheduler host;
 

@@ -14,9 +14,9 @@ namespace GameCore
 		const float DanceMET = 6f;
 		const string IndexFile = "profiles.sav";
 
-		static string ProfilePath(int slot)
+		static string ProfileFile(int slot)
 		{
-			return Path.Combine(Application.persistentDataPath, "profile" + slot + ".sav");
+			return "profile" + slot + ".sav";
 		}
 
 		/// <summary>Every slot whose file reads; without any, a guest profile in slot 0 (not saved until UpdateUser).</summary>
@@ -26,11 +26,8 @@ namespace GameCore
 			for (int i = 0; i < profiles.Length; i++)
 			{
 				profiles[i] = null;
-				string path = ProfilePath(i);
-				if (!File.Exists(path))
-					continue;
-				ConfigFileReader reader = new ConfigFileReader(path);
-				if (!reader.IsLoaded)
+				ConfigFileReader reader = ConfigFileReader.Open(ProfileFile(i));
+				if (reader == null)
 					continue;
 				ChoreographyData profile = new ChoreographyData();
 				try
@@ -46,13 +43,9 @@ namespace GameCore
 			}
 
 			int saved = -1;
-			string indexPath = Path.Combine(Application.persistentDataPath, IndexFile);
-			if (File.Exists(indexPath))
-			{
-				ConfigFileReader reader = new ConfigFileReader(indexPath);
-				if (reader.IsLoaded)
-					saved = reader.ReadInt();
-			}
+			ConfigFileReader index = ConfigFileReader.Open(IndexFile);
+			if (index != null)
+				saved = index.ReadInt();
 			if (saved >= 0 && saved < profiles.Length && profiles[saved] != null)
 				CurrentProfileIdx = saved;
 			else
@@ -97,10 +90,10 @@ namespace GameCore
 			ChoreographyData user = GetCurrentUser();
 			if (user == null)
 				return;
-			TextFileWriter writer = new TextFileWriter(ProfilePath(CurrentProfileIdx));
+			TextFileWriter writer = new TextFileWriter(ConfigFileReader.SavePath(ProfileFile(CurrentProfileIdx)));
 			writer.Write(user);
 			writer.Close();
-			writer = new TextFileWriter(Path.Combine(Application.persistentDataPath, IndexFile));
+			writer = new TextFileWriter(ConfigFileReader.SavePath(IndexFile));
 			writer.Write(CurrentProfileIdx);
 			writer.Close();
 		}

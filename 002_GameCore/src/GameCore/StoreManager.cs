@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 
 namespace GameCore
@@ -24,7 +23,7 @@ namespace GameCore
 		HashSet<string> purchased = new HashSet<string>(); // reported by the store, asked again at each start
 		HashSet<string> freeProducts = new HashSet<string>(); // bought with coins, saved
 		HashSet<string> consumed = new HashSet<string>(); // consumed by the store after the purchase, saved
-		string loadedFrom;
+		bool loaded;
 
 		StoreManager()
 		{
@@ -177,24 +176,14 @@ namespace GameCore
 			}
 		}
 
-		static string SaveFile
-		{
-			get { return Path.Combine(Application.persistentDataPath, SaveFileName); }
-		}
-
-		// Read once per data folder.
+		// Read once.
 		void Load()
 		{
-			string path = SaveFile;
-			if (loadedFrom == path)
+			if (loaded)
 				return;
-			loadedFrom = path;
-			freeProducts.Clear();
-			consumed.Clear();
-			if (!File.Exists(path))
-				return;
-			ConfigFileReader reader = new ConfigFileReader(path);
-			if (!reader.IsLoaded)
+			loaded = true;
+			ConfigFileReader reader = ConfigFileReader.Open(SaveFileName);
+			if (reader == null)
 				return;
 			for (int i = reader.ReadInt(); i > 0; i--)
 				freeProducts.Add(reader.ReadString());
@@ -204,7 +193,7 @@ namespace GameCore
 
 		void Save()
 		{
-			TextFileWriter writer = new TextFileWriter(SaveFile);
+			TextFileWriter writer = new TextFileWriter(ConfigFileReader.SavePath(SaveFileName));
 			writer.Write(freeProducts.Count);
 			foreach (string id in freeProducts)
 				writer.Write(id);

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using UnityEngine;
 
 namespace GameCore
@@ -12,7 +11,7 @@ namespace GameCore
 		const string SaveFileName = "credits.sav";
 
 		int credits;
-		string loadedFrom;
+		bool loaded;
 		TapPointsHandler handler;
 
 		string Vic
@@ -68,29 +67,20 @@ namespace GameCore
 				CreditsObtained(credits);
 		}
 
-		static string SaveFile
-		{
-			get { return Path.Combine(Application.persistentDataPath, SaveFileName); }
-		}
-
-		// Read once per data folder.
+		// Read once.
 		void Load()
 		{
-			string path = SaveFile;
-			if (loadedFrom == path)
+			if (loaded)
 				return;
-			loadedFrom = path;
-			credits = 0;
-			if (!File.Exists(path))
-				return;
-			ConfigFileReader reader = new ConfigFileReader(path);
-			if (reader.IsLoaded)
+			loaded = true;
+			ConfigFileReader reader = ConfigFileReader.Open(SaveFileName);
+			if (reader != null)
 				credits = reader.ReadInt();
 		}
 
 		void Save()
 		{
-			TextFileWriter writer = new TextFileWriter(SaveFile);
+			TextFileWriter writer = new TextFileWriter(ConfigFileReader.SavePath(SaveFileName));
 			writer.Write(credits);
 			writer.Close();
 		}

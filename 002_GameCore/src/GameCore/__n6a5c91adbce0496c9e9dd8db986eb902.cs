@@ -95,6 +95,23 @@ namespace GameCore
 
         private string[] values;
 
+        /// <summary>The path of a save file in Application.persistentDataPath.</summary>
+        internal static string SavePath (string fileName)
+        {
+            return System.IO.Path.Combine (UnityEngine.Application.persistentDataPath, fileName);
+        }
+
+        /// <summary>The reader of a save file in Application.persistentDataPath, or null when there
+        /// is no such file or it is not a complete save file.</summary>
+        internal static ConfigFileReader Open (string fileName)
+        {
+            string path = SavePath (fileName);
+            if (!System.IO.File.Exists (path))
+                return null;
+            ConfigFileReader reader = new ConfigFileReader (path);
+            return reader.IsLoaded ? reader : null;
+        }
+
         private string Next ()
         {
             if (!IsLoaded || readIndex >= values.Length - 1)
