@@ -49,6 +49,8 @@ namespace GameCore
 		internal ScoreManager ScoreManager = new ScoreManager();
 		internal SkeletonScore skeletonScore;
 		bool replayTrack;
+		Track sceneTrack;
+		DancerBase sceneDancer;
 
 		void ResetSession()
 		{
@@ -151,17 +153,23 @@ namespace GameCore
 			return currentTrack;
 		}
 
-		/// <summary>The playing track of the game scene.</summary>
+		/// <summary>The playing track of the game scene, found again once the scene that held it is gone.</summary>
 		internal Track GetTrack()
 		{
-			return Object.FindObjectOfType<Track>();
+			if (!sceneTrack)
+				sceneTrack = Object.FindObjectOfType<Track>();
+			return sceneTrack;
 		}
 
-		/// <summary>The main dancer of the game scene (the object tagged "Dancer").</summary>
+		/// <summary>The main dancer of the game scene (the object tagged "Dancer"), found again once it is gone.</summary>
 		internal DancerBase GetDancer()
 		{
-			GameObject dancer = GameObject.FindGameObjectWithTag("Dancer");
-			return dancer != null ? dancer.GetComponent<DancerBase>() : null;
+			if (!sceneDancer)
+			{
+				GameObject dancer = GameObject.FindGameObjectWithTag("Dancer");
+				sceneDancer = dancer != null ? dancer.GetComponent<DancerBase>() : null;
+			}
+			return sceneDancer;
 		}
 
 		/// <summary>The dancer object's name, which prefixes its animations ("name@clip").</summary>
