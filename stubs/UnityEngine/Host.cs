@@ -358,18 +358,23 @@ namespace UnityEngine
                     foreach (Component c in o.m_Components.ToArray())
                     {
                         Behaviour b = c as Behaviour;
-                        if (b == null)
-                            continue;
-                        MonoBehaviour mb = b as MonoBehaviour;
-                        if (mb != null)
-                            mb.StopAllCoroutines();
-                        if (b.m_EnableCalled)
-                        {
-                            b.m_EnableCalled = false;
-                            CallScript(b, "OnDisable");
-                        }
+                        if (b != null)
+                            Disable(b);
                     }
                 }
+            }
+        }
+
+        /// <summary>A script leaving the running scene: its coroutines stop, then OnDisable if it was enabled.</summary>
+        static void Disable(Behaviour b)
+        {
+            MonoBehaviour mb = b as MonoBehaviour;
+            if (mb != null)
+                mb.StopAllCoroutines();
+            if (b.m_EnableCalled)
+            {
+                b.m_EnableCalled = false;
+                CallScript(b, "OnDisable");
             }
         }
 
@@ -443,14 +448,7 @@ namespace UnityEngine
             Behaviour b = c as Behaviour;
             if (b != null)
             {
-                MonoBehaviour mb = b as MonoBehaviour;
-                if (mb != null)
-                    mb.StopAllCoroutines();
-                if (b.m_EnableCalled)
-                {
-                    b.m_EnableCalled = false;
-                    CallScript(b, "OnDisable");
-                }
+                Disable(b);
                 if (b.m_Awoken)
                     CallScript(b, "OnDestroy");
             }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using UnityEngine;
 
 namespace GameCore
@@ -50,12 +49,6 @@ namespace GameCore
 		internal bool EnableDancerCues
 		{
 			get { return Get("EnableDancerCues", "true") == "true"; }
-		}
-
-		internal float GetFloat(string key, float fallback)
-		{
-			float value;
-			return float.TryParse(Get(key, string.Empty), NumberStyles.Float, CultureInfo.InvariantCulture, out value) ? value : fallback;
 		}
 	}
 }

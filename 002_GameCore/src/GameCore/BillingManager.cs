@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 namespace GameCore
@@ -58,12 +59,7 @@ namespace GameCore
         {
             if (productIds == null || ids == null)
                 return productIds == ids;
-            if (productIds.Length != ids.Length)
-                return false;
-            for (int i = 0; i < ids.Length; i++)
-                if (productIds[i] != ids[i])
-                    return false;
-            return true;
+            return productIds.SequenceEqual (ids);
         }
 
         // The provider asks for the products it was made with, so new ids need a new provider.

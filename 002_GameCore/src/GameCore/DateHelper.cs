@@ -15,11 +15,6 @@ namespace GameCore
 			return CultureInfo.InvariantCulture.Calendar.GetWeekOfYear(date, CalendarWeekRule.FirstFourDayWeek, DayOfWeek.Monday);
 		}
 
-		internal static DayOfWeek GetTodayDayOfWeek()
-		{
-			return DateTime.Today.DayOfWeek;
-		}
-
 		/// <summary>Monday 00:00 of the week holding the date.</summary>
 		internal static DateTime BeginningOfWeek(DateTime date)
 		{
