@@ -589,6 +589,29 @@ public class MenuTests : EngineTest
         NoErrors();
     }
 
+    [Fact]
+    public void EachSongButtonFollowsItsDownloadWithoutTheCarouselTurning()
+    {
+        Tracks();
+        Track(GameObject.Find("Trackdatabase"), 106, "Bongo", DS.DOWNLOADABLE, EVenue.NYN);
+        using TestServer server = new TestServer { Reply = q => q.EndsWith("Track_103.unity3d") ? new byte[] { 1 } : null };
+        server.Gate.Reset();
+        Singleton<AppSettings>.Instance.Load();
+        Root();
+        BasePanel main = Page<BasePanel>("MenuMain");
+        SongSelectionPanel songs = SongPage();
+        Settle();
+        main.GoToNextPage("MenuSongSelection");
+        Settle();
+        MessageBox.Answer(Status.YES);
+        Assert.Equal("MENU_SONG_DOWNLOADING", Text(Slot(songs, 2).Find("02_Intensity")));
+        Turn(songs);
+        Assert.Equal("MENU_SONG_QUEUED_DOWNLOAD", Text(Slot(songs, 2).Find("02_Intensity")));
+        server.Gate.Set();
+        Assert.True(StoreTest.Net(() => Singleton<DownloadManager>.Instance.GetTrack(106).Status == DS.DOWNLOADABLE));
+        Assert.Equal(new[] { "Menu_Button_Play", "Menu_Button_Download" }, new[] { Centre(songs, "BuySprite"), Slot(songs, 2).Find("BuySprite").GetComponent<UISprite>().spriteName });
+    }
+
     SongSelectionPanel PlaylistPage()
     {
         Tracks();

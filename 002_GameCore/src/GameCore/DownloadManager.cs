@@ -56,6 +56,7 @@ namespace GameCore
 				return false;
 			track.Status = TrackData.DownloadStatus.PENDING;
 			queue.Add(track);
+			ShowStatus(track);
 			DownloadNext();
 			return true;
 		}
@@ -150,9 +151,13 @@ namespace GameCore
 			track.InstallProgress = 1;
 			if (startedDownload != null)
 				startedDownload(track);
+			ShowStatus(track);
 			while (!www.isDone)
 			{
+				int shown = track.InstallProgress;
 				track.InstallProgress = Mathf.Clamp((int)(www.progress * 100f), 1, 99);
+				if (track.InstallProgress != shown)
+					ShowStatus(track);
 				yield return null;
 			}
 			if (www.error == null)
@@ -166,10 +171,19 @@ namespace GameCore
 				track.Status = TrackData.DownloadStatus.DOWNLOADABLE;
 			}
 			Save();
+			ShowStatus(track);
 			isDownloading = false;
 			if (finishedDownload != null)
 				finishedDownload(track);
 			DownloadNext();
+		}
+
+		// The menu page on screen redraws the track's button (not every frame: the button's spinner would stop).
+		static void ShowStatus(TrackData track)
+		{
+			GameObject page = GameObject.FindGameObjectWithTag("MenuPanel");
+			if (page)
+				page.SendMessage("OnUpdateDataBase", track, SendMessageOptions.DontRequireReceiver);
 		}
 
 		// Read once.
