@@ -63,9 +63,10 @@ public abstract class CarouselBase : BasePanel
 	{
 		InitializeElementList();
 		turning = false;
-		currentState = CarouselState.NORMAL;
+		carouselState = CarouselState.MOVING;
 		firstReveal = true;
 		UpdateMenu(SelectedButtonIndex);
+		carouselState = CarouselState.NORMAL; // the first rest is reported as every later one
 		base.OnEnable();
 	}
 

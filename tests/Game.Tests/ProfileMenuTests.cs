@@ -437,6 +437,13 @@ public class ProfileMenuTests : EngineTest
         page.SendMessage("PreviousElement");
         Host.RunFor(0.6f);
         Assert.Equal(("Locked Locked Locked Locked Locked", 0f), (medals(), page.SliderLabel.alpha));
+
+        // The medal the page opens on shows its progress without a turn.
+        Back();
+        SetUser(1);
+        Singleton<PlaylistProvider>.Instance.GetCurrentUser().Awards.OnTrackPlayed(2f, 0.5f, EVenue.NYN, true, false, false);
+        Go("MenuAchievements");
+        Assert.Equal(("2/3", 1f, 1f), (page.SliderLabel.text, page.SliderLabel.alpha, page.SliderSprites[1].alpha));
         Assert.Empty(Host.Errors);
     }
 
