@@ -32,6 +32,10 @@ public class NextSongState : AGameState
                 {
                     GameCore.Singleton<GameCore.GameController>.Instance.ElapsedTime += currData.LengthSec;
                 }
+                else if (GameCore.Singleton<GameCore.GameController>.Instance.SelectedMode == GameCore.Mode.CALORIES) // SessionLength holds kcal
+                {
+                    GameCore.Singleton<GameCore.GameController>.Instance.ElapsedTime += GameCore.Singleton<GameCore.PlaylistProvider>.Instance.BurntCalories(GameCore.Singleton<GameCore.GameController>.Instance.Session.GetPlayedSec());
+                }
                 else
                 {
                     GameCore.Singleton<GameCore.GameController>.Instance.ElapsedTime += GameCore.Singleton<GameCore.GameController>.Instance.Session.GetPlayedSec();

@@ -467,8 +467,11 @@ namespace Game.Tests
             Assert.Empty(Host.Errors);
         }
 
-        [Fact]
-        public void AClassPlaysItsSongsWhileTimeIsLeftThenRatingAndReward()
+        // A class counts seconds; one from a calorie objective counts kcal (70 kg: 0.7 kcal a 6-second song).
+        [Theory]
+        [InlineData(Mode.FULL_CLASS, 10f, 6f)]
+        [InlineData(Mode.CALORIES, 1f, 0.7f)]
+        public void AClassPlaysItsSongsWhileTimeIsLeftThenRatingAndReward(Mode mode, float length, float afterOneSong)
         {
             Serve(new Dictionary<string, byte[]> { { "Track_4.unity3d", Bundle(4, 6f, 120f, "2:34,4:34,6:34,8:34") }, { "Track_5.unity3d", Bundle(5, 6f, 120f, "2:34,4:34,6:34,8:34") } });
             AddTrack(4, true);
@@ -477,8 +480,8 @@ namespace Game.Tests
             user.TrackIDs[0] = 4;
             user.TrackIDs[1] = 5;
             user.Goal = new DurationDanceMove(0.15f, Layout.DAILY);
-            Game.SessionLength = 10f;
             Game.StartGame();
+            (Game.SelectedMode, Game.SessionLength) = (mode, length);
             Launch(Tier.Class);
 
             ToScore();
@@ -487,7 +490,7 @@ namespace Game.Tests
             Assert.Equal("CamOutroPerfect", Camera);
             Until(Phase.NextSong);
             Assert.True(hud.NextSongPanel.activeSelf);
-            Assert.Equal(6f, Game.ElapsedTime, 1);
+            Assert.Equal(afterOneSong, Game.ElapsedTime, 1);
             Press("TriggerContinue");
 
             ToScore();

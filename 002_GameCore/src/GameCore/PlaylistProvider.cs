@@ -131,7 +131,7 @@ namespace GameCore
 			}
 			float accuracy = record.Accuracy;
 			today.Duration += TimeSpan.FromSeconds(record.PlayedSec);
-			today.Calories += DanceMET * today.RawWeight * record.PlayedSec / 3600f;
+			today.Calories += BurntCalories(record.PlayedSec);
 			today.Moves += record.Moves;
 			today.Score += record.Points;
 			today.Sessions += 1;
@@ -141,6 +141,12 @@ namespace GameCore
 				user.Goal.Refresh(user.History);
 			user.Awards.OnTrackPlayed(stars, accuracy, game.Venue, newSong, game.CurrentTier == Tier.Class, game.Euphoria.CurrLevel == Outcome.EUPHORY);
 			UpdateUser();
+		}
+
+		/// <summary>The kcal the current user burns in a time danced: DanceMET * kg (of their latest day) * hours.</summary>
+		internal float BurntCalories(float playedSec)
+		{
+			return DanceMET * LastRawWeight(GetCurrentUser()) * playedSec / 3600f;
 		}
 
 		/// <summary>The weight (kg) of the latest day of the history, 0 without one.</summary>
