@@ -653,6 +653,18 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALateWindowWiderThanTheEarlyOneGradesToItsEnd()
+        {
+            // Nice from 0.2 s before to 0.5 s after, Hot to 0.35 s after: 0.4 s late, 0.3 s late, 0.55 s late, on the beat.
+            Track track = ((GameObject)Resources.Load("Track")).GetComponent<Track>();
+            (track.NiceBeforeSec, track.NiceAfterSec, track.HotAfterSec) = (0.2f, 0.5f, 0.35f);
+            PlaySong(2, 10f, 60f, "2:18,4:18,6:18,8:18");
+            ToScore();
+            Assert.True(Dance(() => State == Phase.Outro, t => null, 0.25f, t => (t >= 2.4f && t < 2.48f) || (t >= 4.26f && t < 4.34f) || (t >= 6.55f && t < 6.63f) || (t >= 7.95f && t < 8.05f)));
+            Assert.Equal(new[] { Source.Nice, Source.Hot, Source.Miss, Source.Mellatro }, grades);
+        }
+
+        [Fact]
         public void SpriteAnimationsRunOnlyWithTheirSpriteAndGaugeEventsNeedNoReceiver()
         {
             Blink sprite = new GameObject("Blinking").AddComponent<UISprite>().gameObject.AddComponent<Blink>();

@@ -37,9 +37,10 @@ namespace GameCore
         }
 
         // ------------------------------------------------------
+        // Due once the Nice window it grades has ended, and not before HitTime.
         public override bool IsDue(float time)
         {
-            return time >= HitTime;
+            return time >= Mathf.Max(HitTime, TrackEventTime + NiceAfterSec);
         }
 
         // ------------------------------------------------------
