@@ -658,7 +658,8 @@ namespace UnityEngine
     {
     }
 
-    /// <summary>The Android bridge: calls are recorded and logged; static fields read as null.</summary>
+    /// <summary>The Android bridge: calls are recorded and logged; a static field of a Java object reads as an
+    /// object standing for its value (named class.field), whose calls are recorded too; other static fields read as their default.</summary>
     public class AndroidJavaObject : IDisposable
     {
         protected readonly string m_ClassName;
@@ -677,7 +678,11 @@ namespace UnityEngine
 
         public void Call(string methodName, params object[] args) { Record(methodName, args); }
         public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
-        public T GetStatic<T>(string fieldName) { Record(fieldName, null); return default(T); }
+        public T GetStatic<T>(string fieldName)
+        {
+            Record(fieldName, null);
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(m_ClassName + "." + fieldName) : default(T);
+        }
         public void Dispose() { }
     }
 

@@ -827,7 +827,9 @@ public class CoinTests : StoreTest
 		Assert.Equal(4, reported.Last());
 
 		AdXTracking.SendAdXEvent("client", "Purchase", "0.99", "USD");
-		Assert.Equal(new[] { "com.AdX.Override.AdXOverride.OverrideInstance()" }, Host.AndroidCalls);
+		AdXTracking.SendAdXEvent("client", "Sale", "2.99", "EUR");
+		string adx = "com.AdX.Override.AdXOverride.OverrideInstance";
+		Assert.Equal(new[] { adx + "()", adx + ".sendEvent(Purchase, 0.99, USD)", adx + "()", adx + ".sendEvent(Sale, 2.99, EUR)" }, Host.AndroidCalls);
 		Assert.Empty(Host.Errors);
 	}
 }
