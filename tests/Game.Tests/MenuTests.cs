@@ -533,14 +533,11 @@ public class MenuTests : EngineTest
         NoErrors();
     }
 
-    [Fact]
-    public void DownloadsStartFromTheCarouselAndAFailedStartShowsTheConnectionError()
+    /// <summary>The song page opened with Bamba and Bongo to download: it asks to download them all.</summary>
+    SongSelectionPanel DownloadPage()
     {
         Tracks();
         Track(GameObject.Find("Trackdatabase"), 106, "Bongo", DS.DOWNLOADABLE, EVenue.NYN);
-        TcpListener server = new TcpListener(IPAddress.Loopback, 0);
-        server.Start();
-        Host.Server = server.LocalEndpoint.ToString();
         Singleton<AppSettings>.Instance.Load();
         Root();
         BasePanel main = Page<BasePanel>("MenuMain");
@@ -548,6 +545,16 @@ public class MenuTests : EngineTest
         Settle();
         main.GoToNextPage("MenuSongSelection");
         Settle();
+        return songs;
+    }
+
+    [Fact]
+    public void DownloadsStartFromTheCarouselAndAFailedStartShowsTheConnectionError()
+    {
+        TcpListener server = new TcpListener(IPAddress.Loopback, 0);
+        server.Start();
+        Host.Server = server.LocalEndpoint.ToString();
+        SongSelectionPanel songs = DownloadPage();
         Assert.Equal("SONG_SELECTION_POPUP_DOWNLOAD_ALL", MessageBox.Current.AssociatedMessage);
         Host.InternetReachability = NetworkReachability.NotReachable;
         MessageBox.Answer(Status.YES);
@@ -592,17 +599,9 @@ public class MenuTests : EngineTest
     [Fact]
     public void EachSongButtonFollowsItsDownloadWithoutTheCarouselTurning()
     {
-        Tracks();
-        Track(GameObject.Find("Trackdatabase"), 106, "Bongo", DS.DOWNLOADABLE, EVenue.NYN);
         using TestServer server = new TestServer { Reply = q => q.EndsWith("Track_103.unity3d") ? new byte[] { 1 } : null };
         server.Gate.Reset();
-        Singleton<AppSettings>.Instance.Load();
-        Root();
-        BasePanel main = Page<BasePanel>("MenuMain");
-        SongSelectionPanel songs = SongPage();
-        Settle();
-        main.GoToNextPage("MenuSongSelection");
-        Settle();
+        SongSelectionPanel songs = DownloadPage();
         MessageBox.Answer(Status.YES);
         Assert.Equal("MENU_SONG_DOWNLOADING", Text(Slot(songs, 2).Find("02_Intensity")));
         Turn(songs);
