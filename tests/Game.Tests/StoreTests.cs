@@ -656,7 +656,7 @@ public class ShopTests : StoreTest
 		Assert.Equal("3 coins", balance.text);
 		Assert.True(Net(() => get.Inactive));
 		Assert.Equal("MENU_SHOP_DOWNLOAD", buy.GetComponentInChildren<UILabel>().text);
-		Assert.Contains("/api/balance/?vic=v1&sid=s1&balance=5&last_transaction_id=t5", Server.Requests);
+		Assert.True(Net(() => Server.Requests.Contains("/api/balance/?vic=v1&sid=s1&balance=5&last_transaction_id=t5")));
 		Click(addPoints);
 		Assert.Equal(new[] { "com.trialpay.android.OfferwallActivity.openOfferwall(v1, s1)" }, Host.AndroidCalls);
 		Assert.Empty(Host.Errors);
@@ -819,7 +819,8 @@ public class CoinTests : StoreTest
 		Assert.True(Net(() => reported.Count == 3));
 		Host.Step(10);
 		Assert.Equal(new[] { 5, 7, 7 }, reported);
-		Assert.Equal(new[] { 2, 2 }, new[] { logged("connected"), Server.Requests.Count(withdraw) });
+		Assert.Equal(2, logged("connected"));
+		Assert.True(Net(() => Server.Requests.Count(withdraw) == 2));
 
 		Fresh<TapPointsManager>();
 		Singleton<TapPointsManager>.Instance.CreditsObtained += c => reported.Add(c);
