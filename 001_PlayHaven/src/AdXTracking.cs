@@ -17,7 +17,9 @@ public class AdXTracking
 		{
 			// Send event
 			overrideInstance.Call("sendEvent", eventname, valuestr, currency);
+			overrideInstance.Dispose();
 		}
+		overrideClass.Dispose();
 
     }
 }

@@ -226,14 +226,15 @@ public class MotionSkeleton
     }
 
     /// <summary>
-    /// Frees the pinned handle only when a texture exists, because the handle is allocated only
-    /// alongside it; clearing both fields lets Update build a new texture after the next Start.
+    /// Frees the pinned handle and destroys the texture only when a texture exists, because the
+    /// handle is allocated only alongside it; clearing both fields lets Update build a new texture after the next Start.
     /// </summary>
     static void ReleaseLowVideoCapture()
     {
         if (m_LowTexture != null)
         {
             m_LowPixelsHandle.Free();
+            UnityEngine.Object.Destroy(m_LowTexture);
         }
         m_LowPixels = null;
         m_LowTexture = null;
@@ -244,6 +245,7 @@ public class MotionSkeleton
         if (m_HighTexture != null)
         {
             m_HighPixelsHandle.Free();
+            UnityEngine.Object.Destroy(m_HighTexture);
         }
         m_HighPixels = null;
         m_HighTexture = null;

@@ -91,7 +91,8 @@ public class TrialpayIntegration
 	{
 		if(_pendingReq)
 			return;
-		_pendingReq = true;
+		// Only a handler's coroutine reads the reply and clears the flag.
+		_pendingReq = _handler != null;
 		_vic = vic;
 		_sid = sid;
 		

@@ -798,6 +798,8 @@ public class CoinTests : StoreTest
 	[Fact]
 	public void OfferWallBalanceIsAskedAddedAndWithdrawn()
 	{
+		TrialpayIntegration.SetCallbackHandler(null);
+		TrialpayIntegration.query("v1", "s1"); // no handler reads it: later queries still go
 		ServeBalances(5, -1, 2, 0);
 		TapPointsManager coins = Singleton<TapPointsManager>.Instance;
 		List<int> reported = new();
