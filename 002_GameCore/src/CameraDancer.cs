@@ -139,7 +139,7 @@ public class CameraDancer : MonoBehaviour
             lastTargetPosition = target.position;
         }
 
-        lastTargetPosition = Vector3.Lerp(this.lastTargetPosition, target.position, distanceDamping2 * Time.deltaTime);
+        lastTargetPosition = (damping) ? Vector3.Lerp(this.lastTargetPosition, target.position, distanceDamping2 * Time.deltaTime) : target.position;
         Vector3 lookatPoint = lastTargetPosition;
         lookatPoint.y += lookatOffset2;
 

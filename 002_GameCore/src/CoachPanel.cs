@@ -207,13 +207,13 @@ public class CoachPanel : BasePanel
     
     void OnSubmitObjective(string NewValue)
     {
-        // An empty submission leaves 0, which CheckValueValidity raises to the measure's minimum.
+        // An empty or unreadable submission leaves 0, which CheckValueValidity raises to the measure's minimum.
         baseCalorieValue = 0;
         if (NewValue != string.Empty)
         {
             if(NewValue.Length > 0)
             {
-                baseCalorieValue = int.Parse(NewValue);
+                int.TryParse(NewValue, out baseCalorieValue);
             }
         }
         CheckValueValidity();

@@ -76,9 +76,9 @@ public class FullClassSelectionButton : CarouselButton
     {
         // Takes the first pack that is not preinstalled, has the given category and has more
         // tracks than the class size; the enumeration order of Packages decides among several
-        // matches. If none matches, SetProductID is not called and CurrentPackage keeps its
-        // earlier value.
+        // matches. If none matches, SetProductID is not called and CurrentPackage stays null.
         CurrentPackageID = string.Empty;
+        CurrentPackage = null;
         foreach (var item in Singleton<StoreManager>.Instance.Packages)
         {
             if (!item.Value.PreInstall)
@@ -160,9 +160,8 @@ public class FullClassSelectionButton : CarouselButton
 
     public bool PackageBought()
     {
-        // Queries the store by the current package's product ID, so a package must have been set
-        // first.
-        bool bought = Singleton<StoreManager>.Instance.IsAlbumOwned(CurrentPackage.StoreProductID);
+        // Queries the store by the current package's product ID; no package is not bought.
+        bool bought = CurrentPackage != null && Singleton<StoreManager>.Instance.IsAlbumOwned(CurrentPackage.StoreProductID);
 
         return bought;
     }

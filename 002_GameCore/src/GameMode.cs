@@ -90,7 +90,7 @@ public abstract class GameMode : MellatroMonoBehaviour
 	{
         if (State != Phase.CALIBRATION)
         {
-            if (GetCurrentState().Pausable)
+            if (GetCurrentState() != null && GetCurrentState().Pausable)
             {
                 State = Phase.CALIBRATION;
 

@@ -142,6 +142,7 @@ public class HUDManager : MonoBehaviour
 		CueEvent.CueActivated -= OnCue;
 		Track.OnBeat -= OnBeat;
 		MotionDetector.MotionTypeChanged -= OnOutOfBounds;
+		MessageBox.OnMessageBoxResult -= SocialResultMessageResult;
 		
 		MellatroTwitterEventListener.OnPostResult -= OnTwitterResult;
 		MellatroFacebookEventListener.OnPostResult -= OnFacebookResult;

@@ -21,12 +21,12 @@ public class IntroState : AGameState
         if (Singleton<CameraDirector>.Instance.CurrentCameraName != "CamIntro")
         {
             Singleton<CameraDirector>.Instance.PlayCamera("CamIntroVenue", OnCamEnd);
+            Singleton<GameController>.Instance.GetDancer().ResumeAnim(OnCamEnd);
         }
 		else
 		{
 			Singleton<GameController>.Instance.GetDancer().ResumeAnim(OnAnimEnd);
 		}
-        Singleton<GameController>.Instance.GetDancer().ResumeAnim(OnCamEnd);
 		if(Hud)
 		{
 			Hud.RemoveDisplay(false);

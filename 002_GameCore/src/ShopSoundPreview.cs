@@ -241,9 +241,9 @@ public class ShopSoundPreview : MonoBehaviour
 			if (_currentSoundSource.isPlaying)
 			{
 				_currentSoundSource.Stop();
-				_goto = false;
-				_needToLaunchForPreview = false;
 			}
+			_goto = false;
+			_needToLaunchForPreview = false;
 		}
 	}
 }

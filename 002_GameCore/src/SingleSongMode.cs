@@ -101,7 +101,11 @@ public class SingleSongMode : GameMode
 			AssetBundleCreateRequest getAssetBundleCreateRequest = AssetBundle.CreateFromMemory(newBinaries);
 			yield return getAssetBundleCreateRequest;
 			_trackBundle = getAssetBundleCreateRequest.assetBundle;
+			if(!_trackBundle)
+				GoBackToMenu(id);
 		}
+		else
+			GoBackToMenu(id);
 	}
 	
 	protected virtual IEnumerator BuildTrack(int id)

@@ -175,13 +175,13 @@ public class SongSelectionButton : CarouselButton
                         case TrackData.DownloadStatus.INSTALLED:
                             background.color = AvailableColor;
                             buyButton.spriteName = "Menu_Button_Play";
-                            buyButton.transform.localRotation = new Quaternion(0, 0, 0, 0);
+                            buyButton.transform.localRotation = Quaternion.identity;
                             break;
 
                         case TrackData.DownloadStatus.DOWNLOADABLE:
                             ProgressValue = (float)trackData.InstallProgress / 100;
                             buyButton.spriteName = "Menu_Button_Download";
-                            buyButton.transform.localRotation = new Quaternion(0, 0, 0, 0);
+                            buyButton.transform.localRotation = Quaternion.identity;
 
                             break;
 
@@ -202,7 +202,7 @@ public class SongSelectionButton : CarouselButton
 
                         case TrackData.DownloadStatus.MISSING:
                             buyButton.spriteName = "Menu_Button_Buy";
-                            buyButton.transform.localRotation = new Quaternion(0, 0, 0, 0);
+                            buyButton.transform.localRotation = Quaternion.identity;
 
                             break;
                     }

@@ -489,7 +489,8 @@ public class StatisticsPanel : BasePanel {
 	/// </summary>
 	private void GoLeft()
 	{
-		CurrentDate = GetDateFromPanel(CurrentDate, true);
+		if (SlideTweenStatus == SlideState.Idle)
+			CurrentDate = GetDateFromPanel(CurrentDate, true);
 		Step(1);
 	}
 
@@ -498,7 +499,8 @@ public class StatisticsPanel : BasePanel {
 	/// </summary>
 	private void GoRight()
 	{
-		CurrentDate = GetDateFromPanel(CurrentDate, false);
+		if (SlideTweenStatus == SlideState.Idle)
+			CurrentDate = GetDateFromPanel(CurrentDate, false);
 		Step(2);
 	}
 

@@ -167,8 +167,8 @@ public class TrackData : MonoBehaviour {
 		Partition = new TrackEventKey[maxsize];
 		Cues  = new CueEvent[maxsize/2];
 		
+		TextReader reader = null;
 		try{
-			TextReader reader;
 			
 			if (buffer == string.Empty)
 				reader = new StreamReader (filename);
@@ -248,8 +248,10 @@ public class TrackData : MonoBehaviour {
 				}
 			}
 			
-			reader.Close();
 		}catch(Exception e){
+		}finally{
+			if (reader != null)
+				reader.Close();
 		}
 	}
 }

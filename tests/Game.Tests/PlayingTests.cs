@@ -435,6 +435,14 @@ namespace Game.Tests
             PassCalibration(true);
             Until(Phase.Intro);
             Assert.True(Host.RunUntil(() => Camera == "CamIntro"));
+            // Paused in the dancer's intro, it goes on after calibration and ends once, into the song.
+            Press(KeyCode.Escape);
+            Press("Resume");
+            PassCalibration(true);
+            Until(Phase.Intro);
+            Assert.True(Host.RunUntil(() => !Game.GetDancer().GetComponent<Animation>().isPlaying));
+            Host.Step();
+            Assert.Equal(Phase.Score, State);
 
             Assert.True(Dance(() => State == Phase.Score && Music.time > 2f, Sway));
             Host.ApplicationPause(true);   // the system suspends the game

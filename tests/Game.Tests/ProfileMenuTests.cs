@@ -152,7 +152,7 @@ public class ProfileMenuTests : EngineTest
         (UICheckbox period, UICheckbox measure, string typed, string shown)[] cases =
         {
             (daily, time, "10", "20 min"), (weekly, time, "500", "420 min"), (monthly, time, "2000", "1800 min"), (monthly, kcal, "40000", "30000 kcal"),
-            (weekly, kcal, null, "7000 kcal"), (daily, kcal, "100", "300 kcal"), (weekly, time, "400", "400 min"), (daily, time, null, "60 min"),
+            (weekly, kcal, null, "7000 kcal"), (daily, kcal, "100", "300 kcal"), (weekly, time, "400", "400 min"), (daily, time, null, "60 min"), (daily, time, "60 min", "20 min"),
         };
         foreach (var c in cases)
         {

@@ -709,6 +709,7 @@ public class ClassPageTests : StoreTest
 		Catalogue();
 		Store.EnableFreeProduct("pack.core");
 		Store.EnableFreeProduct("pack.cardio");
+		Packs["pack.banging"].Category = CORE; // no banging class: its button hides
 		Menu("MenuFullClassLong");
 		FullClassSelectionButton[] b = new FullClassSelectionButton[4];
 		UIGrid grid = null;

@@ -101,10 +101,7 @@ public class LoadingMgr : MonoBehaviour
         
         // Whenever a LoadEvent arrives, the listener updates OnlineCloseTimeIsUp, which Update
         // checks.
-        EventBus.AddListener<LoadEvent>(LoadEvent.Id, (LoadEvent data) => 
-          {
-                OnlineCloseTimeIsUp = data.IsFinished();
-          });
+        EventBus.AddListener<LoadEvent>(LoadEvent.Id, SetOnlineIsReady);
 
         if (!ShowTips)
         {
@@ -207,6 +204,11 @@ public class LoadingMgr : MonoBehaviour
     private void SetOnlineIsReady(LoadEvent Data)
     {
         OnlineCloseTimeIsUp = Data.IsFinished();
+    }
+
+    void OnDestroy()
+    {
+        EventBus.RemoveListener<LoadEvent>(LoadEvent.Id, SetOnlineIsReady);
     }
 
 	void Update () 

@@ -116,7 +116,7 @@ namespace GameCore
 		}
 		
 		public TimeRecord(TimeSpan time) {
-			hours = time.Hours;
+			hours = (int)time.TotalHours;
 			minutes = time.Minutes;
 			seconds = time.Seconds;
 		}
