@@ -227,7 +227,8 @@ public class MotionSkeleton
 
     /// <summary>
     /// Frees the pinned handle and destroys the texture only when a texture exists, because the
-    /// handle is allocated only alongside it; clearing both fields lets Update build a new texture after the next Start.
+    /// handle is allocated only alongside it; clearing both fields lets Update build a new
+    /// texture after the next Start.
     /// </summary>
     static void ReleaseLowVideoCapture()
     {
