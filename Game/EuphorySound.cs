@@ -28,7 +28,7 @@ public class EuphorySound : MonoBehaviour {
 			try{
 				if(Sounds[(int)e-1])
 				{
-					AudioUtility.setSourceAudioSettings(Sounds[(int)e-1], ChoiceKind.MUSIC);
+					AudioUtility.setSourceAudioSettings(Sounds[(int)e-1], SoundKind.MUSIC);
 					Sounds[(int)e-1].Play();
 				}
 			}catch(UnassignedReferenceException){}

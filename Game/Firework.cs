@@ -35,7 +35,7 @@ public class Firework : MonoBehaviour
             {
 			    if(m_Sound.clip != null)
 			    {
-					AudioUtility.setSourceAudioSettings(m_Sound, ChoiceKind.MUSIC);
+					AudioUtility.setSourceAudioSettings(m_Sound, SoundKind.MUSIC);
 				    m_Sound.Play();
 			    }
 		    }

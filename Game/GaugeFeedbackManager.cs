@@ -111,7 +111,7 @@ public class GaugeFeedbackManager : MonoBehaviour
 					aGaugeAudio.Stop();
 				}			
 				aGaugeAudio.clip = aSfx[(int)Type];
-				AudioUtility.setSourceAudioSettings(aGaugeAudio, ChoiceKind.Sfx);
+				AudioUtility.setSourceAudioSettings(aGaugeAudio, SoundKind.Sfx);
 				aGaugeAudio.Play();
 			}
 		}

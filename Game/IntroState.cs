@@ -48,7 +48,7 @@ public class IntroState : AGameState
 				GameObject go = GameObject.Find ("IntroSound");
 				if (go != null)
 				{
-					AudioUtility.setSourceAudioSettings(go.GetComponent<AudioSource>(), ChoiceKind.VOICE);
+					AudioUtility.setSourceAudioSettings(go.GetComponent<AudioSource>(), SoundKind.VOICE);
 					go.GetComponent<AudioSource>().Play ();		
 				}
                 _soundPlayed = true;

@@ -254,7 +254,7 @@ public class MenuRoot : MonoBehaviour
 			return;
 		previewSource.clip = clip;
 		previewSource.loop = preview;
-		AudioUtility.setSourceAudioSettings(previewSource, ChoiceKind.Preview);
+		AudioUtility.setSourceAudioSettings(previewSource, SoundKind.Preview);
 		previewSource.Play();
 	}
 
@@ -269,7 +269,7 @@ public class MenuRoot : MonoBehaviour
 	public void MuteMusic(bool mute)
 	{
 		musicMuted = mute;
-		AudioUtility.setSourceAudioSettings(musicSource, ChoiceKind.MUSIC);
+		AudioUtility.setSourceAudioSettings(musicSource, SoundKind.MUSIC);
 		if (musicMuted)
 			musicSource.mute = true;
 	}
@@ -296,7 +296,7 @@ public class MenuRoot : MonoBehaviour
 		if (previewing || (musicSource.clip == clip && musicSource.isPlaying))
 			return;
 		musicSource.clip = clip;
-		AudioUtility.setSourceAudioSettings(musicSource, ChoiceKind.MUSIC);
+		AudioUtility.setSourceAudioSettings(musicSource, SoundKind.MUSIC);
 		if (musicMuted)
 			musicSource.mute = true;
 		musicSource.Play();

@@ -55,7 +55,7 @@ public class OutroState : AGameState
 
         if (obj != null)
         {
-            GameCore.AudioUtility.setSourceAudioSettings(obj.GetComponent<AudioSource>(), GameCore.ChoiceKind.Dance);
+            GameCore.AudioUtility.setSourceAudioSettings(obj.GetComponent<AudioSource>(), GameCore.SoundKind.Dance);
             obj.GetComponent<AudioSource>().Play();
         }
 

@@ -58,7 +58,7 @@ public class ShopSoundPreview : MonoBehaviour
 				{
 					if (!_currentSoundSource.isPlaying)
 					{
-						AudioUtility.setSourceAudioSettings(_currentSoundSource, ChoiceKind.Preview);
+						AudioUtility.setSourceAudioSettings(_currentSoundSource, SoundKind.Preview);
 						_currentSoundSource.Play();
 						
 						_needToLaunchForPreview = false;

@@ -93,7 +93,7 @@ public class Track : MellatroMonoBehaviour
     // ------------------------------------------------------
     public void PlayTrack(bool _listen)
     {
-        lAudioSource.volume = GameCore.Singleton<GameCore.AudioSettings>.Instance.GetVolume(GameCore.ChoiceKind.MUSIC);
+        lAudioSource.volume = GameCore.Singleton<GameCore.AudioSettings>.Instance.GetVolume(GameCore.SoundKind.MUSIC);
         lAudioSource.Play();
         if (_listen)
         {

@@ -1,7 +1,7 @@
 namespace GameCore
 {
 	/// <summary>The medals of a profile: counters fed at the end of every song, each medal unlocked when its counter reaches its threshold.</summary>
-	public sealed class AchievementManager : IMotionListener
+	public sealed class AchievementManager : ISaveable
 	{
 		enum Counter
 		{
@@ -92,7 +92,7 @@ namespace GameCore
 			return venues;
 		}
 
-		public void OnFrameReceived(ConfigFileReader reader)
+		public void ReadFrom(ConfigFileReader reader)
 		{
 			int count = reader.ReadInt();
 			for (int i = 0; i < count; i++)
@@ -103,7 +103,7 @@ namespace GameCore
 			}
 		}
 
-		public void OnVoiceReceived(TextFileWriter writer)
+		public void WriteTo(TextFileWriter writer)
 		{
 			writer.Write(counters.Length);
 			foreach (int value in counters)

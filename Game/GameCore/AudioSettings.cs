@@ -6,12 +6,12 @@ namespace GameCore
 	/// </summary>
 	sealed class AudioSettings : Singleton<AudioSettings>
 	{
-		internal float GetVolume(ChoiceKind kind)
+		internal float GetVolume(SoundKind kind)
 		{
 			ChoreographyData user = Singleton<PlaylistProvider>.Instance.GetCurrentUser();
 			SessionState session = Singleton<SessionState>.Instance;
 			bool on;
-			if (kind == ChoiceKind.Sfx || kind == ChoiceKind.VOICE)
+			if (kind == SoundKind.Sfx || kind == SoundKind.VOICE)
 				on = user != null ? user.SoundEnabled : session.SoundOn;
 			else
 				on = user != null ? user.MusicEnabled : session.MusicOn;

@@ -5,7 +5,7 @@ namespace GameCore
 	static class AudioUtility
 	{
 		/// <summary>Gives the source the volume the player chose for that kind of sound.</summary>
-		internal static void setSourceAudioSettings(AudioSource source, ChoiceKind kind)
+		internal static void setSourceAudioSettings(AudioSource source, SoundKind kind)
 		{
 			if (source == null)
 				return;

@@ -4,11 +4,11 @@ using System.Collections.Generic;
 
 namespace GameCore
 {
-	sealed class ActivityStats : IMotionListener
+	sealed class ActivityStats : ISaveable
 	{
 		internal float TopTechniquePercentage;
 
-		public void OnFrameReceived(ConfigFileReader reader)
+		public void ReadFrom(ConfigFileReader reader)
 		{
 			TimeRecord time = new TimeRecord();
 			reader.Read(date);
@@ -22,7 +22,7 @@ namespace GameCore
 			TopTechniquePercentage = reader.ReadFloat();
 		}
 
-		public void OnVoiceReceived(TextFileWriter writer)
+		public void WriteTo(TextFileWriter writer)
 		{
 			writer.Write(date);
 			writer.Write(DurationTime);
@@ -133,16 +133,16 @@ namespace GameCore
 		}
 	}
 
-	sealed class PlaylistEntry : IMotionListener
+	sealed class PlaylistEntry : ISaveable
 	{
-		public void OnFrameReceived(ConfigFileReader reader)
+		public void ReadFrom(ConfigFileReader reader)
 		{
 			trackId = reader.ReadInt();
 			playCount = reader.ReadInt();
 			score = reader.ReadFloat();
 		}
 
-		public void OnVoiceReceived(TextFileWriter writer)
+		public void WriteTo(TextFileWriter writer)
 		{
 			writer.Write(trackId);
 			writer.Write(playCount);
@@ -176,7 +176,7 @@ namespace GameCore
 		}
 	}
 
-	sealed class ChoreographyData : IMotionListener
+	sealed class ChoreographyData : ISaveable
 	{
 		internal int[] TrackIDs = new int[16];
 		internal bool SocialSharingActivated = true;
@@ -261,7 +261,7 @@ namespace GameCore
 		}
 
 		/// <summary>The objective is preceded by its Kind, or -1 for none.</summary>
-		public void OnFrameReceived(ConfigFileReader reader)
+		public void ReadFrom(ConfigFileReader reader)
 		{
 			DateRecord birth = new DateRecord();
 			name = reader.ReadString();
@@ -310,7 +310,7 @@ namespace GameCore
 			SocialSharingActivated = reader.ReadBool();
 		}
 
-		public void OnVoiceReceived(TextFileWriter writer)
+		public void WriteTo(TextFileWriter writer)
 		{
 			writer.Write(name);
 			writer.Write((int)gender);

@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace GameCore
 {
-	public abstract partial class DanceMove : IMotionListener
+	public abstract partial class DanceMove : ISaveable
 	{
 		/// <summary>The current day, week (from Monday) or month; the deadline is the start of the next one.</summary>
 		void UpdateDates()
@@ -64,7 +64,7 @@ namespace GameCore
 		}
 
 		/// <summary>The subclass is not written: the owner writes Kind before the objective.</summary>
-		public void OnFrameReceived(ConfigFileReader reader)
+		public void ReadFrom(ConfigFileReader reader)
 		{
 			DateRecord date = new DateRecord();
 			Length = (Layout)reader.ReadInt();
@@ -77,7 +77,7 @@ namespace GameCore
 			Progress = reader.ReadFloat();
 		}
 
-		public void OnVoiceReceived(TextFileWriter writer)
+		public void WriteTo(TextFileWriter writer)
 		{
 			writer.Write((int)Length);
 			writer.Write(new DateRecord(StartDate));

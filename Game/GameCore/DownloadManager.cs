@@ -5,7 +5,7 @@ using UnityEngine;
 
 namespace GameCore
 {
-	sealed class DownloadManager: Singleton<DownloadManager>, IMotionListener
+	sealed class DownloadManager: Singleton<DownloadManager>, ISaveable
 	{
 		const string SaveFileName = "downloads.sav";
 
@@ -94,7 +94,7 @@ namespace GameCore
 			Save();
 		}
 
-		public void OnFrameReceived(ConfigFileReader reader)
+		public void ReadFrom(ConfigFileReader reader)
 		{
 			savedStatus.Clear();
 			for (int i = reader.ReadInt(); i > 0; i--)
@@ -104,7 +104,7 @@ namespace GameCore
 			}
 		}
 
-		public void OnVoiceReceived(TextFileWriter writer)
+		public void WriteTo(TextFileWriter writer)
 		{
 			writer.Write(savedStatus.Count);
 			foreach (KeyValuePair<int, TrackData.DownloadStatus> item in savedStatus)

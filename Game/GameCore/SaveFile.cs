@@ -149,9 +149,9 @@ namespace GameCore
         }
 
         /// <summary>Reads an object's fields into it.</summary>
-        public void Read (IMotionListener target)
+        public void Read (ISaveable target)
         {
-            target.OnFrameReceived (this);
+            target.ReadFrom (this);
         }
     }
 
@@ -194,9 +194,9 @@ namespace GameCore
         }
 
         /// <summary>Writes an object's fields.</summary>
-        public void Write (IMotionListener source)
+        public void Write (ISaveable source)
         {
-            source.OnVoiceReceived (this);
+            source.WriteTo (this);
         }
 
         /// <summary>Writes the encoded file and closes it.</summary>

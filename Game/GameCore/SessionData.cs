@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace GameCore
 {
-    internal sealed class SessionData : IMotionListener
+    internal sealed class SessionData : ISaveable
     {
 		internal SessionRecord CurrentRecord;
 		/// <summary>Mellatro grades in a row that earn a surprise fan.</summary>
@@ -106,7 +106,7 @@ namespace GameCore
 			lastTrackTime = trackTime;
 		}
 
-		public void OnFrameReceived(ConfigFileReader reader)
+		public void ReadFrom(ConfigFileReader reader)
 		{
 			deviceId = reader.ReadString();
 			records = new List<SessionRecord>();
@@ -123,7 +123,7 @@ namespace GameCore
 				completedIds.Add(reader.ReadInt());
 		}
 
-		public void OnVoiceReceived(TextFileWriter writer)
+		public void WriteTo(TextFileWriter writer)
 		{
 			writer.Write(deviceId);
 			writer.Write(records.Count);

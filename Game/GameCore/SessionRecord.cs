@@ -1,7 +1,7 @@
 namespace GameCore
 {
 	/// <summary>What the player did during one track.</summary>
-	sealed class SessionRecord : IMotionListener
+	sealed class SessionRecord : ISaveable
 	{
 		internal int TrackId;
 		internal float PlayedSec;
@@ -19,7 +19,7 @@ namespace GameCore
 			get { return Moves + Misses == 0 ? 0f : Points / (3f * (Moves + Misses)); }
 		}
 
-		public void OnFrameReceived(ConfigFileReader reader)
+		public void ReadFrom(ConfigFileReader reader)
 		{
 			TrackId = reader.ReadInt();
 			PlayedSec = reader.ReadFloat();
@@ -29,7 +29,7 @@ namespace GameCore
 			BestMellatroRun = reader.ReadInt();
 		}
 
-		public void OnVoiceReceived(TextFileWriter writer)
+		public void WriteTo(TextFileWriter writer)
 		{
 			writer.Write(TrackId);
 			writer.Write(PlayedSec);

@@ -42,7 +42,7 @@ namespace GameCore
 		Positive
 	}
 
-	public enum ChoiceKind
+	public enum SoundKind
 	{
 		Invalid = -1,
 		MUSIC,
@@ -142,11 +142,11 @@ namespace GameCore
 		Mellatro
 	}
 
-	public interface IMotionListener
+	public interface ISaveable
 	{
-		void OnFrameReceived(ConfigFileReader reader);
+		void ReadFrom(ConfigFileReader reader);
 
-		void OnVoiceReceived(TextFileWriter writer);
+		void WriteTo(TextFileWriter writer);
 	}
 
 	public struct Profile

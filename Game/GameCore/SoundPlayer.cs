@@ -40,7 +40,7 @@ namespace GameCore
 			AudioSource source = sources[nextSource];
 			nextSource = (nextSource + 1) % sources.Length;
 			source.clip = clip;
-			AudioUtility.setSourceAudioSettings(source, ChoiceKind.Sfx);
+			AudioUtility.setSourceAudioSettings(source, SoundKind.Sfx);
 			source.Play();
 		}
 	}

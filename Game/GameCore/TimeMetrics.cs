@@ -3,7 +3,7 @@ using System;
 
 namespace GameCore
 {
-	public sealed partial class DateRecord : IMotionListener
+	public sealed partial class DateRecord : ISaveable
 	{
 		public void Set(DateTime date)
 		{
@@ -20,7 +20,7 @@ namespace GameCore
 			return new DateTime(record.year, record.month, record.day, record.hour, record.minute, record.second);
 		}
 
-		public void OnFrameReceived(ConfigFileReader reader)
+		public void ReadFrom(ConfigFileReader reader)
 		{
 			day = reader.ReadInt();
 			month = reader.ReadInt();
@@ -30,7 +30,7 @@ namespace GameCore
 			second = reader.ReadInt();
 		}
 
-		public void OnVoiceReceived(TextFileWriter writer)
+		public void WriteTo(TextFileWriter writer)
 		{
 			writer.Write(day);
 			writer.Write(month);
@@ -86,21 +86,21 @@ namespace GameCore
 		}
 	}
 	
-	public sealed class TimeRecord: IMotionListener
+	public sealed class TimeRecord: ISaveable
 	{
 		public static TimeSpan ToTimeSpan(TimeRecord record)
 		{
 			return new TimeSpan(record.hours, record.minutes, record.seconds);
 		}
 
-		public void OnFrameReceived(ConfigFileReader reader)
+		public void ReadFrom(ConfigFileReader reader)
 		{
 			hours = reader.ReadInt();
 			minutes = reader.ReadInt();
 			seconds = reader.ReadInt();
 		}
 
-		public void OnVoiceReceived(TextFileWriter writer)
+		public void WriteTo(TextFileWriter writer)
 		{
 			writer.Write(hours);
 			writer.Write(minutes);

@@ -23,7 +23,7 @@ static class Profiles
 
     public static string PathOf(string file) { return Path.Combine(Application.persistentDataPath, file); }
 
-    public static void Save(string file, IMotionListener data)
+    public static void Save(string file, ISaveable data)
     {
         TextFileWriter writer = new TextFileWriter(PathOf(file));
         writer.Write(data);
