@@ -37,9 +37,9 @@ public class AchievementsSelectionButton : CarouselButton
 			achMgr = profile.Awards;
         if (achMgr != null && achMgr.IsAchievementUnlocked(AchievementEnum))
         {
-            if (GameCore.Clock.AchievementTracks.ContainsKey(AchievementEnum))
+            if (GameCore.Clock.AchievementSprites.ContainsKey(AchievementEnum))
             {
-                _Background.spriteName = GameCore.Clock.AchievementTracks[AchievementEnum];
+                _Background.spriteName = GameCore.Clock.AchievementSprites[AchievementEnum];
             }
         }
         else

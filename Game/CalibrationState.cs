@@ -11,7 +11,7 @@ public class CalibrationState : AGameState
 	private bool _isWarmingUp = true;
     private float _warmUpTime = 1.0f;
 
-	private GameObject _haloVenue;
+	private GameObject _dancer;
 	
 	public override Phase state
 	{
@@ -31,8 +31,8 @@ public class CalibrationState : AGameState
         _validated = false;
         MotionSkeleton.EnableHighPreview(true);
 
-		_haloVenue = Singleton<GameController>.Instance.GetDancer().gameObject;
-		Renderer [] allRenderers = _haloVenue.GetComponentsInChildren<Renderer>();
+		_dancer = Singleton<GameController>.Instance.GetDancer().gameObject;
+		Renderer [] allRenderers = _dancer.GetComponentsInChildren<Renderer>();
 		foreach (Renderer r in allRenderers) {
 			r.enabled = false;
 		} 
@@ -78,8 +78,8 @@ public class CalibrationState : AGameState
 		if (Singleton<GameController>.Instance.skeletonScore != null) Singleton<GameController>.Instance.skeletonScore.ResetSkeletonScore();
         MotionSkeleton.EnableHighPreview(false);
 
-		_haloVenue = Singleton<GameController>.Instance.GetDancer().gameObject;
-		Renderer [] allRenderers = _haloVenue.GetComponentsInChildren<Renderer>();
+		_dancer = Singleton<GameController>.Instance.GetDancer().gameObject;
+		Renderer [] allRenderers = _dancer.GetComponentsInChildren<Renderer>();
 		foreach (Renderer r in allRenderers) {
 			r.enabled = true;
 		} 

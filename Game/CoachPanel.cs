@@ -44,11 +44,11 @@ public class CoachPanel : BasePanel
     /// </summary>
     int minCalorieValue = 300;
     int minTimeValue = 20;
-    int minHourlyValue = 60;
-    int minDailyCalories = 1000;
-	int minDaysInWeek = 1;
-	int minDaysInMonth = 7;
-	int minWeeksInMonth = 30;
+    int maxDailyMinutes = 60;
+    int maxDailyCalories = 1000;
+	int daysInDay = 1;
+	int daysInWeek = 7;
+	int daysInMonth = 30;
     DanceMove pickedObjective;
     
     public GameObject StartObject;
@@ -113,20 +113,18 @@ public class CoachPanel : BasePanel
         int minValue = 0;
         
         // retrieve the correct factor
-        int daysPerWeek = minDaysInWeek;
-        // The factor is 1 for daily, 7 for weekly and 30 for monthly, taken from the fields as
-        // named.
-        if(ObjectiveType == Layout.WEEKLY) daysPerWeek = minDaysInMonth; else if(ObjectiveType == Layout.MONTHLY) daysPerWeek = minWeeksInMonth;
+        int daysInPeriod = daysInDay;
+        if(ObjectiveType == Layout.WEEKLY) daysInPeriod = daysInWeek; else if(ObjectiveType == Layout.MONTHLY) daysInPeriod = daysInMonth;
         
         // limit the max and min values of the objective
         if(LimitType == Mode.TIME)
         {
-			maxValue = minHourlyValue * daysPerWeek;
+			maxValue = maxDailyMinutes * daysInPeriod;
             minValue = minTimeValue;
         }
         else if(LimitType == Mode.CALORIES)
         {
-			maxValue = minDailyCalories * daysPerWeek;
+			maxValue = maxDailyCalories * daysInPeriod;
             minValue = minCalorieValue;
         }
         
@@ -333,7 +331,7 @@ public class CoachPanel : BasePanel
             // generate objective
             if(LimitType == Mode.TIME)
             {
-                pickedObjective = new DurationDanceMove((float)baseCalorieValue,ObjectiveType);
+                pickedObjective = new DurationDanceMove(baseCalorieValue,ObjectiveType);
                 // Time targets are stored as minutes times 60, e.g. 30 minutes gives 1800; calorie
                 // targets are stored unchanged.
                 Singleton<GameController>.Instance.SessionLength = 60f * baseCalorieValue;
@@ -341,7 +339,7 @@ public class CoachPanel : BasePanel
             }
             else
             {
-                pickedObjective = new AmountDanceMove((float)baseCalorieValue,ObjectiveType);
+                pickedObjective = new AmountDanceMove(baseCalorieValue,ObjectiveType);
                 Singleton<GameController>.Instance.SessionLength = baseCalorieValue;
                 Singleton<GameController>.Instance.SelectedMode = Mode.CALORIES;
             }

@@ -19,7 +19,7 @@ public class DisclaimerPage : MonoBehaviour
 	#region MonoBehaviour
 	void Awake()
 	{
-		TweenAlpha trigger = gameObject.AddComponent<TweenAlpha>();
+		gameObject.AddComponent<TweenAlpha>();
 		
 		disappearTweenAlpha = GetComponent<TweenAlpha>();
 		disappearTweenAlpha.from = 1;

@@ -109,13 +109,12 @@ public class FullClassLongPanel : BasePanel
         if (Result == Status.OK)
         {
             Package correspondingPackage = Singleton<StoreManager>.Instance.Packages[LastPackageIDClicked];
-            foreach (TrackData package in correspondingPackage.Tracks)
+            foreach (TrackData track in correspondingPackage.Tracks)
             {
-                if (package.Status != TrackData.DownloadStatus.INSTALLED && package.Status != TrackData.DownloadStatus.PENDING)
+                if (track.Status != TrackData.DownloadStatus.INSTALLED && track.Status != TrackData.DownloadStatus.PENDING)
                 {
-                    // Tracks that are already installed or pending are skipped, and the start
-                    // result is not used.
-                    bool Started = Singleton<DownloadManager>.Instance.CheckAndDownloadTrack(package);
+                    // Tracks that are already installed or pending are skipped.
+                    Singleton<DownloadManager>.Instance.CheckAndDownloadTrack(track);
                 }
             }
         }

@@ -259,7 +259,7 @@ public class FullClassSelectionPanel : CarouselBase
             {
                 if (correspondingPackage.Tracks[i].Status != TrackData.DownloadStatus.INSTALLED && correspondingPackage.Tracks[i].Status != TrackData.DownloadStatus.PENDING)
                 {
-                    bool Started = Singleton<DownloadManager>.Instance.CheckAndDownloadTrack(correspondingPackage.Tracks[i]);
+                    Singleton<DownloadManager>.Instance.CheckAndDownloadTrack(correspondingPackage.Tracks[i]);
                 }
             }
         }

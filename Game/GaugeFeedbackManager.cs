@@ -97,7 +97,7 @@ public class GaugeFeedbackManager : MonoBehaviour
                 {
                     anim2.Stop();
                 }	
-                bool Result = anim2.Play();
+                anim2.Play();
             }
 		}
 		

@@ -615,15 +615,15 @@ public class HUDManager : MonoBehaviour
 	{
 		MenuSound.Init(gameObject, 1);
 
-		MenuSound.AddMenuSfx(Clock.ButtonValidation);
+		MenuSound.AddMenuSfx(Clock.GameSounds);
 		
 		if (Singleton<GameController>.Instance.CurrentTier == Tier.Class)
 		{
-			MenuSound.AddMenuSfx(Clock.CalibrationSuccessFull);
+			MenuSound.AddMenuSfx(Clock.HighlightSounds);
 		}
 		else
 		{
-			MenuSound.AddMenuSfx(Clock.CalibrationSuccessLong);
+			MenuSound.AddMenuSfx(Clock.HighlightAndTutoSounds);
 		}
 	}
 	

@@ -21,8 +21,8 @@ public class LTSPlayState : AGameState
 	private float _speedPress;
 	
 	private AudioClip[] _trackList = new AudioClip[ 4 ];
-	private TextAsset[] _slowFileList = new TextAsset[ 16 ];
 	private TextAsset[] _fastFileList = new TextAsset[ 16 ];
+	private TextAsset[] _slowFileList = new TextAsset[ 16 ];
 	
 	public void OnLoad()
 	{
@@ -31,10 +31,10 @@ public class LTSPlayState : AGameState
 		_trackList[2] = (AudioClip)Resources.Load("Tutorial_Cumbia");
 		_trackList[3] = (AudioClip)Resources.Load("Tutorial_Reggaeton");
 		
-		for(int i = 0; i < 16 ; ++i)
+		for(int i = 0; i < _nbSteps ; ++i)
 		{
-			_slowFileList[i] = (TextAsset)Resources.Load("Tutorial_"+((Steps)i).ToString()+"_Fast");
-			_fastFileList[i] = (TextAsset)Resources.Load("Tutorial_"+((Steps)i).ToString()+"_Slow");
+			_fastFileList[i] = (TextAsset)Resources.Load("Tutorial_"+((Steps)i).ToString()+"_Fast");
+			_slowFileList[i] = (TextAsset)Resources.Load("Tutorial_"+((Steps)i).ToString()+"_Slow");
 		}
 	}
 	
@@ -174,13 +174,13 @@ public class LTSPlayState : AGameState
             PlayAnim(_actualStep, _actualSpeed);
 
             TextAsset annotationFile = null;
-            if ((int)_actualSpeed == 0)
+            if (_actualSpeed == Speed.Fast)
             {
-                annotationFile = _slowFileList[(int)_actualStep];
+                annotationFile = _fastFileList[(int)_actualStep];
             }
             else
             {
-                annotationFile = _fastFileList[(int)_actualStep];
+                annotationFile = _slowFileList[(int)_actualStep];
             }
 			
 			if(annotationFile != null)
@@ -193,7 +193,7 @@ public class LTSPlayState : AGameState
 			
             _needToChangeMode = false;
 
-            AsyncOperation async = Resources.UnloadUnusedAssets();
+            Resources.UnloadUnusedAssets();
         }
 
         if (Hud)

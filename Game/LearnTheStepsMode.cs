@@ -23,9 +23,9 @@ public class LearnTheStepsMode : GameMode
     {
         base.PostLoadStart();
 
-        Singleton<CameraDirector>.Instance.ResetVpInitialized();
+        Singleton<CameraDirector>.Instance.ForgetCameras();
 
-        bool result = Singleton<CameraDirector>.Instance.SetMicVoicePortOnGameMode("Main Camera", false);
+        Singleton<CameraDirector>.Instance.SelectCamera("Main Camera", false);
     }
 
     protected override IEnumerator Load()

@@ -49,7 +49,7 @@ public class OutroState : AGameState
         }
 
         GameCore.Singleton<GameCore.GameController>.Instance.GetDancer().PlayAnim(outroAnim, this.OnAnimEnd);
-        bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("Cam" + outroAnim);
+        GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("Cam" + outroAnim);
 
         GameObject obj = GameObject.Find("OutroSound");
 
@@ -77,7 +77,7 @@ public class OutroState : AGameState
 	{
 		if(this.toManage)
 		{
-			bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("CamOutroVenue");
+			GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("CamOutroVenue");
 			return GameCore.Phase.NextSong;
 		}
 		else

@@ -41,7 +41,7 @@ public class PlayState : AGameState
 
         if (GameCore.Singleton<GameCore.CameraDirector>.Instance.CurrentCameraName != "CamEuphoria")
         {
-            bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("Main Camera");
+            GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("Main Camera");
         }
 
         if (GameCore.Singleton<GameCore.GameController>.Instance.GetTrack() != null)
@@ -120,7 +120,7 @@ public class PlayState : AGameState
     {
         if (pEuphory == GameCore.Outcome.EUPHORY)
         {
-            bool _loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("CamEuphoria", this.OnDummy);
+            GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("CamEuphoria", this.OnDummy);
             if (pIsUp)
             {
                 if (!RenderSettings.fog)
@@ -145,7 +145,7 @@ public class PlayState : AGameState
 
             RenderSettings.fog = false;
 
-            bool loaded = GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("Main Camera");
+            GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("Main Camera");
         }
     }
 

@@ -47,29 +47,29 @@ public class ResultState : AGameState
 		{
 			GameCore.Phase action = GameCore.Phase.TrackList;
 			
-			GameCore.ChoreographyData class_event = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentChoreography();
+			GameCore.ChoreographyData user = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentChoreography();
             GameCore.Singleton<GameCore.GameController>.Instance.IsLevelUp = false;
             
-            if (class_event != null)
+            if (user != null)
             {
                 bool isFeaturedFan = false;
-                if (class_event.FeaturedMove != null)
+                if (user.Awards != null)
                 {
-                    isFeaturedFan = (class_event.FeaturedMove != null && class_event.FeaturedMove.IsFeatured == true);
+                    isFeaturedFan = (user.Awards != null && user.Awards.IsFeatured == true);
                 }
                 
                 bool isSupriseFan = GameCore.Singleton<GameCore.GameController>.Instance.Session.GetSurpriseFanRatio() >= 1.0f ? true : false;
                 
                 // Es un evento de levelup y ha llegado a cierto score?
-                if (class_event.Goal.IsCompleted() || isFeaturedFan || isSupriseFan)
+                if (user.Goal.IsCompleted() || isFeaturedFan || isSupriseFan)
                 {
 			        action = GameCore.Phase.Reward;
 			        GameCore.Singleton<GameCore.GameController>.Instance.IsLevelUp = true;		
 			    }
 			    
 			    int randomValue = Random.Range(0, 5);
-			    var isAsolShow = class_event.SocialSharingActivated  && (((GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.Class) || randomValue < 1));
-			    if (isAsolShow)
+			    var showRating = user.SocialSharingActivated  && (((GameCore.Singleton<GameCore.GameController>.Instance.CurrentTier == GameCore.Tier.Class) || randomValue < 1));
+			    if (showRating)
 			    {
 			        action = GameCore.Phase.Rating;
 			    }

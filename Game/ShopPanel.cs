@@ -298,8 +298,8 @@ public class ShopPanel : BasePanel
 	{
 		if (!_seePackFromPlayHaven)
 		{
-			PlayHavenContentRequester toto = GetComponent<PlayHavenContentRequester>();
-			toto.Request();
+			PlayHavenContentRequester requester = GetComponent<PlayHavenContentRequester>();
+			requester.Request();
 		}
 		_seePackFromPlayHaven = false;
 		

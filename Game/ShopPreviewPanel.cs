@@ -122,7 +122,7 @@ public class ShopPreviewPanel : MonoBehaviour {
 			{
 				foreach (TrackData oneTrack in _currentAlbum.Tracks)
 				{
-					bool result = Singleton<DownloadManager>.Instance.CheckAndDownloadTrack(oneTrack);
+					Singleton<DownloadManager>.Instance.CheckAndDownloadTrack(oneTrack);
 				}
 			}
 		}
@@ -283,11 +283,11 @@ public class ShopPreviewPanel : MonoBehaviour {
 
 	private void PlaySound(string Sound)
 	{
-		GameObject fancyController =  GameObject.Find("MenuRoot");
+		GameObject menuRoot =  GameObject.Find("MenuRoot");
 
-        if (fancyController)
+        if (menuRoot)
         {
-            fancyController.SendMessage("PlaySound", Sound);
+            menuRoot.SendMessage("PlaySound", Sound);
         }
 	}
 	

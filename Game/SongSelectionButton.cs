@@ -63,8 +63,7 @@ public class SongSelectionButton : CarouselButton
 
                 if (buyButton)
                 {
-                    Quaternion NewRotation = new Quaternion();
-                    NewRotation = Quaternion.AngleAxis(rotation, new Vector3(0.0f, 0.0f, 1.0f));
+                    Quaternion NewRotation = Quaternion.AngleAxis(rotation, new Vector3(0.0f, 0.0f, 1.0f));
                     buyButton.transform.rotation = NewRotation;
                 }
                 CurrentIntervalTime = 0;

@@ -97,7 +97,7 @@ public class Track : MellatroMonoBehaviour
         lAudioSource.Play();
         if (_listen)
         {
-            Coroutine lWaitCoroutine = StartCoroutine("WaitTrackEnd");
+            StartCoroutine("WaitTrackEnd");
         }
 
         mPausedFromCode = false;

@@ -127,7 +127,7 @@ public class TrackData : MonoBehaviour {
 	}
 	
 	void OnEnable() {
-		bool ret = Singleton<DownloadManager>.Instance.Register(this);
+		Singleton<DownloadManager>.Instance.Register(this);
 	}
 	
 	// Use this for initialization

@@ -183,9 +183,6 @@ namespace GameCore
 		/// <summary>A profile is registered once it has a name; the guest profile has none.</summary>
 		internal bool isRegistered { get { return !string.IsNullOrEmpty(name); } }
 
-		/// <summary>The medals, whose IsFeatured tells a medal came with the last song.</summary>
-		internal AchievementManager FeaturedMove { get { return awards; } }
-
 		/// <summary>The current user's units; metric without a user.</summary>
 		internal static bool IsMetric()
 		{

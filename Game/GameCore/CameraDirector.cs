@@ -66,13 +66,13 @@ namespace GameCore
 		/// <summary>A game scene has loaded: forget the previous scene's cameras and know this one's.</summary>
 		internal void OnLoadingEnd()
 		{
-			ResetVpInitialized();
+			ForgetCameras();
 			foreach (string cameraName in SceneCameras)
 				Find(cameraName);
 		}
 
 		/// <summary>Forgets the cameras and the current camera, as when a new scene starts.</summary>
-		internal void ResetVpInitialized()
+		internal void ForgetCameras()
 		{
 			cameras.Clear();
 			current = null;
@@ -80,10 +80,10 @@ namespace GameCore
 			currentLoop = false;
 		}
 
-		/// <summary>Makes the named camera the current one; its move plays only when `on`. False when there is no such camera.</summary>
-		internal bool SetMicVoicePortOnGameMode(string mode, bool on)
+		/// <summary>Makes the named camera the current one; its move plays only when `animate`. False when there is no such camera.</summary>
+		internal bool SelectCamera(string cameraName, bool animate)
 		{
-			return Play(mode, false, on, null);
+			return Play(cameraName, false, animate, null);
 		}
 
 		bool Play(string cameraName, bool loop, bool animate, Action onEnd)

@@ -5,7 +5,7 @@ namespace GameCore
 {
 	sealed class Clock
 	{
-		internal static Dictionary<Achievement, string> AchievementTracks;
+		internal static Dictionary<Achievement, string> AchievementSprites;
 		internal static Dictionary<string, string> MenuSounds;
 
 		internal static Dictionary<string, string> GameSounds;
@@ -16,14 +16,8 @@ namespace GameCore
 
 		internal static Dictionary<string, string> OtherSounds;
 
-		/// <summary>Sounds of the in-game buttons.</summary>
-		internal static Dictionary<string, string> ButtonValidation;
-
-		/// <summary>In-game highlights of a class.</summary>
-		internal static Dictionary<string, string> CalibrationSuccessFull;
-
 		/// <summary>In-game highlights of a song or a lesson, with the tutorial sounds.</summary>
-		internal static Dictionary<string, string> CalibrationSuccessLong;
+		internal static Dictionary<string, string> HighlightAndTutoSounds;
 
 		/// <summary>The current time in seconds.</summary>
 		internal static float GetTime()
@@ -62,7 +56,7 @@ namespace GameCore
 			dictionary.Add(Achievement.MellatroHeat, "Menu_Medal_MellatroHeat_Bronze");
 			dictionary.Add(Achievement.MellatroFire, "Menu_Medal_MellatroFire_Silver");
 			dictionary.Add(Achievement.MellatroInferno, "Menu_Medal_MellatroInferno_Gold");
-			AchievementTracks = dictionary;
+			AchievementSprites = dictionary;
 
 			MenuSounds = new Dictionary<string, string>
 			{
@@ -108,11 +102,9 @@ namespace GameCore
 
 			};
 
-			ButtonValidation = GameSounds;
-			CalibrationSuccessFull = HighlightSounds;
-			CalibrationSuccessLong = new Dictionary<string, string>(HighlightSounds);
+			HighlightAndTutoSounds = new Dictionary<string, string>(HighlightSounds);
 			foreach (KeyValuePair<string, string> sound in TutoSounds)
-				CalibrationSuccessLong.Add(sound.Key, sound.Value);
+				HighlightAndTutoSounds.Add(sound.Key, sound.Value);
 		}
 	}
 }

@@ -38,8 +38,7 @@ namespace GameCore
 				// by value loads again.
 				if(obj == null)
 				{
-					Object obj_tmp = Resources.Load(keyFont);
-					obj = obj_tmp as GameObject;
+					obj = Resources.Load(keyFont) as GameObject;
 				}
 				
 				// Null if the resource is missing or has no UIFont.

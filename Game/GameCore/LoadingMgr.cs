@@ -192,7 +192,7 @@ public class LoadingMgr : MonoBehaviour
         // in progress.
         TimeToKill = float.MinValue;
         AO = null;
-        Coroutine Corrutina = StartCoroutine(StartLoading());
+        StartCoroutine(StartLoading());
     }
 
     IEnumerator StartLoading()
