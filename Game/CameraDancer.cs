@@ -50,32 +50,32 @@ public class CameraDancer : MonoBehaviour
         TrackEventKey.ActionTriggered -= OnActionScore;
 	}
 
-	void OnEuphoryChange(Outcome pEuphory, bool pIsUp)
+	void OnEuphoryChange(EuphoryLevel pEuphory, bool pIsUp)
 	{
 		bool wasEuphory = false;
 		if (cameraStateType == CameraState.Suspended
-			&& pEuphory != Outcome.EUPHORY)
+			&& pEuphory != EuphoryLevel.EUPHORY)
 		{
 			wasEuphory = true;
 		}
 		switch (pEuphory)
 		{
-			case Outcome.NOEUPHORY:
-			case Outcome.LOWEUPHORY:
+			case EuphoryLevel.NOEUPHORY:
+			case EuphoryLevel.LOWEUPHORY:
 				cameraStateType = CameraState.Follow;
 				if (wasEuphory)
 				{
 					ComputePosition (false);
 				}
 				break;
-			case Outcome.HIGHEUPHORY:
+			case EuphoryLevel.HIGHEUPHORY:
 				cameraStateType = CameraState.Orbit;
 				if (wasEuphory)
 				{
 					ComputePosition2 (false);
 				}
 				break;
-			case Outcome.EUPHORY:
+			case EuphoryLevel.EUPHORY:
 				cameraStateType = CameraState.Suspended;
 				break;
 		}
@@ -160,7 +160,7 @@ public class CameraDancer : MonoBehaviour
         this.transform.rotation = (damping) ? Quaternion.Slerp(this.transform.rotation, rotation, rotationDamping2 * Time.deltaTime) : rotation;
     }
 
-	void OnActionScore(Source _Score, int _ActionId, float _Time) 
+	void OnActionScore(MoveGrade _Score, int _ActionId, float _Time) 
 	{
         if (cameraStateType != CameraState.Orbit)
             return;

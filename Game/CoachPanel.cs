@@ -14,7 +14,7 @@ public class CoachPanel : BasePanel
 	/// <summary>
 	/// Type of objective picked by the user.
 	/// </summary>	
-	Layout ObjectiveType = Layout.DAILY;
+	ObjectivePeriod ObjectiveType = ObjectivePeriod.DAILY;
 	/// <summary>
 	/// Measure of the objective; together with ObjectiveType it selects the bounds in
 	/// CheckValueValidity and the localization keys used for display.
@@ -66,9 +66,9 @@ public class CoachPanel : BasePanel
     #region UI methods
     void UpdateCheckboxes()
     {
-        DailyCheckbox.isChecked = (ObjectiveType == Layout.DAILY);
-        WeeklyCheckbox.isChecked = (ObjectiveType == Layout.WEEKLY);
-        MonthlyCheckbox.isChecked = (ObjectiveType == Layout.MONTHLY);
+        DailyCheckbox.isChecked = (ObjectiveType == ObjectivePeriod.DAILY);
+        WeeklyCheckbox.isChecked = (ObjectiveType == ObjectivePeriod.WEEKLY);
+        MonthlyCheckbox.isChecked = (ObjectiveType == ObjectivePeriod.MONTHLY);
 
 		TimeCheckbox.isChecked = (LimitType == Mode.TIME);
 		CaloriesCheckbox.isChecked = (LimitType == Mode.CALORIES);
@@ -114,7 +114,7 @@ public class CoachPanel : BasePanel
         
         // retrieve the correct factor
         int daysInPeriod = daysInDay;
-        if(ObjectiveType == Layout.WEEKLY) daysInPeriod = daysInWeek; else if(ObjectiveType == Layout.MONTHLY) daysInPeriod = daysInMonth;
+        if(ObjectiveType == ObjectivePeriod.WEEKLY) daysInPeriod = daysInWeek; else if(ObjectiveType == ObjectivePeriod.MONTHLY) daysInPeriod = daysInMonth;
         
         // limit the max and min values of the objective
         if(LimitType == Mode.TIME)
@@ -148,7 +148,7 @@ public class CoachPanel : BasePanel
     {
         // Only a checked event changes the period, so the sibling checkbox's unchecked event
         // leaves ObjectiveType alone while still re-clamping.
-        if(Checked) ObjectiveType = Layout.DAILY;
+        if(Checked) ObjectiveType = ObjectivePeriod.DAILY;
        
         SendMessageUpwards("PlaySound", "OnNavigate");
         
@@ -160,7 +160,7 @@ public class CoachPanel : BasePanel
     
     void OnActivateWeekly(bool Checked)
     {
-        if (Checked) ObjectiveType = Layout.WEEKLY;
+        if (Checked) ObjectiveType = ObjectivePeriod.WEEKLY;
         
         SendMessageUpwards("PlaySound", "OnNavigate");
        
@@ -170,7 +170,7 @@ public class CoachPanel : BasePanel
     
     void OnActivateMonthly(bool Checked)
     {
-        if (Checked) ObjectiveType = Layout.MONTHLY;
+        if (Checked) ObjectiveType = ObjectivePeriod.MONTHLY;
        
         SendMessageUpwards("PlaySound", "OnNavigate");
        

@@ -21,7 +21,7 @@ public class EuphorySound : MonoBehaviour {
 	
 	}
 
-	void OnEuphoryChange(Outcome e, bool up)
+	void OnEuphoryChange(EuphoryLevel e, bool up)
 	{
         if(up)
 		{

@@ -34,18 +34,18 @@ public class EuphoryVenue : MonoBehaviour
 		EuphoriaTracker.OnLevelChanged -= EuphoryChange;
 	}
 
-	void EuphoryChange(Outcome pLevel, bool pUp)
+	void EuphoryChange(EuphoryLevel pLevel, bool pUp)
 	{
 		for (int i = 0; i < Decors.Length; ++i){
 			try{
-				Decors[i].SetActive( pLevel != Outcome.EUPHORY);
+				Decors[i].SetActive( pLevel != EuphoryLevel.EUPHORY);
 			}catch (UnassignedReferenceException){}
 		}
 
         for (int i = 0; i < Dancers.Length; ++i)
         {
 			try{
-            	Dancers[i].SetActive( pLevel == Outcome.EUPHORY );
+            	Dancers[i].SetActive( pLevel == EuphoryLevel.EUPHORY );
 			}catch (UnassignedReferenceException){}
         }
 	}

@@ -19,12 +19,12 @@ public class Firework : MonoBehaviour
 		EuphoriaTracker.OnLevelChanged += OnEuphoryChange;
 	}
 
-	void HandleTrackActionOnActionScore(Source _Score)
+	void HandleTrackActionOnActionScore(MoveGrade _Score)
 	{
 
 	}
 
-	void OnEuphoryChange(Outcome e, bool up)
+	void OnEuphoryChange(EuphoryLevel e, bool up)
 	{
         if(up)
 		{

@@ -55,7 +55,7 @@ public class GaugeFeedbackManager : MonoBehaviour
 	
 	}
 
-    private void OnScore(Source _Score, int _ActionId, float _Time)
+    private void OnScore(MoveGrade _Score, int _ActionId, float _Time)
 	{
 		// Just return and do not handle score if disabled
 		if(!gameObject.activeInHierarchy)
@@ -68,18 +68,18 @@ public class GaugeFeedbackManager : MonoBehaviour
 		
 		switch (_Score)
 		{
-		case Source.Miss:
+		case MoveGrade.Miss:
             anim = MissedAnimation; 
 			break;
-		case Source.Nice:
+		case MoveGrade.Nice:
 			anim = NiceAnimation;
 			Type = GaugeFeedbackKind.Nice;
 			break;
-		case Source.Hot:
+		case MoveGrade.Hot:
 			anim = HotAnimation;
 			Type = GaugeFeedbackKind.Hot;
 			break;
-		case Source.Mellatro:
+		case MoveGrade.Mellatro:
 			anim = MellatroAnimation;
 			Type = GaugeFeedbackKind.Mellatro;
 			break;
@@ -117,7 +117,7 @@ public class GaugeFeedbackManager : MonoBehaviour
 		}
 	}
 	
-	private void ForceScore(Source _Score)
+	private void ForceScore(MoveGrade _Score)
 	{
 		// For Debug
 		OnScore(_Score, 0, 0f);

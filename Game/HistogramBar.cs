@@ -90,13 +90,13 @@ public class HistogramBar : MonoBehaviour
         InternalHistogramData = CurrentValue;
         // Samples with X of 0 or less hide the bar and leave the previous ratio, value and
         // interpolation as they were.
-        SetActive(CurrentValue.X > 0);
-        if (CurrentValue.X > 0)
+        SetActive(CurrentValue.Value > 0);
+        if (CurrentValue.Value > 0)
         {
             // For example, X = 30 and Y = 120 give 0.25, so the bar grows to a quarter of its
             // tween range.
-            ZeroToMaxRatio = (float)CurrentValue.X / (float)CurrentValue.Y;
-            Value = CurrentValue.X;
+            ZeroToMaxRatio = (float)CurrentValue.Value / (float)CurrentValue.Maximum;
+            Value = CurrentValue.Value;
             this.ShouldTweenValue = ShouldTweenValue;
             // Without tweening, the bar is drawn at its final value straight away.
             CurrentInterpolationValue = ShouldTweenValue ? 0.0f : 1.0f;
@@ -155,14 +155,14 @@ public class HistogramBar : MonoBehaviour
         {
             // Adding 0.5 before the cast rounds to the nearest integer for non-negative values.
             int ValueToDisplay = (int)(CurrentValue * CurrentInterpolationValue + 0.5f);
-            if (!InternalHistogramData.IsActive)
+            if (!InternalHistogramData.IsDuration)
             {
                 ValueLabel.text = string.Format("{0:#,0}", ValueToDisplay);
             }
             else
             {
                 int IntValue = ValueToDisplay;
-                // Active samples are treated as seconds: 5430 gives 1 hour and 30 minutes, and the
+                // Duration samples are treated as seconds: 5430 gives 1 hour and 30 minutes, and the
                 // remaining 30 seconds are dropped.
                 int Hours = IntValue / 3600;
                 IntValue -= Hours * 3600;

@@ -116,9 +116,9 @@ public class PlayState : AGameState
 
 
 
-    private void OnEuphoryChange(GameCore.Outcome pEuphory, bool pIsUp)
+    private void OnEuphoryChange(GameCore.EuphoryLevel pEuphory, bool pIsUp)
     {
-        if (pEuphory == GameCore.Outcome.EUPHORY)
+        if (pEuphory == GameCore.EuphoryLevel.EUPHORY)
         {
             GameCore.Singleton<GameCore.CameraDirector>.Instance.PlayCamera("CamEuphoria", this.OnDummy);
             if (pIsUp)
@@ -135,7 +135,7 @@ public class PlayState : AGameState
         }
         else
         {
-            if (pEuphory == GameCore.Outcome.HIGHEUPHORY && !pIsUp)
+            if (pEuphory == GameCore.EuphoryLevel.HIGHEUPHORY && !pIsUp)
             {
                 if (this.Hud)
                 {

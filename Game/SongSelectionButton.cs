@@ -102,15 +102,15 @@ public class SongSelectionButton : CarouselButton
             return;
         switch (trackData.Intensity)
         {
-            case GameCore.ShapeFlags.Low:
+            case GameCore.TrackIntensity.Low:
                 intensity.key = "MENU_SONG_INTENSITY_LOW";
                 break;
 
-            case GameCore.ShapeFlags.Medium:
+            case GameCore.TrackIntensity.Medium:
                 intensity.key = "MENU_SONG_INTENSITY_MEDIUM";
                 break;
 
-            case GameCore.ShapeFlags.High:
+            case GameCore.TrackIntensity.High:
                 intensity.key = "MENU_SONG_INTENSITY_HIGH";
                 break;
         }

@@ -227,12 +227,12 @@ public class StatisticsPanel : BasePanel {
 			DateTime CurrentDate = StartDate;
 			Information = new Sample[7];
 			for (int i = 0; i < Information.Length; ++i) {
-				Information[i].X = 0;
+				Information[i].Value = 0;
 				ActivityStats Data = StatisticsData.GetStatisticsData(CurrentDate);
 				if (Data != null) {
 					Information[i] = GetValuesFromProfileData(Data);
 				}
-				Information[i].Weight = ((int)CurrentDate.DayOfWeek + 6) % 7; // the day of the week, from Monday
+				Information[i].DateIndex = ((int)CurrentDate.DayOfWeek + 6) % 7; // the day of the week, from Monday
 				if (CurrentDate < EarliestPanelDate) {
 					EarliestPanelDate = CurrentDate;
 				}
@@ -247,12 +247,12 @@ public class StatisticsPanel : BasePanel {
 			DateTime CurrentPanelInitialDate = StartDate;
 			DateTime CurrentPanelFinalDate = StartDate.AddDays(6);
 			for (int i = Information.Length-1; i >= 0; --i) {
-				Information[i].X = 0;
+				Information[i].Value = 0;
 				ActivityStats Data = StatisticsData.GetDataWithinRange(CurrentPanelInitialDate, CurrentPanelFinalDate);
 				if (Data != null) {
 					Information[i] = GetValuesFromProfileData(Data);
 				}
-				Information[i].Weight = DateHelper.GetWeekOfTheYear(CurrentPanelInitialDate); // We use the initial day's week as a representative of the 7-days interval
+				Information[i].DateIndex = DateHelper.GetWeekOfTheYear(CurrentPanelInitialDate); // We use the initial day's week as a representative of the 7-days interval
 				if (CurrentPanelInitialDate < EarliestPanelDate) {
 					EarliestPanelDate = CurrentPanelInitialDate;
 				}
@@ -271,7 +271,7 @@ public class StatisticsPanel : BasePanel {
 			int CurrentInitialDay = 1;
 			int CurrentFinalDay = 31;
 			for (int i = Information.Length-1; i >= 0; --i) {
-				Information[i].X = 0;
+				Information[i].Value = 0;
 				CurrentFinalDay = GetLastMonthDay(CurrentMonth, CurrentYear);
 				DateTime CurrentPanelInitialDate = new DateTime(CurrentYear, CurrentMonth, CurrentInitialDay);
 				DateTime CurrentPanelFinalDate = new DateTime(CurrentYear, CurrentMonth, CurrentFinalDay);
@@ -279,7 +279,7 @@ public class StatisticsPanel : BasePanel {
 				if (Data != null) {
 					Information[i] = GetValuesFromProfileData(Data);
 				}
-				Information[i].Weight = CurrentMonth-1; // Zero indexing
+				Information[i].DateIndex = CurrentMonth-1; // Zero indexing
 				if (CurrentPanelInitialDate < EarliestPanelDate) {
 					EarliestPanelDate = CurrentPanelInitialDate;
 				}
@@ -417,29 +417,29 @@ public class StatisticsPanel : BasePanel {
 		}
 		switch (CurrentStatisticsValueType) {
 			case StatisticType.Technique:
-				ValueToShow.X = ((int)(Data.TopTechniquePercentage*100.0f + 0.5f));
-				ValueToShow.Y = ((int)(CurrentData.TopTechniquePercentage*100.0f + 0.5f));
-				ValueToShow.IsActive = false;
+				ValueToShow.Value = ((int)(Data.TopTechniquePercentage*100.0f + 0.5f));
+				ValueToShow.Maximum = ((int)(CurrentData.TopTechniquePercentage*100.0f + 0.5f));
+				ValueToShow.IsDuration = false;
 				break;
 			case StatisticType.Calories:
-				ValueToShow.X = (int)Data.Calories;
-				ValueToShow.Y = (int)CurrentData.Calories;
-				ValueToShow.IsActive = false;
+				ValueToShow.Value = (int)Data.Calories;
+				ValueToShow.Maximum = (int)CurrentData.Calories;
+				ValueToShow.IsDuration = false;
 				break;
 			case StatisticType.Score:
-				ValueToShow.X = (int)Data.Score;
-				ValueToShow.Y = (int)CurrentData.Score;
-				ValueToShow.IsActive = false;
+				ValueToShow.Value = (int)Data.Score;
+				ValueToShow.Maximum = (int)CurrentData.Score;
+				ValueToShow.IsDuration = false;
 				break;
 			case StatisticType.Time:
-				ValueToShow.X = (int)(Data.Duration.TotalSeconds + 0.5); // SECONDS
-				ValueToShow.Y = (int)(CurrentData.Duration.TotalSeconds + 0.5);
-				ValueToShow.IsActive = true;
+				ValueToShow.Value = (int)(Data.Duration.TotalSeconds + 0.5); // SECONDS
+				ValueToShow.Maximum = (int)(CurrentData.Duration.TotalSeconds + 0.5);
+				ValueToShow.IsDuration = true;
 				break;
 			case StatisticType.Weight:
-				ValueToShow.X = (int)Data.Weight;
-				ValueToShow.Y = (int)CurrentData.Weight;
-				ValueToShow.IsActive = false;
+				ValueToShow.Value = (int)Data.Weight;
+				ValueToShow.Maximum = (int)CurrentData.Weight;
+				ValueToShow.IsDuration = false;
 				break;
 		}
 		return ValueToShow;

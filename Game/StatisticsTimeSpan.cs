@@ -51,19 +51,19 @@ public class StatisticsTimeSpan : MonoBehaviour {
 	public void UpdateDisplayedDates() {
 		if (bars.Length == 7) {
 			for (int i = 0; i < bars.Length; ++i) {
-				bars[i].SetLocalization(DaysOfTheWeek[bars[i].GetHistogramValue().Weight]);
+				bars[i].SetLocalization(DaysOfTheWeek[bars[i].GetHistogramValue().DateIndex]);
 			}
 		}
 		else if (bars.Length == 4) {
 			string Text = string.Empty;
 			for (int i = 0; i < bars.Length; ++i) {
-				Text = Localization.instance.Get("MENU_STATS_WEEK") + " " + string.Format("{0:0,0}", bars[i].GetHistogramValue().Weight);
+				Text = Localization.instance.Get("MENU_STATS_WEEK") + " " + string.Format("{0:0,0}", bars[i].GetHistogramValue().DateIndex);
 				bars[i].SetLocalization(Text);
 			}
 		}
 		else if (bars.Length == 3) {
 			for (int i = 0; i < bars.Length; ++i) {
-				bars[i].SetLocalization(StatisticsTimeSpan.MonthsLocalization[bars[i].GetHistogramValue().Weight]);
+				bars[i].SetLocalization(StatisticsTimeSpan.MonthsLocalization[bars[i].GetHistogramValue().DateIndex]);
 			}
 		}
 	}

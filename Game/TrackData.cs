@@ -30,7 +30,7 @@ public class TrackData : MonoBehaviour {
 
 	public string SongTitle;
 	public string DanceType;
-	public GameCore.ShapeFlags Intensity;
+	public GameCore.TrackIntensity Intensity;
 	public GameCore.ViewFlags Category;
 	public EVenue DefaultVenue;
 	public float LengthSec;

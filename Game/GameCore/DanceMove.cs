@@ -12,11 +12,11 @@ namespace GameCore
 			DateTime today = DateTime.Today;
 			switch (Length)
 			{
-				case Layout.DAILY:
+				case ObjectivePeriod.DAILY:
 					StartDate = today;
 					Deadline = today.AddDays(1);
 					break;
-				case Layout.WEEKLY:
+				case ObjectivePeriod.WEEKLY:
 					StartDate = DateHelper.BeginningOfWeek(today);
 					Deadline = StartDate.AddDays(7);
 					break;
@@ -67,7 +67,7 @@ namespace GameCore
 		public void ReadFrom(ConfigFileReader reader)
 		{
 			DateRecord date = new DateRecord();
-			Length = (Layout)reader.ReadInt();
+			Length = (ObjectivePeriod)reader.ReadInt();
 			reader.Read(date);
 			StartDate = DateRecord.ToDateTime(date);
 			reader.Read(date);
@@ -88,7 +88,7 @@ namespace GameCore
 		}
 
 		bool reached;
-		Layout length;
+		ObjectivePeriod length;
 		DateTime startDate;
 		DateTime deadline;
 
@@ -113,13 +113,13 @@ namespace GameCore
 		{
 		}
 
-		protected DanceMove(Layout moveLength)
+		protected DanceMove(ObjectivePeriod moveLength)
 		{
 			Length = moveLength;
 			UpdateDates();
 		}
 
-		public Layout Length
+		public ObjectivePeriod Length
 		{
 			get { return length; }
 			set { length = value; }
@@ -153,7 +153,7 @@ namespace GameCore
 		{
 		}
 
-		public AmountDanceMove(float amount, Layout moveLength) : base(moveLength)
+		public AmountDanceMove(float amount, ObjectivePeriod moveLength) : base(moveLength)
 		{
 			Target = amount;
 		}
@@ -185,7 +185,7 @@ namespace GameCore
 		{
 		}
 
-		public DurationDanceMove(float minutes, Layout moveLength) : base(moveLength)
+		public DurationDanceMove(float minutes, ObjectivePeriod moveLength) : base(moveLength)
 		{
 			Target = minutes;
 		}

@@ -5,9 +5,9 @@ namespace GameCore
 	sealed class EuphoriaTracker
 	{
 		static int levelCount = 4;
-		static int minLevel = (int)Outcome.NOEUPHORY;
-		static int maxLevel = (int)Outcome.EUPHORY;
-		protected static int defaultLevel = (int)Outcome.NOEUPHORY;
+		static int minLevel = (int)EuphoryLevel.NOEUPHORY;
+		static int maxLevel = (int)EuphoryLevel.EUPHORY;
+		protected static int defaultLevel = (int)EuphoryLevel.NOEUPHORY;
 		// Good hits in a row that raise the level one step, misses in a row that lower it one step.
 		const int MovesPerLevel = 8;
 		const int MissesPerLevel = 2;
@@ -15,24 +15,24 @@ namespace GameCore
 		int consecutiveMisses;
 		int totalMisses;
 		int sequenceCount;
-		protected Outcome nextLevel;
+		protected EuphoryLevel nextLevel;
 		int lockedLevels;
 		static EuphoriaChangedHandler levelChanged;
 
-		Outcome currentLevel;
+		EuphoryLevel currentLevel;
 		int movesForNextLevel;
 
 		public EuphoriaTracker()
 		{
 			NbEuphoryMovesForNextLevel = MovesPerLevel;
-			CurrLevel = (Outcome)defaultLevel;
+			CurrLevel = (EuphoryLevel)defaultLevel;
 			TrackEventKey.ActionTriggered += OnActionTriggered;
 		}
 
 		/// <summary>Back to the default level, without telling the listeners.</summary>
 		internal void Reset()
 		{
-			CurrLevel = (Outcome)defaultLevel;
+			CurrLevel = (EuphoryLevel)defaultLevel;
 			consecutiveHits = 0;
 			consecutiveMisses = 0;
 			totalMisses = 0;
@@ -40,9 +40,9 @@ namespace GameCore
 		}
 
 		// Every grade but a miss is a good hit.
-		void OnActionTriggered(Source grade, int actionId, float time)
+		void OnActionTriggered(MoveGrade grade, int actionId, float time)
 		{
-			if (grade == Source.Miss)
+			if (grade == MoveGrade.Miss)
 			{
 				consecutiveHits = 0;
 				consecutiveMisses++;
@@ -72,13 +72,13 @@ namespace GameCore
 			if (level == (int)CurrLevel)
 				return;
 			bool up = level > (int)CurrLevel;
-			nextLevel = (Outcome)level;
+			nextLevel = (EuphoryLevel)level;
 			CurrLevel = nextLevel;
 			if (levelChanged != null)
 				levelChanged(CurrLevel, up);
 		}
 
-		internal delegate void EuphoriaChangedHandler (Outcome level, bool up);
+		internal delegate void EuphoriaChangedHandler (EuphoryLevel level, bool up);
 		internal static event EuphoriaChangedHandler OnLevelChanged {
 			add {
 				levelChanged += value;
@@ -88,7 +88,7 @@ namespace GameCore
 			}
 		}
 
-		public Outcome CurrLevel
+		public EuphoryLevel CurrLevel
 		{
 			get { return currentLevel; }
 			protected set { currentLevel = value; }

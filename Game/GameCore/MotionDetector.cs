@@ -218,18 +218,18 @@ namespace GameCore
 		/// samples before (MotionTuning.MoveFrames when 0) and graded by amount (MotionThresholds).
 		/// A pose held at the sample is a Mellatro, else a Miss.
 		/// </summary>
-		internal IEnumerable<KeyValuePair<float, Source>> Grades(int action, int frames, float from, float to)
+		internal IEnumerable<KeyValuePair<float, MoveGrade>> Grades(int action, int frames, float from, float to)
 		{
 			int span = frames > 0 ? frames : this._tuning.MoveFrames;
 			for (int i = 0; i < this._samples.Count; i++)
 			{
 				if (this._samples[i].Time >= from && this._samples[i].Time <= to)
-					yield return new KeyValuePair<float, Source>(this._samples[i].Time, this.Grade((EMotionAction)action, i, span));
+					yield return new KeyValuePair<float, MoveGrade>(this._samples[i].Time, this.Grade((EMotionAction)action, i, span));
 			}
 		}
 
 		// Image directions: left is towards x = 0, up towards y = 1; "forward" is towards the camera (a wider body).
-		private Source Grade(EMotionAction action, int index, int span)
+		private MoveGrade Grade(EMotionAction action, int index, int span)
 		{
 			float[] now = this._samples[index].Position;
 			float[] before = this._samples[Math.Max(0, index - span)].Position;
@@ -339,18 +339,18 @@ namespace GameCore
 				return Pose(IsLeftOut(now) || IsRightOut(now));
 			default:
 				// NONE, HANDS_ARE_ANY_WHERE, ANYHAND_IS_ANY_WHERE: nothing is asked.
-				return Source.Mellatro;
+				return MoveGrade.Mellatro;
 			}
 		}
 
-		private Source Move(float amount)
+		private MoveGrade Move(float amount)
 		{
 			return this._thresholds.Grade(amount);
 		}
 
-		private static Source Pose(bool held)
+		private static MoveGrade Pose(bool held)
 		{
-			return held ? Source.Mellatro : Source.Miss;
+			return held ? MoveGrade.Mellatro : MoveGrade.Miss;
 		}
 
 		// Sum of the changes of one value over the `span` samples up to `index`.

@@ -16,16 +16,16 @@ namespace GameCore
 			this._scale = scale;
 		}
 
-		internal Source Grade(float amount)
+		internal MoveGrade Grade(float amount)
 		{
 			float value = amount * this._scale;
 			if (value >= this._highThreshold)
-				return Source.Mellatro;
+				return MoveGrade.Mellatro;
 			if (value >= (this._lowThreshold + this._highThreshold) / 2f)
-				return Source.Hot;
+				return MoveGrade.Hot;
 			if (value >= this._lowThreshold)
-				return Source.Nice;
-			return Source.Miss;
+				return MoveGrade.Nice;
+			return MoveGrade.Miss;
 		}
 	}
 }

@@ -139,7 +139,7 @@ namespace GameCore
 
 			if (user.Goal != null)
 				user.Goal.Refresh(user.History);
-			user.Awards.OnTrackPlayed(stars, accuracy, game.Venue, newSong, game.CurrentTier == Tier.Class, game.Euphoria.CurrLevel == Outcome.EUPHORY);
+			user.Awards.OnTrackPlayed(stars, accuracy, game.Venue, newSong, game.CurrentTier == Tier.Class, game.Euphoria.CurrLevel == EuphoryLevel.EUPHORY);
 			UpdateUser();
 		}
 

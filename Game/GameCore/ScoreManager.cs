@@ -23,7 +23,7 @@ namespace GameCore
 			return graded == 0 ? 0f : points / (3f * graded);
 		}
 
-		void OnActionTriggered(Source grade, int actionId, float time)
+		void OnActionTriggered(MoveGrade grade, int actionId, float time)
 		{
 			points += (int)grade;
 			graded++;

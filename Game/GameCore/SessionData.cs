@@ -64,16 +64,16 @@ namespace GameCore
 			return records.Count > 0 ? records[records.Count - 1] : null;
 		}
 
-		void OnActionTriggered(Source grade, int actionId, float time)
+		void OnActionTriggered(MoveGrade grade, int actionId, float time)
 		{
 			if (CurrentRecord == null)
 				return;
-			if (grade == Source.Miss)
+			if (grade == MoveGrade.Miss)
 				CurrentRecord.Misses++;
 			else
 				CurrentRecord.Moves++;
 			CurrentRecord.Points += (int)grade;
-			mellatroRun = grade == Source.Mellatro ? mellatroRun + 1 : 0;
+			mellatroRun = grade == MoveGrade.Mellatro ? mellatroRun + 1 : 0;
 			if (mellatroRun > CurrentRecord.BestMellatroRun)
 				CurrentRecord.BestMellatroRun = mellatroRun;
 		}

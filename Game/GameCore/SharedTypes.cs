@@ -79,7 +79,7 @@ namespace GameCore
 		Right
 	}
 
-	public enum Layout
+	public enum ObjectivePeriod
 	{
 		DAILY,
 		WEEKLY,
@@ -92,7 +92,7 @@ namespace GameCore
 		On
 	}
 
-	public enum Outcome
+	public enum EuphoryLevel
 	{
 		NOEUPHORY,
 		LOWEUPHORY,
@@ -101,7 +101,7 @@ namespace GameCore
 		Failed = -1
 	}
 
-	public enum ShapeFlags
+	public enum TrackIntensity
 	{
 		Low = 1,
 		Medium,
@@ -134,7 +134,7 @@ namespace GameCore
 		QUIT
 	}
 
-	public enum Source
+	public enum MoveGrade
 	{
 		Miss,
 		Nice,
@@ -170,13 +170,13 @@ namespace GameCore
 
 	public struct Sample
 	{
-		public int X;
+		public int Value;
 
-		public int Y;
+		public int Maximum;
 
-		public bool IsActive;
+		public bool IsDuration;
 
-		public int Weight;
+		public int DateIndex;
 	}
 
 	public enum Kind

@@ -18,7 +18,7 @@ namespace GameCore
         public static float HotAfterSec;
         public static float NiceAfterSec;
 
-		public delegate void ActionTriggeredHandler (Source _Score, int _ActionId, float _Time);
+		public delegate void ActionTriggeredHandler (MoveGrade _Score, int _ActionId, float _Time);
 		public static  event ActionTriggeredHandler ActionTriggered;
 
         // ------------------------------------------------------
@@ -49,11 +49,11 @@ namespace GameCore
         // that grade's window (MellatroBefore/AfterSec inside HotBefore/AfterSec inside NiceBefore/AfterSec).
         public override void Evaluate(float time)
         {
-            Source grade = Source.Miss;
-            foreach (KeyValuePair<float, Source> sample in Singleton<GameController>.Instance.Detector.Grades(TrackEventId, EvalDuration, TrackEventTime - NiceBeforeSec, TrackEventTime + NiceAfterSec))
+            MoveGrade grade = MoveGrade.Miss;
+            foreach (KeyValuePair<float, MoveGrade> sample in Singleton<GameController>.Instance.Detector.Grades(TrackEventId, EvalDuration, TrackEventTime - NiceBeforeSec, TrackEventTime + NiceAfterSec))
             {
-                Source timing = WindowGrade(sample.Key - TrackEventTime);
-                Source reached = sample.Value < timing ? sample.Value : timing;
+                MoveGrade timing = WindowGrade(sample.Key - TrackEventTime);
+                MoveGrade reached = sample.Value < timing ? sample.Value : timing;
                 if (reached > grade)
                     grade = reached;
             }
@@ -63,15 +63,15 @@ namespace GameCore
         }
 
         // ------------------------------------------------------
-        static Source WindowGrade(float offset)
+        static MoveGrade WindowGrade(float offset)
         {
             if (offset >= -MellatroBeforeSec && offset <= MellatroAfterSec)
-                return Source.Mellatro;
+                return MoveGrade.Mellatro;
             if (offset >= -HotBeforeSec && offset <= HotAfterSec)
-                return Source.Hot;
+                return MoveGrade.Hot;
             if (offset >= -NiceBeforeSec && offset <= NiceAfterSec)
-                return Source.Nice;
-            return Source.Miss;
+                return MoveGrade.Nice;
+            return MoveGrade.Miss;
         }
     }
 }

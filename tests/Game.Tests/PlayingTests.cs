@@ -33,7 +33,7 @@ namespace Game.Tests
         static readonly Type[] EndStates = { typeof(NextSongState), typeof(ResultState), typeof(RatingState), typeof(RewardState), typeof(EndState), typeof(TrackEventPlayer) };
 
         readonly List<string> levels = new List<string>();
-        readonly List<Source> grades = new List<Source>();
+        readonly List<MoveGrade> grades = new List<MoveGrade>();
         readonly List<int> beats = new List<int>();
         HUDManager hud;
         GaugeFeedbackManager gauge;
@@ -388,7 +388,7 @@ namespace Game.Tests
             Assert.Equal(Music.time + 4f, cueBody.transform.parent.GetComponent<Animation>()["Song7"].time, 1);
             Assert.True(Dance(() => State == Phase.Outro, player));
             Assert.Equal(Enumerable.Range(0, 8), beats);
-            Assert.Equal(new[] { Source.Mellatro, Source.Mellatro, Source.Mellatro, Source.Miss, Source.Miss, Source.Miss }, grades);
+            Assert.Equal(new[] { MoveGrade.Mellatro, MoveGrade.Mellatro, MoveGrade.Mellatro, MoveGrade.Miss, MoveGrade.Miss, MoveGrade.Miss }, grades);
             Assert.Equal(new[] { "Up", "Up", "Half", "Down", "Down" }, hud.GetComponentsInChildren<StarDisplay>(true)[0].Stars.Select(x => x.spriteName.Substring(9)));
             Assert.True(gauge.MissedAnimation.gameObject.activeSelf && gauge.MellatroAnimation.gameObject.activeSelf && !gauge.HotAnimation.gameObject.activeSelf);
             Assert.False(cueBody.enabled);
@@ -470,7 +470,7 @@ namespace Game.Tests
             Host.ApplicationPause(true);
             Host.Step();
             Assert.Equal(Phase.Result, State);
-            Assert.Equal(11, grades.Count(g => g != Source.Miss));
+            Assert.Equal(11, grades.Count(g => g != MoveGrade.Miss));
             Assert.Equal(Enumerable.Range(0, 12), beats);
             Assert.Empty(Host.Errors);
         }
@@ -487,7 +487,7 @@ namespace Game.Tests
             ChoreographyData user = Singleton<PlaylistProvider>.Instance.GetCurrentUser();
             user.TrackIDs[0] = 4;
             user.TrackIDs[1] = 5;
-            user.Goal = new DurationDanceMove(0.15f, Layout.DAILY);
+            user.Goal = new DurationDanceMove(0.15f, ObjectivePeriod.DAILY);
             Game.StartGame();
             (Game.SelectedMode, Game.SessionLength) = (mode, length);
             Launch(Tier.Class);
@@ -564,8 +564,8 @@ namespace Game.Tests
             // Side steps: left on beats 0 and 4, right on 2 and 6 (60 BPM); then standing still.
             Assert.True(Dance(() => Music.time > 15.5f, t => t < 7f ? 0.5f - 0.2f * Mathf.Sin(Mathf.PI * t / 2f) : (float?)null));
             Assert.Equal(8, grades.Count);
-            Assert.DoesNotContain(Source.Miss, grades.Skip(1).Take(3));
-            Assert.Equal(Enumerable.Repeat(Source.Miss, 4), grades.Skip(4));
+            Assert.DoesNotContain(MoveGrade.Miss, grades.Skip(1).Take(3));
+            Assert.Equal(Enumerable.Repeat(MoveGrade.Miss, 4), grades.Skip(4));
 
             Press("CycleSteps");
             Host.Step();
@@ -627,11 +627,11 @@ namespace Game.Tests
             Transform camera = GameObject.Find("Main Camera").transform;
             Assert.Equal(2f, camera.position.y, 2);   // following the dancer's hips
             Assert.Equal(Color.white, RenderSettings.fogColor);
-            var changes = new List<(Outcome, bool)>();
+            var changes = new List<(EuphoryLevel, bool)>();
             EuphoriaTracker.OnLevelChanged += (level, up) => changes.Add((level, up));
 
             Assert.True(Dance(() => changes.Count == 3, Sway));
-            Assert.Equal(new[] { (Outcome.LOWEUPHORY, true), (Outcome.HIGHEUPHORY, true), (Outcome.EUPHORY, true) }, changes);
+            Assert.Equal(new[] { (EuphoryLevel.LOWEUPHORY, true), (EuphoryLevel.HIGHEUPHORY, true), (EuphoryLevel.EUPHORY, true) }, changes);
             Assert.Equal("CamEuphoria", Camera);
             Assert.True(RenderSettings.fog && GameObject.Find("ParticleFlash").GetComponent<ParticleSystem>().isPlaying);
             Assert.True(GameObject.Find("Venue/Crowd") && !GameObject.Find("Venue/Decor"));
@@ -639,13 +639,13 @@ namespace Game.Tests
             Assert.True(GameObject.Find("Venue/Firework").GetComponent<ParticleSystem>().isPlaying);
 
             Assert.True(Dance(() => changes.Count == 4, t => t < 12.1f ? Sway(t) : null));
-            Assert.Equal((Outcome.HIGHEUPHORY, false), changes[3]);
+            Assert.Equal((EuphoryLevel.HIGHEUPHORY, false), changes[3]);
             Assert.Equal("Main Camera", Camera);
             Assert.False(RenderSettings.fog);
             Assert.True(GameObject.Find("Venue/Decor") && !GameObject.Find("Venue/Crowd"));
             Assert.Equal(1.4f, camera.position.y, 2);   // orbiting, closer to the hips
             Assert.True(Dance(() => State == Phase.Outro, t => null));
-            Assert.Equal(new[] { (Outcome.LOWEUPHORY, false) }, changes.Skip(4));
+            Assert.Equal(new[] { (EuphoryLevel.LOWEUPHORY, false) }, changes.Skip(4));
             Assert.Empty(Host.Errors);
         }
 
@@ -656,7 +656,7 @@ namespace Game.Tests
             PlaySong(2, 10f, 60f, "2:18,4:18,6:18,8:18");
             ToScore();
             Assert.True(Dance(() => State == Phase.Outro, t => null, 0.25f, t => (t >= 1.95f && t < 2.05f) || (t >= 4.1f && t < 4.18f) || (t >= 6.2f && t < 6.28f)));
-            Assert.Equal(new[] { Source.Mellatro, Source.Hot, Source.Nice, Source.Miss }, grades);
+            Assert.Equal(new[] { MoveGrade.Mellatro, MoveGrade.Hot, MoveGrade.Nice, MoveGrade.Miss }, grades);
             Assert.Empty(Host.Errors);
         }
 
@@ -669,7 +669,7 @@ namespace Game.Tests
             PlaySong(2, 10f, 60f, "2:18,4:18,6:18,8:18");
             ToScore();
             Assert.True(Dance(() => State == Phase.Outro, t => null, 0.25f, t => (t >= 2.4f && t < 2.48f) || (t >= 4.26f && t < 4.34f) || (t >= 6.55f && t < 6.63f) || (t >= 7.95f && t < 8.05f)));
-            Assert.Equal(new[] { Source.Nice, Source.Hot, Source.Miss, Source.Mellatro }, grades);
+            Assert.Equal(new[] { MoveGrade.Nice, MoveGrade.Hot, MoveGrade.Miss, MoveGrade.Mellatro }, grades);
         }
 
         [Fact]

@@ -166,7 +166,7 @@ public class ProfileMenuTests : EngineTest
         Type(input, "1500");
         Press("SaveObjective");
         Settle();
-        Assert.Equal(("MenuMain", Mode.CALORIES, Layout.WEEKLY, 1500f), (Current.name, User.Goal.Kind, User.Goal.Length, User.Goal.Target));
+        Assert.Equal(("MenuMain", Mode.CALORIES, ObjectivePeriod.WEEKLY, 1500f), (Current.name, User.Goal.Kind, User.Goal.Length, User.Goal.Target));
         Assert.Contains("\n1500\n", Profiles.Decoded("profile0.sav"));
         // The stored objective's period and measure come back on each visit.
         Go("MenuCoachClass");
@@ -196,8 +196,8 @@ public class ProfileMenuTests : EngineTest
     public void CurrentObjectivePageShowsStartsChangesAndDeletesTheObjective()
     {
         ChoreographyData ana = Profiles.Make("Ana", (0, 40, 550f, 0f, 0f)), ben = Profiles.Make("Ben", (0, 20, 100f, 0f, 0f));
-        ana.Goal = new AmountDanceMove(800.6f, Layout.MONTHLY);
-        ben.Goal = new DurationDanceMove(30f, Layout.DAILY);
+        ana.Goal = new AmountDanceMove(800.6f, ObjectivePeriod.MONTHLY);
+        ben.Goal = new DurationDanceMove(30f, ObjectivePeriod.DAILY);
         Profiles.Saved(1, ana, ben);
         Menu("MenuInstantClassStarting", "MenuCoachClass");
         GameObject go = NewPage("MenuCurrentObjective");
@@ -250,7 +250,7 @@ public class ProfileMenuTests : EngineTest
     public void HeaderShowsTheUserAndItsShortcutsActOnlyWhileShown()
     {
         ChoreographyData ana = Profiles.Make("Ana", (0, 10, 50f, 0f, 0f));
-        ana.Goal = new DurationDanceMove(30f, Layout.DAILY);
+        ana.Goal = new DurationDanceMove(30f, ObjectivePeriod.DAILY);
         Profiles.Saved(0, ana, Profiles.Make("Ben"));
         Menu("MenuProfileEdition", "MenuShop", "MenuCurrentObjective");
         Page<BasePanel>("MenuPlain").DisplayObjectiveShortcut = false;
@@ -285,7 +285,7 @@ public class ProfileMenuTests : EngineTest
         SetUser(1);
         Back();
         Assert.Equal(("Ben", false, false), (header.ProfileLabel.text, header.ObjectivePanel.activeSelf, header.NeedRefresh()));
-        User.Goal = new AmountDanceMove(400f, Layout.DAILY);
+        User.Goal = new AmountDanceMove(400f, ObjectivePeriod.DAILY);
         Assert.True(header.NeedRefresh());
         Go("MenuPlain");
         Assert.False(header.ObjectivePanel.activeSelf || header.NeedRefresh());

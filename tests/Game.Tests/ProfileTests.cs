@@ -75,21 +75,21 @@ public class ProfileTests : EngineTest
     public void TwoProfilesAreReadBackEqualByANewProvider()
     {
         ChoreographyData ana = Profiles.Make("Ana", (0, 25, 150f, 300f, 0.8f), (1, 40, 240f, 500f, 0.9f), (9, 15, 90f, 120f, 0.5f));
-        ana.Goal = new DurationDanceMove(90f, Layout.WEEKLY);
+        ana.Goal = new DurationDanceMove(90f, ObjectivePeriod.WEEKLY);
         ana.Goal.Refresh(ana.History);
         ana.Awards.OnTrackPlayed(4f, 0.92f, EVenue.LAR, true, true, false);
         ana.Playlist.Add(new PlaylistEntry { TrackId = 7, PlayCount = 3, Score = 4.5f });
         ana.TrackIDs[1] = 9;
         ana.SocialSharingActivated = ana.MusicEnabled = false;
         ChoreographyData ben = Profiles.Make("Ben\\n \"B\"");
-        ben.Goal = new AmountDanceMove(700f, Layout.MONTHLY);
+        ben.Goal = new AmountDanceMove(700f, ObjectivePeriod.MONTHLY);
         ben.UsesMetric = false;
         PlaylistProvider provider = Profiles.Saved(2, ana, null, ben);
         string anaText = Profiles.Decoded("profile0.sav"), benText = Profiles.Decoded("profile2.sav");
 
         ChoreographyData user = provider.GetCurrentUser();
         Assert.Equal((2, "Ben\\n \"B\""), (PlaylistProvider.NbProfiles, user.Name));
-        Assert.Equal((Mode.CALORIES, Layout.MONTHLY, 700f), (user.Goal.Kind, user.Goal.Length, user.Goal.Target));
+        Assert.Equal((Mode.CALORIES, ObjectivePeriod.MONTHLY, 700f), (user.Goal.Kind, user.Goal.Length, user.Goal.Target));
         provider.UpdateUser();
         Assert.Equal(benText, Profiles.Decoded("profile2.sav"));
         provider.CurrentProfileIdx = 0;
@@ -156,7 +156,7 @@ public class ProfileTests : EngineTest
     public void ASongIsRecordedOnTheCurrentUsersDayObjectiveAndMedals()
     {
         ChoreographyData ana = Profiles.Make("Ana", (0, 10, 50f, 100f, 0.5f), (2, 30, 200f, 300f, 0.6f)), ben = Profiles.Make("Ben", (5, 20, 100f, 200f, 0.5f));
-        ana.Goal = new DurationDanceMove(30f, Layout.DAILY);
+        ana.Goal = new DurationDanceMove(30f, ObjectivePeriod.DAILY);
         ben.History[0].RawWeight = 90f;
         PlaylistProvider provider = Profiles.Saved(0, ana, ben);
         Profiles.Track(7);
@@ -221,8 +221,8 @@ public class ProfileTests : EngineTest
     public void AnObjectiveCountsTheDaysOfItsPeriod()
     {
         ChoreographyData user = Profiles.Make("Ana", (0, 20, 100f, 0f, 0f), (3, 30, 150f, 0f, 0f), (8, 45, 300f, 0f, 0f));
-        DanceMove week = new DurationDanceMove(60f, Layout.WEEKLY) { StartDate = DateTime.Today.AddDays(-6), Deadline = DateTime.Today.AddDays(1) };
-        DanceMove day = new AmountDanceMove(200f, Layout.DAILY) { StartDate = DateTime.Today.AddDays(-5), Deadline = DateTime.Today.AddDays(1) };
+        DanceMove week = new DurationDanceMove(60f, ObjectivePeriod.WEEKLY) { StartDate = DateTime.Today.AddDays(-6), Deadline = DateTime.Today.AddDays(1) };
+        DanceMove day = new AmountDanceMove(200f, ObjectivePeriod.DAILY) { StartDate = DateTime.Today.AddDays(-5), Deadline = DateTime.Today.AddDays(1) };
         week.Refresh(user.History);
         day.Refresh(user.History);
         Assert.Equal((50f, 50f / 60f, 10f, 250f, true), (week.Progress, week.Completion(), week.Remaining(), day.Progress, day.IsReached));
@@ -236,7 +236,7 @@ public class ProfileTests : EngineTest
         Assert.Equal((DayOfWeek.Monday, 7.0), (week.StartDate.DayOfWeek, (week.Deadline - week.StartDate).TotalDays));
         Assert.True(week.StartDate <= DateTime.Today && DateTime.Today < week.Deadline);
         Assert.Equal((true, 1f, 0f), (week.IsReached, week.Completion(), week.Remaining()));
-        DanceMove month = new AmountDanceMove(500f, Layout.MONTHLY) { StartDate = DateTime.Today.AddMonths(-2), Deadline = DateTime.Today.AddDays(-1) };
+        DanceMove month = new AmountDanceMove(500f, ObjectivePeriod.MONTHLY) { StartDate = DateTime.Today.AddMonths(-2), Deadline = DateTime.Today.AddDays(-1) };
         month.Refresh(user.History);
         Assert.Equal((new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1), month.StartDate.AddMonths(1)), (month.StartDate, month.Deadline));
     }
