@@ -75,9 +75,9 @@ public class CurrentObjectivePanel : BasePanel
 		// set objective detailed information
 		if(ObjectiveDetails)
 		{
-            string durationString = Clock.GetKeyForDuration(objective);
+            string objectiveKey = Clock.GetObjectiveKey(objective);
 			// Clock picks the duration key from the objective, and the raw limit fills it.
-			ObjectiveDetails.text = string.Format(Localization.instance.Get(durationString),objective.Target);
+			ObjectiveDetails.text = string.Format(Localization.instance.Get(objectiveKey),objective.Target);
 		}
 		
 		// set objective value (X time ; X calories)

@@ -9,7 +9,7 @@ public class DancerMain : DancerBase
 		GameObject[] lAnimationObjects = GameObject.FindGameObjectsWithTag("DancerAnimation");
 			
 		Random.seed = (int) (Time.realtimeSinceStartup * Time.renderedFrameCount);
-		int lRandomValue = (int) Random.Range(0, (float) 3) + 1;
+		int lRandomValue = (int) Random.Range(0, 3f) + 1;
 		
 		if(lRandomValue < 1)
 		{

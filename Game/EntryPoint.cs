@@ -12,10 +12,10 @@ public class EntryPoint : MonoBehaviour
 		if( ! Debug.isDebugBuild )
 			StartScene = "LogosRoot";
 		DontDestroyOnLoad(this);
-		this.tasks();
+		this.EnsureServices();
 	}
 	
-	internal void tasks()
+	internal void EnsureServices()
 	{
 		Initializer.Ensure<AppRoot>(AppRoot.Current, delegate(AppRoot m)
 		{

@@ -165,12 +165,12 @@ public class SongPlaylistPanel : MonoBehaviour {
 	private void UpdateChecking(int CheckboxIndex)
 	{
 		int key = _currentPlaylistPage * SongButtons.Length + CheckboxIndex;
-		int trackIndex = SelectionPanel.CurrentPlaylist[key];
+		int trackId = SelectionPanel.CurrentPlaylist[key];
 		
-		SelectionPanel.CurrentlySelectedPlaylistTrackID = trackIndex;
-		if (trackIndex != 0)
+		SelectionPanel.CurrentlySelectedPlaylistTrackID = trackId;
+		if (trackId != 0)
 		{
-			SelectionPanel.GoToIndex(SelectionPanel.GetIndexFromID(trackIndex));
+			SelectionPanel.GoToIndex(SelectionPanel.GetIndexFromID(trackId));
 		}
 		else
 		{

@@ -45,14 +45,14 @@ public class SongSelectionPanel : CarouselBase
         }
 
         // Retrieve current playlist from the profile
-        GameCore.ChoreographyData animPlaylist = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentUser();
-        if (animPlaylist != null)
+        GameCore.ChoreographyData user = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentUser();
+        if (user != null)
         {
-            this.CurrentPlaylist = new int[animPlaylist.TrackIDs.Length];
+            this.CurrentPlaylist = new int[user.TrackIDs.Length];
 
-            for (int i = 0; i < animPlaylist.TrackIDs.Length; i++)
+            for (int i = 0; i < user.TrackIDs.Length; i++)
             {
-                this.CurrentPlaylist[i] = animPlaylist.TrackIDs[i];
+                this.CurrentPlaylist[i] = user.TrackIDs[i];
             }
         }
 
@@ -471,7 +471,7 @@ public class SongSelectionPanel : CarouselBase
         isGameLaunched = true;
 
         // Save current playlist to profile
-        GameCore.ChoreographyData animPlaylist = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentUser();
+        GameCore.ChoreographyData user = GameCore.Singleton<GameCore.PlaylistProvider>.Instance.GetCurrentUser();
 
         GameCore.Singleton<GameCore.GameController>.Instance.EndTime = GameCore.Clock.GetTime(-1);
 
@@ -479,11 +479,11 @@ public class SongSelectionPanel : CarouselBase
         GameCore.Singleton<GameCore.GameController>.Instance.StartTime = GameCore.Clock.GetTime();
         GameCore.Singleton<GameCore.GameController>.Instance.StartTime -= 10.0f;
 
-        if (animPlaylist != null)
+        if (user != null)
         {
-            for (int i = 0; i < animPlaylist.TrackIDs.Length; i++)
+            for (int i = 0; i < user.TrackIDs.Length; i++)
             {
-                animPlaylist.TrackIDs[i] = this.CurrentPlaylist[i];
+                user.TrackIDs[i] = this.CurrentPlaylist[i];
             }
         }
 

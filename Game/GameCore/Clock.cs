@@ -32,7 +32,7 @@ namespace GameCore
 		}
 
 		/// <summary>The language key of an objective's wording, by measure and period ("{0}" takes its target).</summary>
-		internal static string GetKeyForDuration(DanceMove objective)
+		internal static string GetObjectiveKey(DanceMove objective)
 		{
 			return "MENU_OBJECTIVE_" + objective.Kind + "_" + objective.Length;
 		}
