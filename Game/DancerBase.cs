@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Collections;
 
 using UnityEngine;
@@ -31,7 +30,6 @@ public abstract class DancerBase : MellatroMonoBehaviour
     #endregion
 
 
-    [DebuggerHidden]
     IEnumerator WaitAnimEnd(Action onComplete)
 	{
 

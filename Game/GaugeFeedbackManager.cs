@@ -135,8 +135,8 @@ public class GaugeFeedbackManager : MonoBehaviour
 		}
 
 		
-		aSfx[0] = Resources.Load("PowerbarNice") as AudioClip;
-		aSfx[1] = Resources.Load("PowerbarHot") as AudioClip;
-		aSfx[2] = Resources.Load("PowerbarMellatro") as AudioClip;
+		aSfx[(int)GaugeFeedbackKind.Nice] = Resources.Load("PowerbarNice") as AudioClip;
+		aSfx[(int)GaugeFeedbackKind.Hot] = Resources.Load("PowerbarHot") as AudioClip;
+		aSfx[(int)GaugeFeedbackKind.Mellatro] = Resources.Load("PowerbarMellatro") as AudioClip;
 	}
 }

@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using GameCore;
 using System.Collections.Generic;
-using System.Diagnostics;
 
 
 public class MainGameScript : MellatroMonoBehaviour
@@ -38,7 +37,6 @@ public class MainGameScript : MellatroMonoBehaviour
         Screen.sleepTimeout = SleepTimeout.SystemSetting;
     }
 
-    [DebuggerHidden]
     protected override IEnumerator Load()
     {
         Tier _GameMode = Singleton<GameController>.Instance.CurrentTier;
